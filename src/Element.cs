@@ -15,6 +15,10 @@ public class ConstraintState {
 	public float min = 0;
 	public float max = 1;
 	public RepeatMode repeatMode;
+
+	public float stateOffset(float change, bool commit = false) { return LevelBase.stateOffset(this, change, commit); }
+	public int pickHotspotIndex(Hotspot[] hotspots) { return LevelBase.pickHotspotIndex(this, hotspots); }
+	public void moveTowardsHotspot(Hotspot hotspot, float delta) { LevelBase.moveTowardsHotspot(this, hotspot, delta); }
 }
 
 /// <summary>
@@ -90,4 +94,15 @@ public class Element
 	public bool hit;
 	public bool paused;
 	public bool dragPriority;
+
+	public bool stampNow(float direction = 1, float delay = 0, bool force = false) { return LevelBase.stampNow(this, direction, delay, force); }
+	public bool unstamp() { return LevelBase.unstamp(this); }
+	public bool wasStamped() { return LevelBase.wasStamped(this); }
+	public bool isAnimating() { return LevelBase.isAnimating(this); }
+
+	/// <summary>
+	/// Lets pushCamera(camera, null) pick the single-via overload, which treats a null via as a direct
+	/// move: a null converts better to Element than to Element[].
+	/// </summary>
+	public static implicit operator Element[](Element element) { return new Element[] { element }; }
 }

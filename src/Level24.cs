@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using UnityEngine;
 using Object = UnityEngine.Object;
+using static CameraControls;
 
 /// <summary>
 /// Level logic for the stone rotators, the snake statues, the cube grid and the portal. All state
@@ -581,15 +582,15 @@ public class Level24 : LevelBase24 {
 			// The camera on top of the stack is read before any push or pop, so each branch below
 			// uses the view that was active when the tap began.
 			var reference = CameraControls.cameraStack[CameraControls.cameraStack.Count - 1].reference;
-			if (hint1Zoom.focused) CameraControls.pushCamera(camHint1, zoom: 1.75f);
-			if (templeZoom.focused) CameraControls.pushCamera(camTempleFront, zoom: 3);
+			if (hint1Zoom.focused) CameraControls.pushCamera(camHint1, speed: 1.75f);
+			if (templeZoom.focused) CameraControls.pushCamera(camTempleFront, speed: 3);
 			if (hint2Zoom.focused) {
 				// A second tap on hint2Zoom from the behind view goes back instead of pushing
 				// another camera.
 				if (reference == camHint2Behind)
 					CameraControls.popCamera();
 				else
-					CameraControls.pushCamera(camHint2, zoom: 2);
+					CameraControls.pushCamera(camHint2, speed: 2);
 			}
 
 			if (hint2RightZoom.focused) CameraControls.pushCamera(camHint2Behind, new[] {

@@ -944,7 +944,7 @@ public class Level44 : LevelBase44
         initQuests(quests, quests);
         initItems(typeof(Items), new ItemTransformOffset[]
         {
-            new ItemTransformOffset(0,0,0,  -0.5f,-1.92f,-45.29f, scale:22)
+            new ItemTransformOffset(0,0,0,  -0.5f,-1.92f,-45.29f, s:22)
         }, new Element[]
         {
             item_PortalKey,

@@ -548,23 +548,23 @@ public class Level59 : LevelBase59
             // speed 2 and levers use speed 3.
             if (!roto1.focused)
             {
-                int pos = pickHotspot(roto1, hotspots8);
+                Hotspot pos = pickHotspot(roto1, hotspots8);
                 moveTowardsHotspot(roto1, pos, Time.deltaTime * 2.0f);
             }
             if (!roto2.focused)
             {
-                int pos = pickHotspot(roto2, hotspots8);
+                Hotspot pos = pickHotspot(roto2, hotspots8);
                 moveTowardsHotspot(roto2, pos, Time.deltaTime * 2.0f);
             }
 
             if (!engineHandle1.focused)
             {
-                int pos = pickHotspot(engineHandle1, hotspots6);
+                Hotspot pos = pickHotspot(engineHandle1, hotspots6);
                 moveTowardsHotspot(engineHandle1, pos, Time.deltaTime * 3.0f);
             }
             if (!engineHandle2.focused)
             {
-                int pos = pickHotspot(engineHandle2, hotspots6);
+                Hotspot pos = pickHotspot(engineHandle2, hotspots6);
                 moveTowardsHotspot(engineHandle2, pos, Time.deltaTime * 3.0f);
             }
             int posEngine1 = pickHotspotIndex(engineHandle1, hotspots6);

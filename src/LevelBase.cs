@@ -52,7 +52,7 @@ public class LevelBase
 
 	public static CameraPairSound[] movementSounds;
 
-	public static void initMovementSounds(CameraPairSound[] sounds){
+	public static void initMovementSounds(params CameraPairSound[] sounds){
 
 		movementSounds = sounds;
 		foreach (CameraPairSound cp in movementSounds) {
@@ -71,7 +71,7 @@ public class LevelBase
 
 	}
 
-	public static void initItems(Type itemsEnum, ItemTransformOffset[] transforms = null, Element[] itemElements = null) {
+	public static void initItems(Type itemsEnum, ItemTransformOffset[] transforms = null, params Element[] itemElements) {
 		items = Enum.GetNames(itemsEnum);
 
 		if (transforms != null) {

@@ -4,18 +4,18 @@ using System;
 using System.IO;
 using System.Text;
 
-public class UnityUtils {
+public static class UnityUtils {
 	/// <summary>
 	/// Writes x, y, z as three 4-byte floats. readVector3 reads them back in the same order, so the
 	/// two methods must change together.
 	/// </summary>
-	public static void writeVector3(BinaryWriter writer, Vector3 vector) {
+	public static void writeVector3(this BinaryWriter writer, Vector3 vector) {
 		writer.Write(vector.x);
 		writer.Write(vector.y);
 		writer.Write(vector.z);
 	}
 
-	public static Vector3 readVector3(BinaryReader reader) {
+	public static Vector3 readVector3(this BinaryReader reader) {
 		return new Vector3(reader.ReadSingle(), reader.ReadSingle(), reader.ReadSingle());
 	}
 
@@ -32,14 +32,14 @@ public class UnityUtils {
 	/// Writes the order x, y, z, w, which matches the Quaternion constructor argument order used in
 	/// readQuaternion.
 	/// </summary>
-	public static void writeQuaternion(BinaryWriter writer, Quaternion quaternion) {
+	public static void writeQuaternion(this BinaryWriter writer, Quaternion quaternion) {
 		writer.Write(quaternion.x);
 		writer.Write(quaternion.y);
 		writer.Write(quaternion.z);
 		writer.Write(quaternion.w);
 	}
 
-	public static Quaternion readQuaternion(BinaryReader reader) {
+	public static Quaternion readQuaternion(this BinaryReader reader) {
 		return new Quaternion(reader.ReadSingle(), reader.ReadSingle(), reader.ReadSingle(), reader.ReadSingle());
 	}
 
