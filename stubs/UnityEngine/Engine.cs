@@ -206,7 +206,6 @@ namespace UnityEngine
 		/// <summary>Calls a script's message method by name, logging an exception as Unity does.</summary>
 		internal static void send(Behaviour b, string name, object arg = null)
 		{
-			if (!(b is MonoBehaviour)) { (b as EventSystems.EventSystem)?.message(name); return; }
 			MethodInfo m = method(b.GetType(), name);
 			if (m == null) return;
 			try

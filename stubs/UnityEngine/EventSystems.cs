@@ -82,12 +82,9 @@ namespace UnityEngine.EventSystems
 		bool dragging;
 		Vector2 lastPosition, pressPosition;
 
-		internal void message(string name)
-		{
-			if (name == "OnEnable") current = this;
-			else if (name == "OnDisable" && current == this) current = null;
-			else if (name == "Update") processPointer();
-		}
+		void OnEnable() { current = this; }
+		void OnDisable() { if (current == this) current = null; }
+		void Update() { processPointer(); }
 
 		public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults)
 		{

@@ -1,0 +1,124 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+/// <summary>
+/// The player's finger and buttons: taps, drags and button presses at the points where the named
+/// objects show on the screen, and frames run at a fixed step.
+/// </summary>
+public static class Finger
+{
+	public const float FrameTime = 1f / 30f;
+
+	/// <summary>
+	/// Starts the player on a scene; with a recorded steps file for it, the game's TestRecorder plays
+	/// the steps back.
+	/// </summary>
+	public static void start(string scene, string saveFolder)
+	{
+		UnityEngine.Player.Reset();
+		Application.persistentDataPath = saveFolder;
+		Scenes.install();
+		if (File.Exists(scene + "Steps.txt"))
+		{
+			SceneManager.LoadScene("Testing");
+			run(0.1f);
+		}
+		SceneManager.LoadScene(scene);
+		run(3f);
+	}
+
+	public static void run(float seconds)
+	{
+		for (float t = 0f; t < seconds; t += FrameTime) UnityEngine.Player.Frame(FrameTime);
+	}
+
+	/// <summary>
+	/// The scene object of a registered name ("parent.child" for a child), if it is active.
+	/// </summary>
+	public static GameObject find(string name)
+	{
+		string[] parts = name.Split('.');
+		GameObject go = GameObject.Find(parts[0]);
+		for (int i = 1; i < parts.Length && go != null; i++)
+		{
+			Transform child = go.transform.Find(parts[i]);
+			go = child != null ? child.gameObject : null;
+		}
+		return go;
+	}
+
+	/// <summary>
+	/// Where the object shows on the screen, or null when it is not in front of the main camera.
+	/// </summary>
+	public static Vector3? screenPoint(string name)
+	{
+		GameObject go = find(name);
+		Camera camera = Camera.main;
+		if (go == null || camera == null) return null;
+		Vector3 p = camera.WorldToScreenPoint(go.transform.position);
+		if (p.z <= 0f || p.x < 0f || p.y < 0f || p.x > Screen.width || p.y > Screen.height) return null;
+		return new Vector3(p.x, p.y, 0f);
+	}
+
+	static void press(Vector3 at, Vector3 move)
+	{
+		Input.mousePosition = at;
+		Input.setMouseButton(true);
+		run(FrameTime * 2);
+		for (int i = 1; i <= 10; i++)
+		{
+			Input.mousePosition = at + move * (i / 10f);
+			run(FrameTime);
+		}
+		Input.setMouseButton(false);
+		run(1.5f);
+	}
+
+	public static string tap(string name)
+	{
+		Vector3? at = screenPoint(name);
+		if (at == null) return name + " is not on the screen";
+		press(at.Value, Vector3.zero);
+		return null;
+	}
+
+	public static string drag(string name, float dx, float dy)
+	{
+		Vector3? at = screenPoint(name);
+		if (at == null) return name + " is not on the screen";
+		press(at.Value, new Vector3(dx, dy, 0f));
+		return null;
+	}
+
+	/// <summary>
+	/// Clicks a shown UI button whose object name starts with the given word, e.g. back, help, note.
+	/// </summary>
+	public static string pressButton(string word)
+	{
+		foreach (Button button in UnityEngine.Object.FindObjectsOfType(typeof(Button)))
+		{
+			if (!button.gameObject.name.StartsWith(word, StringComparison.OrdinalIgnoreCase)) continue;
+			press(RectTransformUtility.WorldToScreenPoint(null, button.transform.position), Vector3.zero);
+			return null;
+		}
+		return "no " + word + " button is shown";
+	}
+
+	/// <summary>
+	/// One line: the current camera element, the inventory and the open quests.
+	/// </summary>
+	public static string status()
+	{
+		if (CameraControls.levelContainer == null || CameraControls.cameraStack.Count == 0) return "scene: " + SceneManager.GetActiveScene().name;
+		List<string> items = new List<string>();
+		foreach (Item item in CameraControls.inventory)
+			items.Add(item == null ? "-" : LevelBase.items[item.itemId]);
+		return "camera: " + CameraControls.cameraStack[CameraControls.cameraStack.Count - 1].reference.name
+			+ " | inventory: " + string.Join(", ", items)
+			+ " | quests: " + string.Join(", ", LevelBase.openQuests);
+	}
+}
