@@ -52,14 +52,16 @@ def write_level(path, objects):
     index = 0
     for kind, full in objects:
         x = y = z = 0.0
+        # A camera element looks along its x axis: turned 90 degrees about y, it looks along +z.
+        rotation = (0, 0, -math.sqrt(0.5), math.sqrt(0.5)) if kind == "Camera" else (0, 0, 0, 1)
         if kind != "Camera":
             row, column = divmod(index, COLUMNS)
             index += 1
             x = (column - (COLUMNS - 1) / 2) * SPACING
             y = ((rows - 1) / 2 - row) * SPACING + 2
             z = DEPTH
-        # The file stores a world point (x, y, z) as (-x, -z, y).
-        out += [name(kind), name(full), struct.pack("<3f", -x, -z, y), struct.pack("<4f", 0, 0, 0, 1), struct.pack("<3f", 1, 1, 1)]
+        # The file stores a world point (x, y, z) as (-x, -z, y) and a rotation (x, y, z, w) as (x, z, -y, w).
+        out += [name(kind), name(full), struct.pack("<3f", -x, -z, y), struct.pack("<4f", *rotation), struct.pack("<3f", 1, 1, 1)]
     with open(path, "wb") as f:
         f.write(b"".join(out))
 
