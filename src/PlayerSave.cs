@@ -93,7 +93,7 @@ public class PlayerSave
         if (savedVersion >= 6) {
             current.legacyLevelUnlock = reader.ReadBoolean();
         } else if (savedVersion < 6){
-            current.legacyLevelUnlock = (current.levelFinished[Menu.levelMapping[0][5]] == 1);
+            current.legacyLevelUnlock = (current.levelFinished[Menu.levelMapping[0][5] - 1] == 1);
         }
 
         bool hasUnlockedPagesBefore = false;

@@ -1,0 +1,74 @@
+using System.IO;
+using Xunit;
+
+/// <summary>
+/// The level jobs as the player meets them: through the start's own scene building, frames and finger.
+/// </summary>
+public class StartTests
+{
+	static string freshSaveFolder()
+	{
+		string folder = Path.Combine(Path.GetTempPath(), "game-test-" + Path.GetRandomFileName());
+		PlayerSave.current = null;
+		return folder;
+	}
+
+	static string camera() { return CameraControls.cameraStack[CameraControls.cameraStack.Count - 1].reference.name; }
+
+	[Fact]
+	public void everyPresentLevelStartsAndPushesItsFirstCamera()
+	{
+		foreach (int[] world in Menu.levelMapping)
+			foreach (int levelId in world)
+			{
+				Finger.start("Level" + levelId, freshSaveFolder());
+				Assert.Empty(UnityEngine.Player.exceptions);
+				Assert.Equal(levelId, CameraControls.levelContainer.levelId);
+				Assert.NotEmpty(CameraControls.cameraStack);
+			}
+	}
+
+	[Fact]
+	public void aTapReachesTheLevelAndBackPopsTheCamera()
+	{
+		Finger.start("Level2", freshSaveFolder());
+		Assert.Equal("camMain", camera());
+
+		Assert.Null(Finger.tap("tableZoom"));
+		Assert.Equal("camTable", camera());
+
+		Assert.Null(Finger.pressButton("back"));
+		Assert.Equal("camMain", camera());
+		Assert.Empty(UnityEngine.Player.exceptions);
+	}
+
+	[Fact]
+	public void takingAWeightClosesItsQuest()
+	{
+		Finger.start("Level2", freshSaveFolder());
+		Assert.Contains("CollectZeroBlock", LevelBase.openQuests);
+
+		Finger.tap("cb1");
+
+		Assert.DoesNotContain("CollectZeroBlock", LevelBase.openQuests);
+		Assert.Equal("Weight2", LevelBase.items[CameraControls.inventory[0].itemId]);
+	}
+
+	[Fact]
+	public void pauseSavesTheLevelAndANewStartResumesFromIt()
+	{
+		string folder = freshSaveFolder();
+		Finger.start("Level2", folder);
+		Finger.tap("tableZoom");
+		Finger.tap("item_bp1");
+		UnityEngine.Player.Pause(true);
+		Assert.True(CameraControls.levelSaveExists(2));
+
+		PlayerSave.current = null;
+		Finger.start("Level2", folder);
+
+		Assert.Equal("camTable", camera());
+		Assert.Equal("Weight1", LevelBase.items[CameraControls.inventory[0].itemId]);
+		Assert.Empty(UnityEngine.Player.exceptions);
+	}
+}
