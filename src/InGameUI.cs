@@ -112,6 +112,10 @@ public class InGameUI : MonoBehaviour
 			walkthroughLevel = CameraControls.levelContainer;
 			WalkthroughSystem.init(CameraControls.levelContainer, CameraControls.hiddenClone);
 		}
+		// A level whose hint bundle holds no recordings has no walkthrough to play.
+		if (WalkthroughSystem.hintsAssets.AllAssetNames().Length == 0) {
+			return;
+		}
 		if (CameraControls.playWalkthrough() != "") {
 			helpClicked++;
 		}

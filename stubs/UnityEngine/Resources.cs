@@ -1,7 +1,7 @@
 // Stand-in for Unity's Resources and asset types. Resources.Load reads src/Resources as copied beside the build:
 // a TextAsset is a file <path>.bytes or <path>.txt, and a TextAsset with no file is null, as in Unity. The art is
-// missing, so a prefab, material, audio clip or mixer that has no file is a blank object of that kind. AssetBundle
-// loads nothing: there are no bundles.
+// missing, so a prefab, material, audio clip or mixer that has no file is a blank object of that kind. The asset
+// bundles are missing too: a bundle is a blank one that holds no assets.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -62,11 +62,7 @@ namespace UnityEngine
 
 	public class AssetBundle : Object
 	{
-		public static AssetBundle LoadFromFile(string path)
-		{
-			Debug.LogError("Unable to open archive file: " + path);
-			return null;
-		}
+		public static AssetBundle LoadFromFile(string path) { return new AssetBundle { name = Path.GetFileName(path) }; }
 
 		public string[] AllAssetNames() { return new string[0]; }
 		public Object LoadAsset(string name) { return null; }

@@ -71,4 +71,16 @@ public class StartTests
 		Assert.Equal("Weight1", LevelBase.items[CameraControls.inventory[0].itemId]);
 		Assert.Empty(UnityEngine.Player.exceptions);
 	}
+
+	[Fact]
+	public void finishingALevelRecordsItAndLoadsTheNextOneThroughTheAdsScene()
+	{
+		Finger.start("Level2", freshSaveFolder());
+		CameraControls.finishLevel(LevelBase2.camThroughPortal);
+		Finger.run(4f);
+
+		Assert.Equal(1, PlayerSave.current.levelFinished[1]);
+		Assert.Equal(8, CameraControls.levelContainer.levelId);
+		Assert.Empty(UnityEngine.Player.exceptions);
+	}
 }
