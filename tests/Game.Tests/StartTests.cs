@@ -18,10 +18,15 @@ public class StartTests
 	[Fact]
 	public void everyPresentLevelStartsAndPushesItsFirstCamera()
 	{
+		TextWriter console = System.Console.Out;
 		foreach (int[] world in Menu.levelMapping)
 			foreach (int levelId in world)
 			{
+				StringWriter log = new StringWriter();
+				System.Console.SetOut(log);
 				Finger.start("Level" + levelId, freshSaveFolder());
+				System.Console.SetOut(console);
+				Assert.DoesNotContain("bad name", log.ToString());
 				Assert.Empty(UnityEngine.Player.exceptions);
 				Assert.Equal(levelId, CameraControls.levelContainer.levelId);
 				Assert.NotEmpty(CameraControls.cameraStack);
