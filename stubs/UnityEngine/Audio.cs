@@ -77,13 +77,6 @@ namespace UnityEngine
 			paused = true;
 		}
 
-		public void UnPause()
-		{
-			if (!paused) return;
-			paused = false;
-			startTime = Time.time - pausedAt;
-		}
-
 		public void Stop() { playing = false; paused = false; }
 	}
 }
@@ -108,6 +101,5 @@ namespace UnityEngine.Audio
 		}
 
 		public bool SetFloat(string name, float value) { parameters[name] = value; return true; }
-		public bool GetFloat(string name, out float value) { return parameters.TryGetValue(name, out value); }
 	}
 }

@@ -2,16 +2,10 @@
 // the screen size, and Camera.main (the first enabled camera tagged MainCamera).
 namespace UnityEngine
 {
-	public enum CameraClearFlags { Skybox = 1, Color = 2, Depth = 3, Nothing = 4 }
-
 	public sealed class Camera : Behaviour
 	{
 		public float fieldOfView = 60f;
 		public float nearClipPlane = 0.3f;
-		public float farClipPlane = 1000f;
-		public float depth;
-		public int cullingMask = -1;
-		public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
 		public Rect rect = new Rect(0f, 0f, 1f, 1f);
 
 		public static Camera main

@@ -116,7 +116,6 @@ namespace UnityEngine
 		static readonly string[] layers = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "", "Item", "ItemSlot", "Note", "Area", "ScreenQuad" };
 
 		public static int NameToLayer(string layerName) { return Array.IndexOf(layers, layerName); }
-		public static string LayerToName(int layer) { return layer >= 0 && layer < layers.Length ? layers[layer] : ""; }
 	}
 
 	public sealed class QualitySettings

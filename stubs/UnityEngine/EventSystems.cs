@@ -33,8 +33,6 @@ namespace UnityEngine.EventSystems
 
 		public Vector2 position { get; set; }
 		public Vector2 delta { get; set; }
-		public Vector2 pressPosition { get; set; }
-		public GameObject pointerPress { get; set; }
 	}
 
 	public struct RaycastResult
@@ -109,7 +107,7 @@ namespace UnityEngine.EventSystems
 		void processPointer()
 		{
 			Vector2 position = Input.mousePosition;
-			PointerEventData data = new PointerEventData(this) { position = position, delta = position - lastPosition, pressPosition = pressPosition, pointerPress = pressed };
+			PointerEventData data = new PointerEventData(this) { position = position, delta = position - lastPosition };
 			lastPosition = position;
 			List<RaycastResult> results = new List<RaycastResult>();
 			RaycastAll(data, results);
@@ -123,7 +121,6 @@ namespace UnityEngine.EventSystems
 			if (Input.GetMouseButtonDown(0))
 			{
 				pressPosition = position;
-				data.pressPosition = position;
 				GameObject down = ExecuteEvents.GetEventHandler<IPointerDownHandler>(top);
 				ExecuteEvents.Execute(down, data, ExecuteEvents.pointerDownHandler);
 				pressed = ExecuteEvents.GetEventHandler<IPointerClickHandler>(top) ?? down;

@@ -33,8 +33,6 @@ namespace UnityEngine
 		public override string ToString() { return name + " (" + GetType().FullName + ")"; }
 
 		public static void Destroy(Object obj) { Engine.destroyLater(obj); }
-		public static void Destroy(Object obj, float t) { Engine.destroyLater(obj); }
-		public static void DestroyImmediate(Object obj) { Engine.destroyNow(obj); }
 		public static void DestroyObject(Object obj) { Engine.destroyLater(obj); }
 
 		public static void DontDestroyOnLoad(Object target)
@@ -58,12 +56,6 @@ namespace UnityEngine
 			return (Object[])result;
 		}
 
-		public static T FindObjectOfType<T>() where T : Object
-		{
-			Object[] all = FindObjectsOfType(typeof(T));
-			return all.Length > 0 ? (T)all[0] : null;
-		}
-
 		public static Object Instantiate(Object original) { return Engine.instantiate(original, null, false, null, null); }
 		public static T Instantiate<T>(T original) where T : Object { return (T)Engine.instantiate(original, null, false, null, null); }
 		public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Engine.instantiate(original, parent, false, null, null); }
@@ -78,17 +70,9 @@ namespace UnityEngine
 		public GameObject gameObject { get { return m_GameObject; } }
 		public Transform transform { get { return m_GameObject.transform; } }
 		public override string name { get { return m_GameObject != null ? m_GameObject.name : base.name; } set { if (m_GameObject != null) m_GameObject.name = value; else base.name = value; } }
-		public string tag { get { return gameObject.tag; } set { gameObject.tag = value; } }
-		public bool CompareTag(string tag) { return gameObject.CompareTag(tag); }
 
 		public T GetComponent<T>() { return gameObject.GetComponent<T>(); }
-		public Component GetComponent(Type type) { return gameObject.GetComponent(type); }
-		public T[] GetComponents<T>() { return gameObject.GetComponents<T>(); }
-		public T GetComponentInChildren<T>() { return gameObject.GetComponentInChildren<T>(); }
-		public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return gameObject.GetComponentsInChildren<T>(includeInactive); }
 		public T GetComponentInParent<T>() { return gameObject.GetComponentInParent<T>(); }
-		public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options) { gameObject.BroadcastMessage(methodName, parameter, options); }
-		public void SendMessage(string methodName, object value = null) { gameObject.SendMessage(methodName, value); }
 
 		/// <summary>Makes the copy that Instantiate puts on a cloned object.</summary>
 		internal virtual Component cloneFor(GameObject owner)
@@ -128,11 +112,7 @@ namespace UnityEngine
 		}
 	}
 
-	public class MonoBehaviour : Behaviour
-	{
-		public void Invoke(string methodName, float time) { Engine.send(this, methodName); }
-		public static void print(object message) { Debug.Log(message); }
-	}
+	public class MonoBehaviour : Behaviour { }
 
 	public class GameObject : Object
 	{
@@ -161,7 +141,6 @@ namespace UnityEngine
 		public GameObject gameObject { get { return this; } }
 		public int layer { get; set; }
 		public string tag { get { return m_Tag; } set { m_Tag = value; } }
-		public bool CompareTag(string tag) { return m_Tag == tag; }
 		public bool activeSelf { get { return m_Active; } }
 
 		public bool activeInHierarchy
@@ -200,13 +179,6 @@ namespace UnityEngine
 		}
 
 		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
-
-		public Component GetComponent(Type type)
-		{
-			foreach (Component c in components)
-				if (!c.destroyed && type.IsInstanceOfType(c)) return c;
-			return null;
-		}
 
 		public T GetComponent<T>()
 		{
@@ -253,7 +225,7 @@ namespace UnityEngine
 			return default(T);
 		}
 
-		public void SendMessage(string methodName, object value = null)
+		void SendMessage(string methodName, object value)
 		{
 			foreach (Component c in components.ToArray())
 				if (c is MonoBehaviour mb) Engine.send(mb, methodName, value);
@@ -291,8 +263,6 @@ namespace UnityEngine
 				if (go.m_Tag == tag && go.activeInHierarchy) return go;
 			return null;
 		}
-
-		public static GameObject FindGameObjectWithTag(string tag) { return FindWithTag(tag); }
 
 		public static GameObject CreatePrimitive(PrimitiveType type)
 		{

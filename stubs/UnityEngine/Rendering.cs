@@ -6,10 +6,7 @@ namespace UnityEngine
 {
 	public sealed class Shader : Object
 	{
-		public static Shader Find(string name) { return new Shader { name = name }; }
 	}
-
-	public class Texture : Object { }
 
 	public sealed class Sprite : Object
 	{
@@ -33,11 +30,8 @@ namespace UnityEngine
 			colors = new Dictionary<string, Color>(source.colors);
 		}
 
-		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
-		public bool HasProperty(string name) { return true; }
 		public float GetFloat(string name) { return floats.TryGetValue(name, out float v) ? v : 0f; }
 		public void SetFloat(string name, float value) { floats[name] = value; }
-		public Color GetColor(string name) { return colors.TryGetValue(name, out Color v) ? v : Color.white; }
 		public void SetColor(string name, Color value) { colors[name] = value; }
 	}
 
@@ -162,14 +156,12 @@ namespace UnityEngine
 		}
 
 		public void SetPosition(int index, Vector3 position) { positions[index] = position; }
-		public Vector3 GetPosition(int index) { return positions[index]; }
 	}
 
 	public sealed class ParticleSystem : Component
 	{
-		public bool isPlaying { get; private set; }
-		public void Play() { isPlaying = true; }
-		public void Stop() { isPlaying = false; }
+		public void Play() { }
+		public void Stop() { }
 	}
 
 	public sealed class RenderSettings : Object

@@ -25,7 +25,6 @@ namespace UnityEngine.SceneManagement
 		internal Scene(SceneData data) { this.data = data; }
 
 		public string name { get { return data != null ? data.name : null; } }
-		public bool isLoaded { get { return data != null && data.loaded; } }
 		public bool IsValid() { return data != null && data.loaded; }
 		public static bool operator ==(Scene a, Scene b) { return a.data == b.data; }
 		public static bool operator !=(Scene a, Scene b) { return a.data != b.data; }

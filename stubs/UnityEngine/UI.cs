@@ -33,7 +33,6 @@ namespace UnityEngine.UI
 	public class Image : MaskableGraphic
 	{
 		public Sprite sprite;
-		public float fillAmount = 1f;
 	}
 
 	public class Text : MaskableGraphic
@@ -48,23 +47,19 @@ namespace UnityEngine.UI
 
 	public class Button : Selectable, IPointerClickHandler, ISubmitHandler
 	{
-		public class ButtonClickedEvent : UnityEvent { }
-
-		public ButtonClickedEvent onClick = new ButtonClickedEvent();
+		public UnityEvent onClick = new UnityEvent();
 
 		public void OnPointerClick(PointerEventData eventData) { if (interactable && isActiveAndEnabled) onClick.Invoke(); }
 		public void OnSubmit(BaseEventData eventData) { if (interactable && isActiveAndEnabled) onClick.Invoke(); }
 	}
 
-	public class Toggle : Selectable, IPointerClickHandler
+	public class Toggle : Selectable
 	{
 		public bool isOn;
-		public void OnPointerClick(PointerEventData eventData) { if (interactable) isOn = !isOn; }
 	}
 
 	public class ScrollRect : UIBehaviour
 	{
 		public float horizontalNormalizedPosition;
-		public RectTransform content;
 	}
 }
