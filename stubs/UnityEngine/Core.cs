@@ -19,15 +19,11 @@ namespace UnityEngine
 	public class Input
 	{
 		static bool held, wasHeld;
-		static HashSet<KeyCode> keysNext = new HashSet<KeyCode>(), keysDown = new HashSet<KeyCode>();
 
 		public static Vector3 mousePosition { get; set; }
 
 		/// <summary>The start program's finger: whether the mouse button is held in the coming frames.</summary>
 		public static void setMouseButton(bool down) { held = down; }
-
-		/// <summary>The start program presses a key for the coming frame.</summary>
-		public static void pressKey(KeyCode key) { keysNext.Add(key); }
 
 		internal static bool current, down, up;
 
@@ -37,22 +33,19 @@ namespace UnityEngine
 			up = !held && wasHeld;
 			current = held;
 			wasHeld = held;
-			keysDown = keysNext;
-			keysNext = new HashSet<KeyCode>();
 		}
 
 		internal static void reset()
 		{
 			held = wasHeld = current = down = up = false;
-			keysNext.Clear();
-			keysDown.Clear();
 		}
 
 		public static bool GetMouseButton(int button) { return button == 0 && current; }
 		public static bool GetMouseButtonDown(int button) { return button == 0 && down; }
 		public static bool GetMouseButtonUp(int button) { return button == 0 && up; }
-		public static bool GetKeyDown(KeyCode key) { return keysDown.Contains(key); }
-		public static bool GetKey(KeyCode key) { return key == KeyCode.Mouse0 ? current : keysDown.Contains(key); }
+		/// <summary>The player has no keyboard: only the mouse button counts as a key.</summary>
+		public static bool GetKeyDown(KeyCode key) { return false; }
+		public static bool GetKey(KeyCode key) { return key == KeyCode.Mouse0 && current; }
 	}
 
 	public sealed class Screen
