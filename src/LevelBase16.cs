@@ -1,4 +1,7 @@
 using UnityEngine;
+/// <summary>
+/// Holds the scene elements of level 16 in static fields, set when initLevel registers them.
+/// </summary>
 public class LevelBase16 : LevelBase {
 	public static Element item_puzzle2BridgeKeyPickup;
 	public static Element item_rotButton1Pickup;

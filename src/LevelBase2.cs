@@ -1,4 +1,7 @@
 using UnityEngine;
+/// <summary>
+/// Holds the scene elements of level 2 in static fields, set when initLevel registers them.
+/// </summary>
 public class LevelBase2 : LevelBase {
 	public static Element itemKey;
 	public static Element item_bp1;

@@ -1,4 +1,7 @@
 using UnityEngine;
+/// <summary>
+/// Holds the scene elements of level 21 in static fields, set when initLevel registers them.
+/// </summary>
 public class LevelBase21 : LevelBase {
 	public static Element item_portalKey;
 	public static Element bridgeZoom;

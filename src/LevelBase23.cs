@@ -1,4 +1,7 @@
 using UnityEngine;
+/// <summary>
+/// Holds the scene elements of level 23 in static fields, set when initLevel registers them.
+/// </summary>
 public class LevelBase23 : LevelBase {
 	public static Element knife;
 	public static Element lianaUp;

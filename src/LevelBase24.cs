@@ -1,4 +1,7 @@
 using UnityEngine;
+/// <summary>
+/// Holds the scene elements of level 24 in static fields, set when initLevel registers them.
+/// </summary>
 public class LevelBase24 : LevelBase {
 	public static Element item_cube1;
 	public static Element item_cube2;

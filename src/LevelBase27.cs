@@ -1,4 +1,7 @@
 using UnityEngine;
+/// <summary>
+/// Holds the scene elements of level 27 in static fields, set when initLevel registers them.
+/// </summary>
 public class LevelBase27 : LevelBase {
 	public static Element item_keyPiece1;
 	public static Element item_keyPiece2;

@@ -1,4 +1,7 @@
 using UnityEngine;
+/// <summary>
+/// Holds the scene elements of level 28 in static fields, set when initLevel registers them.
+/// </summary>
 public class LevelBase28 : LevelBase {
 	public static Element gem1;
 	public static Element gem2;

@@ -1,4 +1,7 @@
 using UnityEngine;
+/// <summary>
+/// Holds the scene elements of level 32 in static fields, set when initLevel registers them.
+/// </summary>
 public class LevelBase32 : LevelBase {
 	public static Element item_pickaxe;
 	public static Element item_leverPickup;

@@ -1,4 +1,7 @@
 using UnityEngine;
+/// <summary>
+/// Holds the scene elements of level 43 in static fields, set when initLevel registers them.
+/// </summary>
 public class LevelBase43 : LevelBase {
 	public static Element item_Triangle;
 	public static Element item_Square;

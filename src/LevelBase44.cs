@@ -1,4 +1,7 @@
 using UnityEngine;
+/// <summary>
+/// Holds the scene elements of level 44 in static fields, set when initLevel registers them.
+/// </summary>
 public class LevelBase44 : LevelBase {
 	public static Element item_PortalKey;
 	public static Element empP1Laser1;

@@ -1,4 +1,7 @@
 using UnityEngine;
+/// <summary>
+/// Holds the scene elements of level 46 in static fields, set when initLevel registers them.
+/// </summary>
 public class LevelBase46 : LevelBase {
 	public static Element camMid;
 	public static Element camMiddle2;

@@ -1,4 +1,7 @@
 using UnityEngine;
+/// <summary>
+/// Holds the scene elements of level 48 in static fields, set when initLevel registers them.
+/// </summary>
 public class LevelBase48 : LevelBase {
 	public static Element camStart;
 	public static Element camBasement;

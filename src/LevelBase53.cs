@@ -1,4 +1,7 @@
 using UnityEngine;
+/// <summary>
+/// Holds the scene elements of level 53 in static fields, set when initLevel registers them.
+/// </summary>
 public class LevelBase53 : LevelBase {
 	public static Element camMaw;
 	public static Element camObstacle2;

@@ -1,4 +1,7 @@
 using UnityEngine;
+/// <summary>
+/// Holds the scene elements of level 59 in static fields, set when initLevel registers them.
+/// </summary>
 public class LevelBase59 : LevelBase {
 	public static Element camMain;
 	public static Element camAdvance1;

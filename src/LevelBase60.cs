@@ -1,4 +1,7 @@
 using UnityEngine;
+/// <summary>
+/// Holds the scene elements of level 60 in static fields, set when initLevel registers them.
+/// </summary>
 public class LevelBase60 : LevelBase {
 	public static Element item_handle;
 	public static Element portalKeyPickup;

@@ -1,4 +1,7 @@
 using UnityEngine;
+/// <summary>
+/// Holds the scene elements of level 72 in static fields, set when initLevel registers them.
+/// </summary>
 public class LevelBase72 : LevelBase {
 	public static Element camInt2_2;
 	public static Element camMiddleDown;

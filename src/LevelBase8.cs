@@ -1,4 +1,7 @@
 using UnityEngine;
+/// <summary>
+/// Holds the scene elements of level 8 in static fields, set when initLevel registers them.
+/// </summary>
 public class LevelBase8 : LevelBase {
 	public static Element item_chestKeyFloor;
 	public static Element item_shelfKey;

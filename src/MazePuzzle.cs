@@ -408,11 +408,12 @@ public class MazePuzzle
 					shape.y = newY;
 
 					// The goal is checked before teleporters so a piece that reaches the goal
-					// stays there.
+					// stays there, drawn on the end cell.
 					if (shape.x == endX && shape.y == endY)
 					{
 						shape.moveDirectionX = 0;
 						shape.moveDirectionY = 0;
+						shape.transform.position = shape.basePosition + shape.tempOffset;
 						return;
 					}
 					// Only the first teleporter whose source matches is taken, and the destination

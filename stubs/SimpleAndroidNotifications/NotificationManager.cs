@@ -1,13 +1,9 @@
-// Stand-in for the Simple Android Notifications plug-in: scheduled notifications are kept in a list, and
-// cancelling clears it.
-using System.Collections.Generic;
-
+// Stand-in for the Simple Android Notifications plug-in: nothing here schedules a notification, so cancelling
+// them all has nothing to clear.
 namespace Assets.SimpleAndroidNotifications
 {
 	public static class NotificationManager
 	{
-		public static List<string> scheduled = new List<string>();
-
-		public static void CancelAll() { scheduled.Clear(); }
+		public static void CancelAll() { }
 	}
 }

@@ -31,6 +31,8 @@ namespace UnityEngine
 		static List<GameObject> objects = new List<GameObject>();
 		static List<Behaviour> behaviours = new List<Behaviour>();
 		static List<Object> pendingDestroy = new List<Object>();
+		/// <summary>What a service answers on the next frame, as a store or server answers later.</summary>
+		internal static List<Action> nextFrame = new List<Action>();
 		internal static List<SceneData> scenes = new List<SceneData>();
 		internal static SceneData dontDestroyScene = new SceneData("DontDestroyOnLoad", -1);
 		internal static SceneData activeScene;
@@ -47,6 +49,7 @@ namespace UnityEngine
 			objects.Clear();
 			behaviours.Clear();
 			pendingDestroy.Clear();
+			nextFrame.Clear();
 			scenes.Clear();
 			activeScene = null;
 			loadingScene = null;
@@ -234,6 +237,9 @@ namespace UnityEngine
 			inFrame = true;
 			try
 			{
+				Action[] answers = nextFrame.ToArray();
+				nextFrame.Clear();
+				foreach (Action answer in answers) answer();
 				Behaviour[] list = behaviours.ToArray();
 				foreach (Behaviour b in list)
 					if (!b.destroyed && b.awoken && !b.started && b.isActiveAndEnabled) { b.started = true; send(b, "Start"); }

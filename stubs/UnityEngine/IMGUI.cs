@@ -2,7 +2,7 @@
 namespace UnityEngine
 {
 	public enum EventType { MouseDown = 0, MouseUp = 1, Repaint = 7, Layout = 8 }
-	public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
+	public enum TextAnchor { MiddleCenter }
 
 	public sealed class Event
 	{

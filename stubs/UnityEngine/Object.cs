@@ -8,7 +8,7 @@ namespace UnityEngine
 {
 	public enum HideFlags { None = 0, HideAndDontSave = 61 }
 	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
-	public enum PrimitiveType { Sphere, Capsule, Cylinder, Cube, Plane, Quad }
+	public enum PrimitiveType { Sphere }
 
 	public class Object
 	{
@@ -17,8 +17,6 @@ namespace UnityEngine
 
 		public virtual string name { get { return m_Name; } set { m_Name = value; } }
 		public HideFlags hideFlags { get; set; }
-
-		public int GetInstanceID() { return System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(this); }
 
 		static bool alive(Object o) { return (object)o != null && !o.destroyed; }
 
@@ -269,8 +267,7 @@ namespace UnityEngine
 			GameObject go = new GameObject(type.ToString());
 			go.AddComponent<MeshFilter>().mesh = Mesh.cube();
 			go.AddComponent<MeshRenderer>().sharedMaterial = new Material((Shader)null);
-			if (type == PrimitiveType.Sphere) go.AddComponent<SphereCollider>();
-			else go.AddComponent<BoxCollider>();
+			go.AddComponent<SphereCollider>();
 			return go;
 		}
 	}

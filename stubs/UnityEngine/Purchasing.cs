@@ -13,8 +13,8 @@ namespace UnityEngine.Purchasing
 {
 	public enum AndroidStore { GooglePlay }
 	public enum ProductType { Consumable, NonConsumable, Subscription }
-	public enum InitializationFailureReason { PurchasingUnavailable, NoProductsAvailable, AppNotKnown }
-	public enum PurchaseFailureReason { PurchasingUnavailable, ExistingPurchasePending, ProductUnavailable, SignatureInvalid, UserCancelled, PaymentDeclined, DuplicateTransaction, Unknown }
+	public enum InitializationFailureReason { }
+	public enum PurchaseFailureReason { PaymentDeclined }
 	public enum PurchaseProcessingResult { Complete, Pending }
 
 	public interface IExtensionProvider { }
@@ -100,7 +100,7 @@ namespace UnityEngine.Purchasing
 		public void InitiatePurchase(Product product)
 		{
 			Debug.Log("Store: purchase of " + product.definition.id + " declined (unpaid)");
-			listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined);
+			Engine.nextFrame.Add(() => listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined));
 		}
 	}
 

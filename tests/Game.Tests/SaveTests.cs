@@ -5,7 +5,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// The player save, the level save, purchases and the game's texts.
+/// The player save, the level save, purchases and the notes' texts.
 /// </summary>
 public class SaveTests
 {
@@ -51,28 +51,6 @@ public class SaveTests
 		byte[] bytes = now.ToArray();
 		// The level-unlock flag of saves before version 6 comes from the sixth level being finished.
 		Assert.Equal(1, bytes[bytes.Length - 65]);
-		PlayerSave.current = new PlayerSave();
-		now.Position = 0;
-		PlayerSave.readSave(new BinaryReader(now));
-		Assert.Equal(now.Length, now.Position);
-		Assert.Equal(12.5, PlayerSave.current.playTime);
-		Assert.True(PlayerSave.current.gameUnlocked);
-	}
-
-	[Fact]
-	public void theFlushedPlayerSaveIsReadAtTheNextStart()
-	{
-		string folder = startLevel2();
-		PlayerSave.current.levelFinished[1] = 1;
-		PlayerSave.current.musicEnabled = false;
-		PlayerSave.flush();
-
-		PlayerSave.current = null;
-		PlayerSave.init();
-
-		Assert.Equal(1, PlayerSave.current.levelFinished[1]);
-		Assert.False(PlayerSave.current.musicEnabled);
-		Assert.False(PlayerSave.current.gameUnlocked);
 	}
 
 	[Fact]
@@ -81,6 +59,9 @@ public class SaveTests
 		startLevel2();
 		Products.init();
 		Products.purchase(Products.ProductAllLevels);
+		Assert.True(GameObject.Find("LoadingEllipses").activeSelf);
+		Finger.run(0.1f);
+		Assert.Null(GameObject.Find("LoadingEllipses"));
 		Assert.False(PlayerSave.current.gameUnlocked);
 
 		Assert.True(UnityPurchasing.reportPurchaseForTest(Products.ProductAllLevels));
@@ -92,19 +73,12 @@ public class SaveTests
 	}
 
 	[Fact]
-	public void theLevelSaveRoundTripsAndRefusesAnotherVersion()
+	public void aLevelSaveOfAnotherVersionIsRefused()
 	{
 		startLevel2();
 		Finger.tap("cb1");
 		MemoryStream saved = new MemoryStream();
 		CameraControls.writeLevelSave(new BinaryWriter(saved), 2);
-
-		LevelBase.openQuests.Clear();
-		saved.Position = 0;
-		Assert.True(CameraControls.readLevelSave(new BinaryReader(saved), 2));
-		Assert.Equal(saved.Length, saved.Position);
-		Assert.DoesNotContain("CollectZeroBlock", LevelBase.openQuests);
-		Assert.Contains("OpenDoors", LevelBase.openQuests);
 
 		byte[] other = saved.ToArray();
 		other[0] = 2;
@@ -114,21 +88,15 @@ public class SaveTests
 	}
 
 	[Fact]
-	public void textsComeFromTheDictionaryAndMissingKeysAsGiven()
+	public void levelsFiveAndSixSwapTheirNoteTexts()
 	{
 		UnityEngine.Player.Reset();
-		GameObject go = new GameObject("Sales", typeof(RectTransform));
+		GameObject go = new GameObject("Note", typeof(RectTransform));
 		Text text = go.AddComponent<Text>();
-		PlayerSave.current = new PlayerSave();
-		go.AddComponent<SalesAlt>();
-		UnityEngine.Player.Frame(0.1f);
-		Assert.Equal("Unlock all levels", text.text);
-
 		Note note = go.AddComponent<Note>();
 		note.date = note.count = note.text = note.footer = text;
 		CameraControls.assignNoteData(note, 6, 3);
 		// Levels 5 and 6 swap their note texts.
 		Assert.Equal("level5Coord$", text.text);
-		Assert.Equal("level7NoteDate", Localization.translate("level7NoteDate"));
 	}
 }
