@@ -11,7 +11,11 @@ using UnityEngine.UI;
 /// </summary>
 public static class Finger
 {
-	public const float FrameTime = 1f / 30f;
+	/// <summary>
+	/// About 30 frames a second, at a step that doesn't divide the levels' round targets (quarters,
+	/// sixths) evenly, as a device's varying frame times never do.
+	/// </summary>
+	public const float FrameTime = 0.034f;
 
 	/// <summary>
 	/// Starts the player on a scene; with a recorded steps file for it, the game's TestRecorder plays
@@ -64,14 +68,20 @@ public static class Finger
 		return new Vector3(p.x, p.y, 0f);
 	}
 
+	/// <summary>A point of the finger, kept on the screen.</summary>
+	static Vector3 onScreen(Vector3 p)
+	{
+		return new Vector3(Mathf.Clamp(p.x, 0f, Screen.width - 1), Mathf.Clamp(p.y, 0f, Screen.height - 1), 0f);
+	}
+
 	static void press(Vector3 at, Vector3 move)
 	{
-		Input.mousePosition = at;
+		Input.mousePosition = onScreen(at);
 		Input.setMouseButton(true);
 		run(FrameTime * 2);
 		for (int i = 1; i <= 10; i++)
 		{
-			Input.mousePosition = at + move * (i / 10f);
+			Input.mousePosition = onScreen(at + move * (i / 10f));
 			run(FrameTime);
 		}
 		Input.setMouseButton(false);
@@ -86,11 +96,15 @@ public static class Finger
 		return null;
 	}
 
-	public static string drag(string name, float dx, float dy)
+	/// <summary>
+	/// Presses at (fromX, fromY) pixels from where the object shows, moves by (dx, dy) and releases. A
+	/// handle that turns about its centre turns by the angle that the finger sweeps around it.
+	/// </summary>
+	public static string drag(string name, float dx, float dy, float fromX = 0f, float fromY = 0f)
 	{
 		Vector3? at = screenPoint(name);
 		if (at == null) return name + " is not on the screen";
-		press(at.Value, new Vector3(dx, dy, 0f));
+		press(at.Value + new Vector3(fromX, fromY, 0f), new Vector3(dx, dy, 0f));
 		return null;
 	}
 
@@ -109,14 +123,17 @@ public static class Finger
 	}
 
 	/// <summary>
-	/// One line: the current camera element, the inventory and the open quests.
+	/// One line: the current camera element, the inventory (the selected item in brackets) and the open quests.
 	/// </summary>
 	public static string status()
 	{
 		if (CameraControls.levelContainer == null || CameraControls.cameraStack.Count == 0) return "scene: " + SceneManager.GetActiveScene().name;
 		List<string> items = new List<string>();
 		foreach (Item item in CameraControls.inventory)
-			items.Add(item == null ? "-" : LevelBase.items[item.itemId]);
+		{
+			string text = item == null ? "-" : LevelBase.items[item.itemId];
+			items.Add(items.Count == CameraControls.selectedItemIndex ? "[" + text + "]" : text);
+		}
 		return "camera: " + CameraControls.cameraStack[CameraControls.cameraStack.Count - 1].reference.name
 			+ " | inventory: " + string.Join(", ", items)
 			+ " | quests: " + string.Join(", ", LevelBase.openQuests);

@@ -191,7 +191,7 @@ public static class Scenes
 		ui.levelNameConnector = Scenes.ui(gameplay, "LevelName", 0f, 1f, 60f, -50f, 100f, typeof(Text)).GetComponent<Text>();
 		ui.backButtonConnector = button(gameplay, "BackButton", 0f, 0f, 60f, 180f);
 		ui.helpButtonConnector = button(gameplay, "HelpButton", 1f, 1f, -60f, -60f);
-		ui.hintGlowConnector = image(gameplay, "HintGlow", 1f, 1f, -60f, -60f).gameObject;
+		ui.hintGlowConnector = Scenes.ui(gameplay, "HintGlow", 1f, 1f, -60f, -60f, 100f, typeof(Image), typeof(HelpGlow));
 		ui.hintForHintsConnector = image(gameplay, "HintForHints", 1f, 1f, -60f, -160f);
 		ui.slotsConnector = new GameObject[6];
 		ui.slotsWalkthroughConnector = new GameObject[6];

@@ -24,6 +24,8 @@ public class LevelBase2 : LevelBase {
 	public static Element portalEnergy;
 	public static Element chestKey;
 	public static Element portal;
+	public static Element jar1;
+	public static Element jar2;
 	public static Element cb1;
 	public static Element cb2;
 	public static Element cb3;
@@ -156,6 +158,8 @@ public class LevelBase2 : LevelBase {
 		camOverview1 = CameraControls.registerElement ("camOverview1");
 		camOverview2 = CameraControls.registerElement ("camOverview2");
 		camSecret = CameraControls.registerElement ("camSecret");
+		jar1 = CameraControls.registerElement ("jar1");
+		jar2 = CameraControls.registerElement ("jar2");
 		item_bpList = new Element[]{item_bp1, item_bp2, item_bp3, item_bp4, item_bp5, item_bp6};
 		// cbList has no named members: Level2 keeps one per blockSlots entry (19; it reads slot 18).
 		cbList = new Element[]{cb1, cb2, cb3, cb4, cb5, cb6, cb7, cb8, cb9, cb10, cb11, cb12, cb13, cb14, cb15, cb16, cb17, cb18, cb19};

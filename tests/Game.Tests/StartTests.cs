@@ -60,6 +60,20 @@ public class StartTests
 	}
 
 	[Fact]
+	public void breakingEveryBreakableOfALevelRecordsIt()
+	{
+		Finger.start("Level2", freshSaveFolder());
+		Finger.tap("jar1");
+		Finger.tap("jar1");
+		Assert.False(LevelBase2.jar1.usable);
+		Assert.Equal(0, PlayerSave.current.allBreakablesOnLevel[1]);
+
+		Finger.tap("jar2");
+
+		Assert.Equal(1, PlayerSave.current.allBreakablesOnLevel[1]);
+	}
+
+	[Fact]
 	public void pauseSavesTheLevelAndANewStartResumesFromIt()
 	{
 		string folder = freshSaveFolder();
