@@ -1,94 +1,24 @@
 using System;
-using System.IO;
 using UnityEngine;
 using Xunit;
+using static PuzzleDriver;
 
 /// <summary>
 /// AdjacentCubesPuzzle, BalancePuzzle, ButtonAdjacencyPuzzle and DragMovePuzzle, built as a level would build
 /// them and played through their own calls, with the frame work CameraControls does around them.
 /// </summary>
-public class PuzzleTestsA
+public class PuzzleTestsAToD
 {
-	static void begin()
-	{
-		Player.Reset();
-		Array.Clear(CameraControls.elements, 0, CameraControls.elements.Length);
-		CameraControls.elementCount = 0;
-		CameraControls.difference = CameraControls.differenceFrame = Vector3.zero;
-		LevelTime.time = 1;
-		LevelTime.deltaTime = 0.05f;
-	}
-
-	/// <summary>A scene element at a local position, registered as CameraControls.registerElement would.</summary>
-	static Element el(string name, float x = 0, float y = 0, float z = 0)
-	{
-		Element e = new Element { gameObject = new GameObject(name), name = name, instance = new Instance() };
-		e.gameObject.AddComponent<MeshRenderer>();
-		e.gameObject.transform.localPosition = new Vector3(x, y, z);
-		CameraControls.elements[CameraControls.elementCount++] = e;
-		return e;
-	}
-
-	/// <summary>One frame as CameraControls runs it: time moves on, every element animates, the puzzle gets Update.</summary>
-	static void frame(Action<InteractionEventType> process, int count = 1)
+	/// <summary>The finger moves by (dx, dy) pixels each frame for the given number of frames.</summary>
+	static void drag(Action<InteractionEventType> process, float dx, float dy, int count)
 	{
 		for (int n = 0; n < count; n++)
-		{
-			LevelTime.time += LevelTime.deltaTime;
-			for (int i = 0; i < CameraControls.elementCount; i++)
-			{
-				LevelBase.stateAnimate01(CameraControls.elements[i]);
-			}
-			process(InteractionEventType.Update);
-		}
-	}
-
-	static void tap(Element e, Action<InteractionEventType> process)
-	{
-		e.focused = e.hit = true;
-		process(InteractionEventType.Up);
-		process(InteractionEventType.DragEnd);
-		e.focused = e.hit = false;
-	}
-
-	/// <summary>The finger moves by (dx, dy) pixels each frame for the given number of frames.</summary>
-	static void drag(Action<InteractionEventType> process, float dx, float dy, int frames)
-	{
-		for (int n = 0; n < frames; n++)
 		{
 			CameraControls.differenceFrame = new Vector3(dx, dy, 0);
 			CameraControls.difference += CameraControls.differenceFrame;
 			process(InteractionEventType.Drag);
-			frame(process);
+			frames(process);
 		}
-	}
-
-	static void near(Vector3 expected, Vector3 actual)
-	{
-		Assert.True((expected - actual).magnitude < 1e-4f, "expected " + expected + " got " + actual);
-	}
-
-	static byte[] bytes(Action<BinaryWriter> save)
-	{
-		MemoryStream stream = new MemoryStream();
-		BinaryWriter writer = new BinaryWriter(stream);
-		save(writer);
-		writer.Flush();
-		return stream.ToArray();
-	}
-
-	/// <summary>
-	/// Saves the played puzzle, loads it into the fresh one (which saved differently before) and checks that the
-	/// whole stream was read and that the fresh puzzle now saves exactly the same bytes.
-	/// </summary>
-	static void roundTrip(Action<BinaryWriter> save, Action<BinaryWriter> saveFresh, Action<BinaryReader> loadFresh)
-	{
-		byte[] saved = bytes(save);
-		Assert.NotEqual(saved, bytes(saveFresh));
-		MemoryStream stream = new MemoryStream(saved);
-		loadFresh(new BinaryReader(stream));
-		Assert.Equal(stream.Length, stream.Position);
-		Assert.Equal(saved, bytes(saveFresh));
 	}
 
 	// AdjacentCubesPuzzle: one row of three cells one unit apart, cubes on the outer two, one count rotator;
@@ -116,12 +46,12 @@ public class PuzzleTestsA
 	{
 		begin();
 		AdjacentCubesPuzzle p = adjacentCubes();
-		frame(p.process);
+		frames(p.process);
 		Assert.False(p.solved);
 
 		tap(selects[0, 2], p.process);
 		tap(selects[0, 1], p.process);
-		for (int i = 0; i < 100 && !p.solved; i++) frame(p.process);
+		for (int i = 0; i < 100 && !p.solved; i++) frames(p.process);
 
 		Assert.True(p.solved);
 		near(grid[0, 1].gameObject.transform.position, cubes[1].gameObject.transform.position);
@@ -132,15 +62,15 @@ public class PuzzleTestsA
 	{
 		begin();
 		AdjacentCubesPuzzle p = adjacentCubes();
-		frame(p.process);
+		frames(p.process);
 
 		tap(selects[0, 2], p.process);
 		tap(selects[0, 0], p.process);
-		frame(p.process, 30);
+		frames(p.process, 30);
 		near(new Vector3(2, 0, -2), cubes[1].gameObject.transform.position);
 
 		tap(cubes[1], p.process);
-		frame(p.process, 30);
+		frames(p.process, 30);
 		near(grid[0, 2].gameObject.transform.position, cubes[1].gameObject.transform.position);
 		Assert.False(p.solved);
 	}
@@ -150,14 +80,14 @@ public class PuzzleTestsA
 	{
 		begin();
 		AdjacentCubesPuzzle p = adjacentCubes();
-		frame(p.process);
+		frames(p.process);
 		tap(selects[0, 2], p.process);
 		tap(selects[0, 1], p.process);
-		frame(p.process, 5);
+		frames(p.process, 5);
 
 		AdjacentCubesPuzzle fresh = new AdjacentCubesPuzzle(new Element[1, 3], new Element[1, 3], new[] { cubes[1], cubes[0] }, new Element[1], new int[1, 3]);
 		fresh.registerSolution(new int[1]);
-		roundTrip(p.save, fresh.save, fresh.load);
+		roundTrip(bytes(p.save), fresh.save, fresh.load);
 	}
 
 	// BalancePuzzle: handles left, right, up, down; the track runs from the start crossing to a corner crossing
@@ -182,14 +112,14 @@ public class PuzzleTestsA
 	{
 		begin();
 		BalancePuzzle p = balance();
-		frame(p.process);
+		frames(p.process);
 		Assert.False(p.isSolved());
 
 		handles[1].focused = true;
-		frame(p.process, 60);
+		frames(p.process, 60);
 		handles[1].focused = false;
 		handles[3].focused = true;
-		for (int i = 0; i < 60 && !p.isSolved(); i++) frame(p.process);
+		for (int i = 0; i < 60 && !p.isSolved(); i++) frames(p.process);
 
 		Assert.True(p.isSolved());
 	}
@@ -200,17 +130,17 @@ public class PuzzleTestsA
 		begin();
 		BalancePuzzle p = balance();
 		handles[1].focused = true;
-		frame(p.process, 15);
+		frames(p.process, 15);
 
 		// Between crossings the down tilt is ignored, though the start crossing has a track downwards.
 		handles[3].focused = true;
-		frame(p.process, 5);
+		frames(p.process, 5);
 		Vector3 at = slider.gameObject.transform.localPosition;
 		Assert.True(at.x < -0.05f && at.x > -0.19f, "slider at " + at);
 		Assert.Equal(0, at.z, 5);
 
 		p.togglePuzzle(false);
-		frame(p.process, 5);
+		frames(p.process, 5);
 		near(at, slider.gameObject.transform.localPosition);
 	}
 
@@ -220,13 +150,13 @@ public class PuzzleTestsA
 		begin();
 		BalancePuzzle p = balance();
 		handles[1].focused = true;
-		frame(p.process, 60);
+		frames(p.process, 60);
 		handles[1].focused = false;
 		handles[3].focused = true;
-		frame(p.process, 8);
+		frames(p.process, 8);
 
 		BalancePuzzle fresh = new BalancePuzzle(board, new Element[4], null, new[] { new Crossing(null), new Crossing(null) }, 0, null);
-		roundTrip(p.save, fresh.save, fresh.load);
+		roundTrip(bytes(p.save), fresh.save, fresh.load);
 	}
 
 	// ButtonAdjacencyPuzzle: three buttons in a row; a press flips the button and its neighbours.
@@ -247,22 +177,22 @@ public class PuzzleTestsA
 	{
 		begin();
 		ButtonAdjacencyPuzzle p = buttonAdjacency();
-		frame(p.process);
+		frames(p.process);
 		Assert.False(p.solved);
 
 		// button0 lights 0 and 1; without the reset, button1 would leave only button2 lit.
 		tap(buttons[0], p.process);
-		frame(p.process, 30);
+		frames(p.process, 30);
 		tap(resetButton, p.process);
-		frame(p.process, 30);
+		frames(p.process, 30);
 		tap(buttons[1], p.process);
-		frame(p.process);
+		frames(p.process);
 		Assert.False(p.solved); // all lit, but not counted while the buttons still animate
 
-		frame(p.process, 30);
+		frames(p.process, 30);
 		Assert.True(p.solved);
 		tap(buttons[1], p.process);
-		frame(p.process, 30);
+		frames(p.process, 30);
 		Assert.True(p.solved);
 	}
 
@@ -273,11 +203,11 @@ public class PuzzleTestsA
 		ButtonAdjacencyPuzzle p = buttonAdjacency();
 		tap(buttons[0], p.process);
 		tap(buttons[1], p.process);
-		frame(p.process, 30);
+		frames(p.process, 30);
 
 		ButtonAdjacencyPuzzle fresh = new ButtonAdjacencyPuzzle(new[] { buttons[2], buttons[1], buttons[0] }, null);
 		fresh.registerSolution(new[] { new int[1], new int[2], new int[1] });
-		roundTrip(p.save, fresh.save, fresh.load);
+		roundTrip(bytes(p.save), fresh.save, fresh.load);
 	}
 
 	// DragMovePuzzle: cells [x][y] sit at local y = -0.1 y, z = -0.1 x; the slider starts at [0][1] and the
@@ -318,14 +248,14 @@ public class PuzzleTestsA
 	{
 		begin();
 		DragMovePuzzle p = cornerDragMove();
-		frame(p.process);
+		frames(p.process);
 		Assert.False(p.isSolved());
 
 		slider.focused = true;
 		drag(p.process, 0.1f, 0, 15);
 		drag(p.process, 0, 0.1f, 25);
 		release(p);
-		for (int i = 0; i < 60 && !p.isSolved(); i++) frame(p.process);
+		for (int i = 0; i < 60 && !p.isSolved(); i++) frames(p.process);
 
 		Assert.True(p.isSolved());
 		near(cells[1][0].gameObject.transform.localPosition, slider.gameObject.transform.localPosition);
@@ -358,6 +288,6 @@ public class PuzzleTestsA
 
 		DragMovePuzzle fresh = new DragMovePuzzle(new[] { new DragMovePuzzle.GridMark[2], new DragMovePuzzle.GridMark[2] }, new[] { new Element[2], new Element[2] },
 			new[] { new DragMovePuzzle.DragActivation(0, 0, new Element[1]) }, null, 0, 0, 0f);
-		roundTrip(p.save, fresh.save, fresh.load);
+		roundTrip(bytes(p.save), fresh.save, fresh.load);
 	}
 }

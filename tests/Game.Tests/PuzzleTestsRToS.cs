@@ -1,88 +1,35 @@
-using System;
 using System.Collections.Generic;
-using System.IO;
 using UnityEngine;
 using Xunit;
+using static PuzzleDriver;
 
 /// <summary>
 /// RotatingSwapPuzzle, RotatorMazePuzzle, RotatorPuzzle, SequencePuzzle and SwapRotatorPuzzle, driven the way
 /// CameraControls drives them: focus, Up then DragEnd on a tap, and frames of Update with LevelTime advanced.
 /// </summary>
-public class PuzzleTestsC
+public class PuzzleTestsRToS
 {
-	const float dt = 0.1f;
-
-	static void begin()
-	{
-		Player.Reset();
-		CameraControls.elementCount = 0;
-		LevelTime.time = 1;
-		LevelTime.deltaTime = dt;
-	}
-
-	/// <summary>An element on a new object, kept in CameraControls.elements as registerElement does, so saves can name it.</summary>
-	static Element el(string name, float x = 0, float y = 0)
-	{
-		Element e = new Element { gameObject = new GameObject(name), name = name, instance = new Instance() };
-		e.gameObject.transform.position = new Vector3(x, y, 0);
-		CameraControls.elements[CameraControls.elementCount++] = e;
-		return e;
-	}
-
-	static void tap(Action<InteractionEventType> process, Element e, int times = 1)
-	{
-		for (int i = 0; i < times; i++)
-		{
-			e.focused = e.hit = true;
-			process(InteractionEventType.Up);
-			process(InteractionEventType.DragEnd);
-			e.focused = e.hit = false;
-		}
-	}
-
-	/// <summary>Frames as CameraControls runs them: time moves on, stamped elements animate, then Update.</summary>
-	static void frames(Action<InteractionEventType> process, int n, params Element[] animated)
-	{
-		for (int i = 0; i < n; i++)
-		{
-			Player.Frame(dt);
-			LevelTime.time += dt;
-			foreach (Element e in animated) LevelBase.stateAnimate01(e, true);
-			process(InteractionEventType.Update);
-		}
-	}
-
 	static bool at(Element e, float x, float y) { return e.gameObject.transform.position == new Vector3(x, y, 0); }
-
-	static BinaryReader roundTrip(Action<BinaryWriter> save)
-	{
-		MemoryStream stream = new MemoryStream();
-		save(new BinaryWriter(stream));
-		stream.Position = 0;
-		return new BinaryReader(stream);
-	}
-
-	static void consumed(BinaryReader reader) { Assert.Equal(reader.BaseStream.Length, reader.BaseStream.Position); }
 
 	// ---- RotatingSwapPuzzle: a button turns the 2x2 block of panels around it a quarter turn.
 
 	static Element[,] swapPanels() { return new Element[,] { { el("p00", 0, 0), el("p01", 1, 0) }, { el("p10", 0, -1), el("p11", 1, -1) } }; }
 
 	[Fact]
-	public void rotatingSwapIsSolvedWhenThePanelReachesItsCellAfterTwoTurns()
+	public void rotatingSwapPuzzleIsSolvedWhenThePanelReachesItsCellAfterTwoTurns()
 	{
-		begin();
+		begin(0.1f);
 		Element[,] panels = swapPanels();
 		Element button = el("button", 0.5f, -0.5f), a = panels[0, 0];
 		// a must reach column 1, row 1: two quarter turns of the block.
 		RotatingSwapPuzzle puzzle = new RotatingSwapPuzzle(panels, new Element[,] { { button } }, new[] { a }, new int[,] { { 1, 1 } });
 
-		tap(puzzle.Process, button);
+		tap(button, puzzle.Process);
 		frames(puzzle.Process, 20);
 		Assert.Same(a, panels[0, 1]);
 		Assert.False(puzzle.IsSolved());
 
-		tap(puzzle.Process, button);
+		tap(button, puzzle.Process);
 		frames(puzzle.Process, 20);
 		Assert.Same(a, panels[1, 1]);
 		Assert.True(at(a, 1, -1));
@@ -90,42 +37,41 @@ public class PuzzleTestsC
 	}
 
 	[Fact]
-	public void rotatingSwapIgnoresPressesWhenUnusableOrTurning()
+	public void rotatingSwapPuzzleIgnoresPressesWhenUnusableOrTurning()
 	{
-		begin();
+		begin(0.1f);
 		Element[,] panels = swapPanels();
 		Element button = el("button", 0.5f, -0.5f), a = panels[0, 0];
 		RotatingSwapPuzzle puzzle = new RotatingSwapPuzzle(panels, new Element[,] { { button } }, new[] { a }, new int[,] { { 1, 1 } });
 
 		puzzle.usable = false;
-		tap(puzzle.Process, button);
+		tap(button, puzzle.Process);
 		frames(puzzle.Process, 20);
 		Assert.Same(a, panels[0, 0]);
 
 		puzzle.usable = true;
-		tap(puzzle.Process, button);
+		tap(button, puzzle.Process);
 		frames(puzzle.Process, 2);
-		tap(puzzle.Process, button);
+		tap(button, puzzle.Process);
 		frames(puzzle.Process, 20);
 		Assert.Same(a, panels[0, 1]);
 	}
 
 	[Fact]
-	public void rotatingSwapSaveMidTurnResumesInAFreshPuzzle()
+	public void rotatingSwapPuzzleSaveLoadRoundTripsATurnInProgress()
 	{
-		begin();
+		begin(0.1f);
 		Element[,] panels = swapPanels();
 		Element button = el("button", 0.5f, -0.5f), a = panels[0, 0];
 		RotatingSwapPuzzle puzzle = new RotatingSwapPuzzle(panels, new Element[,] { { button } }, new[] { a }, new int[,] { { 1, 0 } });
-		tap(puzzle.Process, button);
+		tap(button, puzzle.Process);
 		frames(puzzle.Process, 5); // lifted and part-way through the turn
-		BinaryReader reader = roundTrip(puzzle.save);
+		byte[] saved = bytes(puzzle.save);
 
 		// Built like the level would from its fields, while the panels are lifted and turned.
 		Element[,] freshPanels = { { panels[0, 0], panels[0, 1] }, { panels[1, 0], panels[1, 1] } };
 		RotatingSwapPuzzle fresh = new RotatingSwapPuzzle(freshPanels, new Element[,] { { button } }, new[] { a }, new int[,] { { 1, 0 } });
-		fresh.load(reader);
-		consumed(reader);
+		roundTrip(saved, fresh.save, fresh.load);
 
 		frames(fresh.Process, 20);
 		Assert.Same(a, freshPanels[0, 1]);
@@ -172,7 +118,7 @@ public class PuzzleTestsC
 	/// <summary>Taps the element n times (each tap turns a focused rotator a quarter), then lets everything settle.</summary>
 	static void mazeTap(RotatorMazePuzzle puzzle, Element e, int n = 1)
 	{
-		tap(puzzle.Process, e, n);
+		tap(e, puzzle.Process, n);
 		frames(puzzle.Process, 20);
 	}
 
@@ -193,9 +139,9 @@ public class PuzzleTestsC
 	}
 
 	[Fact]
-	public void rotatorMazeIsSolvedWhenTheMoverReachesTheEnd()
+	public void rotatorMazePuzzleIsSolvedWhenTheMoverReachesTheEnd()
 	{
-		begin();
+		begin(0.1f);
 		Maze m = new Maze();
 		RotatorMazePuzzle puzzle = m.build();
 		mazeFirstHalf(m, puzzle);
@@ -210,9 +156,9 @@ public class PuzzleTestsC
 	}
 
 	[Fact]
-	public void rotatorMazeMovesOnlyBetweenRotatorsFacingEachOther()
+	public void rotatorMazePuzzleMovesOnlyBetweenRotatorsFacingEachOther()
 	{
-		begin();
+		begin(0.1f);
 		Maze m = new Maze();
 		RotatorMazePuzzle puzzle = m.build();
 
@@ -227,17 +173,16 @@ public class PuzzleTestsC
 	}
 
 	[Fact]
-	public void rotatorMazeSaveRoundTripKeepsMoverAndTurnedPath()
+	public void rotatorMazePuzzleSaveLoadRoundTripsTheMoverAndTheTurnedPath()
 	{
-		begin();
+		begin(0.1f);
 		Maze m = new Maze();
 		RotatorMazePuzzle puzzle = m.build();
 		mazeFirstHalf(m, puzzle);
-		BinaryReader reader = roundTrip(puzzle.save);
+		byte[] saved = bytes(puzzle.save);
 
 		RotatorMazePuzzle fresh = m.build();
-		fresh.load(reader);
-		consumed(reader);
+		roundTrip(saved, fresh.save, fresh.load);
 
 		frames(fresh.Process, 10);
 		Assert.True(at(m.mover, 2, 0)); // a fresh puzzle's mover would walk back to the start
@@ -248,16 +193,16 @@ public class PuzzleTestsC
 	// ---- RotatorPuzzle: dials turned by dragging; solved when all rest at stop 0.
 
 	[Fact]
-	public void rotatorIsSolvedWhenTheDialIsDraggedToTheFirstStopAndReleased()
+	public void rotatorPuzzleIsSolvedWhenTheDialIsDraggedToTheFirstStopAndReleased()
 	{
-		begin();
+		begin(0.1f);
 		GameObject camera = new GameObject("camera");
 		camera.tag = "MainCamera";
 		camera.AddComponent<Camera>();
 		Element dial = el("dial");
 		dial.gameObject.transform.position = new Vector3(0, 0, 5);
 		RotatorPuzzle puzzle = new RotatorPuzzle(new[] { dial });
-		frames(puzzle.process, 1);
+		frames(puzzle.process);
 		Assert.False(puzzle.solved); // starts at half a turn
 
 		// Half a turn in four 45 degree steps of the finger around the dial.
@@ -269,28 +214,27 @@ public class PuzzleTestsC
 			float angle = i * 45 * Mathf.Deg2Rad;
 			Input.mousePosition = centre + new Vector3(Mathf.Cos(angle), Mathf.Sin(angle)) * 100;
 			puzzle.process(InteractionEventType.Drag);
-			frames(puzzle.process, 1);
+			frames(puzzle.process);
 		}
 		Assert.False(puzzle.solved); // still held
 		puzzle.process(InteractionEventType.DragEnd);
 		dial.focused = dial.hit = false;
-		frames(puzzle.process, 1);
+		frames(puzzle.process);
 		Assert.True(puzzle.solved);
 	}
 
 	[Fact]
-	public void rotatorSaveRoundTrip()
+	public void rotatorPuzzleSaveLoadRoundTripsTheDialsAndTheSolvedFlag()
 	{
-		begin();
+		begin(0.1f);
 		Element a = el("a"), b = el("b");
 		RotatorPuzzle puzzle = new RotatorPuzzle(new[] { a, b });
 		puzzle.solved = true;
-		BinaryReader reader = roundTrip(puzzle.save);
+		byte[] saved = bytes(puzzle.save);
 
 		Element[] freshDials = { b, a }; // load writes the saved dials into this array
 		RotatorPuzzle fresh = new RotatorPuzzle(freshDials);
-		fresh.load(reader);
-		consumed(reader);
+		roundTrip(saved, fresh.save, fresh.load);
 		Assert.Equal(new[] { a, b }, freshDials);
 		Assert.True(fresh.solved);
 	}
@@ -301,14 +245,14 @@ public class PuzzleTestsC
 
 	static void press(SequencePuzzle puzzle, Element[] buttons, int i)
 	{
-		tap(puzzle.process, buttons[i]);
-		frames(puzzle.process, 8, buttons);
+		tap(buttons[i], puzzle.process);
+		frames(puzzle.process, 8);
 	}
 
 	[Fact]
-	public void sequenceIsSolvedWhenTheLastPressesMatchOnceTheButtonsSettle()
+	public void sequencePuzzleIsSolvedWhenTheLastPressesMatchOnceTheButtonsSettle()
 	{
-		begin();
+		begin(0.1f);
 		Element[] buttons = sequenceButtons();
 		SequencePuzzle puzzle = new SequencePuzzle(buttons);
 		puzzle.registerSolution(new[] { 2, 0, 1 });
@@ -318,50 +262,49 @@ public class PuzzleTestsC
 		press(puzzle, buttons, 0);
 		Assert.False(puzzle.solved); // 1, 2, 0
 
-		tap(puzzle.process, buttons[1]);
-		frames(puzzle.process, 1, buttons);
+		tap(buttons[1], puzzle.process);
+		frames(puzzle.process);
 		Assert.False(puzzle.solved); // 2, 0, 1 at the end, but the button is still moving
-		frames(puzzle.process, 8, buttons);
+		frames(puzzle.process, 8);
 		Assert.True(puzzle.solved);
 	}
 
 	[Fact]
-	public void sequenceRefusesMovingButtonsAndClearsAWrongSequenceAtTheCap()
+	public void sequencePuzzleRefusesMovingButtonsAndClearsAWrongSequenceAtTheCap()
 	{
-		begin();
+		begin(0.1f);
 		Element[] buttons = sequenceButtons();
 		SequencePuzzle puzzle = new SequencePuzzle(buttons, 2);
 		puzzle.registerSolution(new[] { 1, 0 });
 
-		tap(puzzle.process, buttons[0]);
-		frames(puzzle.process, 1, buttons);
-		tap(puzzle.process, buttons[0]); // still moving: refused
-		tap(puzzle.process, buttons[1]); // at rest at 0: accepted while the other moves
+		tap(buttons[0], puzzle.process);
+		frames(puzzle.process);
+		tap(buttons[0], puzzle.process); // still moving: refused
+		tap(buttons[1], puzzle.process); // at rest at 0: accepted while the other moves
 		Assert.Equal(new List<int> { 0, 1 }, puzzle.selections);
 
-		frames(puzzle.process, 8, buttons);
+		frames(puzzle.process, 8);
 		Assert.False(puzzle.solved);
 		Assert.Empty(puzzle.selections); // two presses, the cap, and wrong: progress wiped
 		Assert.Equal(0, puzzle.selectedCount);
 	}
 
 	[Fact]
-	public void sequenceSaveRoundTrip()
+	public void sequencePuzzleSaveLoadRoundTripsPressesAndTheSolution()
 	{
-		begin();
+		begin(0.1f);
 		Element[] buttons = sequenceButtons();
 		SequencePuzzle puzzle = new SequencePuzzle(buttons);
 		puzzle.registerSolution(new[] { 2, 0, 1 });
 		press(puzzle, buttons, 2);
-		tap(puzzle.process, buttons[0]);
-		frames(puzzle.process, 1, buttons); // b0 still moving
-		BinaryReader reader = roundTrip(puzzle.save);
+		tap(buttons[0], puzzle.process);
+		frames(puzzle.process); // b0 still moving
+		byte[] saved = bytes(puzzle.save);
 
 		Element[] freshButtons = { buttons[2], buttons[1], buttons[0] }; // load writes the saved buttons into this array
 		SequencePuzzle fresh = new SequencePuzzle(freshButtons);
 		fresh.registerSolution(new int[3]);
-		fresh.load(reader);
-		consumed(reader);
+		roundTrip(saved, fresh.save, fresh.load);
 		Assert.Equal(buttons, freshButtons);
 		Assert.Equal(new[] { 2, 0, 1 }, fresh.solution);
 		Assert.Equal(new List<int> { 2, 0 }, fresh.selections);
@@ -390,7 +333,7 @@ public class PuzzleTestsC
 
 	static void swapRotatorBegin(out Element t0, out Element t1, out Element rotator)
 	{
-		begin();
+		begin(0.1f);
 		AudioLib.load();
 		AudioPlayer.init();
 		t0 = el("t0", 0, 0);
@@ -399,28 +342,28 @@ public class PuzzleTestsC
 	}
 
 	[Fact]
-	public void swapRotatorIsSolvedAfterSwappingTheTilesAndFlippingTheRotator()
+	public void swapRotatorPuzzleIsSolvedAfterSwappingTheTilesAndFlippingTheRotator()
 	{
 		swapRotatorBegin(out Element t0, out Element t1, out Element rotator);
 		SwapRotatorPuzzle puzzle = swapRotator(t0, t1, rotator);
-		frames(puzzle.process, 1);
+		frames(puzzle.process);
 		Assert.False(puzzle.isSolved());
 
-		tap(puzzle.process, t0);
+		tap(t0, puzzle.process);
 		frames(puzzle.process, 5);
-		tap(puzzle.process, t1);
+		tap(t1, puzzle.process);
 		frames(puzzle.process, 20);
 		Assert.True(at(t0, 2, 0));
 		Assert.True(at(t1, 0, 0));
 		Assert.False(puzzle.isSolved()); // the rotator still shows F to t1's right edge S
 
-		tap(puzzle.process, rotator);
+		tap(rotator, puzzle.process);
 		frames(puzzle.process, 10);
 		Assert.True(puzzle.isSolved());
 	}
 
 	[Fact]
-	public void swapRotatorLiftedTileBlocksSolvedUntilTappedAgain()
+	public void swapRotatorPuzzleIsNotSolvedWhileATileIsLifted()
 	{
 		swapRotatorBegin(out Element t0, out Element t1, out Element rotator);
 		SwapRotatorPuzzle puzzle = swapRotator(t0, t1, rotator);
@@ -428,32 +371,31 @@ public class PuzzleTestsC
 		frames(puzzle.process, 10);
 		Assert.True(puzzle.isSolved());
 
-		tap(puzzle.process, t0);
+		tap(t0, puzzle.process);
 		frames(puzzle.process, 5);
 		Assert.False(puzzle.isSolved());
-		tap(puzzle.process, t0); // drops it back without a swap
+		tap(t0, puzzle.process); // drops it back without a swap
 		frames(puzzle.process, 5);
 		Assert.True(at(t0, 2, 0));
 		Assert.True(puzzle.isSolved());
 	}
 
 	[Fact]
-	public void swapRotatorSaveRoundTrip()
+	public void swapRotatorPuzzleSaveLoadRoundTripsSwappedTilesAndAFlippedRotator()
 	{
 		swapRotatorBegin(out Element t0, out Element t1, out Element rotator);
 		SwapRotatorPuzzle puzzle = swapRotator(t0, t1, rotator);
-		tap(puzzle.process, t0);
+		tap(t0, puzzle.process);
 		frames(puzzle.process, 5);
-		tap(puzzle.process, t1);
+		tap(t1, puzzle.process);
 		frames(puzzle.process, 20);
-		tap(puzzle.process, rotator);
+		tap(rotator, puzzle.process);
 		frames(puzzle.process, 10);
-		BinaryReader reader = roundTrip(puzzle.save);
+		byte[] saved = bytes(puzzle.save);
 
 		SwapRotatorPuzzle fresh = swapRotator(t0, t1, rotator);
 		Assert.False(fresh.isSolved());
-		fresh.load(reader);
-		consumed(reader);
+		roundTrip(saved, fresh.save, fresh.load);
 		Assert.True(fresh.isSolved()); // tiles' cells and the rotator's side came back
 	}
 }

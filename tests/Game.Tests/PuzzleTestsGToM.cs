@@ -1,7 +1,6 @@
-using System;
-using System.IO;
 using UnityEngine;
 using Xunit;
+using static PuzzleDriver;
 using LaserMark = LaserReflectionPuzzle.GridMark;
 using LaserDir = LaserReflectionPuzzle.Direction;
 using MoveMark = MultiMovePuzzle.GridMark;
@@ -10,78 +9,13 @@ using MoveMark = MultiMovePuzzle.GridMark;
 /// GridInputPuzzle, LaserReflectionPuzzle, MazePuzzle and MultiMovePuzzle driven as a level and
 /// CameraControls would drive them.
 /// </summary>
-public class PuzzleTestsB
+public class PuzzleTestsGToM
 {
-	static Element element(string name, Vector3 position = default(Vector3), Transform parent = null)
-	{
-		GameObject go = new GameObject(name, typeof(MeshRenderer));
-		if (parent != null) go.transform.SetParent(parent);
-		go.transform.localPosition = position;
-		return new Element { gameObject = go, name = name, instance = new Instance(), visible = true, usable = true };
-	}
-
-	static void begin()
-	{
-		Player.Reset();
-		LevelTime.time = 1;
-		LevelTime.deltaTime = 0;
-	}
-
-	static void register(params Element[] registered)
-	{
-		// Saves store elements as their index in CameraControls.elements, as registerElement fills it.
-		CameraControls.elements = new Element[1024];
-		Array.Copy(registered, CameraControls.elements, registered.Length);
-		CameraControls.elementCount = registered.Length;
-	}
-
-	/// <summary>A tap as CameraControls sends it: the element is focused, then Up and DragEnd.</summary>
-	static void tap(Element target, Action<InteractionEventType> process)
-	{
-		target.focused = target.hit = true;
-		process(InteractionEventType.Up);
-		process(InteractionEventType.DragEnd);
-		target.focused = target.hit = false;
-	}
-
-	/// <summary>Frames of 0.05 s: CameraControls animates the stamped elements, then the level sends Update.</summary>
-	static void frames(int count, Action<InteractionEventType> process, params Element[] animated)
-	{
-		for (int i = 0; i < count; i++)
-		{
-			LevelTime.deltaTime = 0.05f;
-			LevelTime.time += 0.05f;
-			foreach (Element e in animated) LevelBase.stateAnimate01(e, true);
-			process(InteractionEventType.Update);
-		}
-	}
-
-	static byte[] save(Action<BinaryWriter> saver)
-	{
-		MemoryStream stream = new MemoryStream();
-		using (BinaryWriter writer = new BinaryWriter(stream)) saver(writer);
-		return stream.ToArray();
-	}
-
-	/// <summary>Loads the bytes, checks they were all read and that saving again gives the same bytes.</summary>
-	static void roundTrip(byte[] saved, Action<BinaryReader> load, Action<BinaryWriter> saveAgain)
-	{
-		MemoryStream stream = new MemoryStream(saved);
-		load(new BinaryReader(stream));
-		Assert.Equal(stream.Length, stream.Position);
-		Assert.Equal(saved, save(saveAgain));
-	}
-
-	static void near(Vector3 expected, Vector3 actual)
-	{
-		Assert.True(Vector3.Distance(expected, actual) < 0.001f, "expected " + expected + " but was " + actual);
-	}
-
 	// ---- GridInputPuzzle ----
 
 	static Element[,] gridButtons()
 	{
-		return new Element[,] { { element("b00"), element("b01") }, { element("b10"), element("b11") } };
+		return new Element[,] { { el("b00"), el("b01") }, { el("b10"), el("b11") } };
 	}
 
 	static GridInputPuzzle gridPuzzle(Element[,] buttons)
@@ -92,50 +26,48 @@ public class PuzzleTestsB
 	}
 
 	[Fact]
-	public void GridInputPuzzle_PressingTheSolutionPatternSolvesOnceTheButtonsStop()
+	public void gridInputPuzzleIsSolvedByPressingTheSolutionPatternOnceTheButtonsStop()
 	{
 		begin();
 		Element[,] b = gridButtons();
 		GridInputPuzzle puzzle = gridPuzzle(b);
-		Element[] all = { b[0, 0], b[0, 1], b[1, 0], b[1, 1] };
 
 		tap(b[0, 0], puzzle.Process);
-		frames(10, puzzle.Process, all);
+		frames(puzzle.Process, 10);
 		tap(b[1, 0], puzzle.Process);
-		frames(10, puzzle.Process, all);
+		frames(puzzle.Process, 10);
 		Assert.Equal(1f, b[1, 0].current);
 		tap(b[1, 0], puzzle.Process); // a wrong press is taken back
-		frames(10, puzzle.Process, all);
+		frames(puzzle.Process, 10);
 		Assert.Equal(0f, b[1, 0].current);
 		Assert.False(puzzle.IsSolved());
 
 		tap(b[1, 1], puzzle.Process);
 		Assert.False(puzzle.IsSolved()); // b11 is still moving in
-		frames(10, puzzle.Process, all);
+		frames(puzzle.Process, 10);
 		Assert.True(puzzle.IsSolved());
 	}
 
 	[Fact]
-	public void GridInputPuzzle_SaveLoadRoundTrip()
+	public void gridInputPuzzleSaveLoadRoundTripsMovingPressesAndUsability()
 	{
 		begin();
 		Element[,] b = gridButtons();
-		register(b[0, 0], b[0, 1], b[1, 0], b[1, 1]);
 		GridInputPuzzle puzzle = gridPuzzle(b);
 		tap(b[0, 0], puzzle.Process);
 		tap(b[1, 1], puzzle.Process);
 		puzzle.usable = false;
-		byte[] saved = save(puzzle.save);
+		byte[] saved = bytes(puzzle.save);
 
 		GridInputPuzzle loaded = gridPuzzle(b);
-		roundTrip(saved, loaded.load, loaded.save);
+		roundTrip(saved, loaded.save, loaded.load);
 		Assert.False(loaded.usable);
-		frames(10, loaded.Process, b[0, 0], b[1, 1]);
+		frames(loaded.Process, 10);
 		Assert.True(loaded.IsSolved());
 	}
 
 	[Fact]
-	public void GridInputPuzzle_IgnoresPressesOnAMovingButtonAndOnceSolved()
+	public void gridInputPuzzleIgnoresPressesOnAMovingButtonAndOnceSolved()
 	{
 		begin();
 		Element[,] b = gridButtons();
@@ -144,11 +76,11 @@ public class PuzzleTestsB
 
 		tap(b[0, 0], puzzle.Process);
 		tap(b[0, 0], puzzle.Process); // still moving in: not toggled back
-		frames(10, puzzle.Process, b[0, 0]);
+		frames(puzzle.Process, 10);
 		Assert.True(puzzle.IsSolved());
 
 		tap(b[0, 0], puzzle.Process); // solved: the grid is frozen
-		frames(10, puzzle.Process, b[0, 0]);
+		frames(puzzle.Process, 10);
 		Assert.Equal(1f, b[0, 0].current);
 		Assert.True(puzzle.IsSolved());
 	}
@@ -175,21 +107,13 @@ public class PuzzleTestsB
 				positions[i] = new Vector3[3];
 				for (int j = 0; j < 3; j++)
 				{
-					areas[i][j] = element("area" + i + j, new Vector3(j, -i, 0), board);
+					areas[i][j] = el("area" + i + j, j, -i, 0, board);
 					positions[i][j] = new Vector3(j, -i, 0);
 				}
 			}
-			a = element("a", positions[1][1], board);
-			b = element("b", positions[2][0], board);
-			ice = element("ice");
-		}
-
-		public Element[] all()
-		{
-			Element[] list = new Element[12];
-			for (int i = 0; i < 9; i++) list[i] = areas[i / 3][i % 3];
-			list[9] = a; list[10] = b; list[11] = ice;
-			return list;
+			a = el("a", 1, -1, 0, board);
+			b = el("b", 0, -2, 0, board);
+			ice = el("ice");
 		}
 
 		/// <summary>Mirror a at [1][1], mirror b at [2][0].</summary>
@@ -206,7 +130,7 @@ public class PuzzleTestsB
 	}
 
 	[Fact]
-	public void LaserReflectionPuzzle_SwappingTheMirrorsSolves()
+	public void laserReflectionPuzzleIsSolvedBySwappingTheMirrors()
 	{
 		begin();
 		Laser l = new Laser();
@@ -215,33 +139,32 @@ public class PuzzleTestsB
 
 		tap(l.areas[1][1], puzzle.process); // select a
 		tap(l.areas[2][0], puzzle.process); // swap with b, applied 0.2 s later
-		frames(2, puzzle.process);
+		frames(puzzle.process, 2);
 		Assert.False(puzzle.isSolved());
-		frames(3, puzzle.process);
+		frames(puzzle.process, 3);
 		Assert.True(puzzle.isSolved());
 	}
 
 	[Fact]
-	public void LaserReflectionPuzzle_SaveLoadRoundTrip()
+	public void laserReflectionPuzzleSaveLoadRoundTripsAMovedMirrorAndASelection()
 	{
 		begin();
 		Laser l = new Laser();
-		register(l.all());
 		LaserReflectionPuzzle puzzle = l.build();
 		tap(l.areas[2][0], puzzle.process); // select b
 		tap(l.areas[0][2], puzzle.process); // move it to the empty [0][2]
 		tap(l.areas[1][1], puzzle.process); // select a
-		byte[] saved = save(puzzle.save);
+		byte[] saved = bytes(puzzle.save);
 
 		LaserReflectionPuzzle loaded = l.build();
-		roundTrip(saved, loaded.load, loaded.save);
+		roundTrip(saved, loaded.save, loaded.load);
 		Assert.False(loaded.isSolved());
 		tap(l.areas[2][0], loaded.process); // a, still selected, moves into the emptied cell
 		Assert.True(loaded.isSolved());
 	}
 
 	[Fact]
-	public void LaserReflectionPuzzle_FrozenMirrorCannotBeMovedAndThawsWhenTheBeamHitsIt()
+	public void laserReflectionPuzzleKeepsAFrozenMirrorUntilTheBeamThawsIt()
 	{
 		begin();
 		Laser l = new Laser();
@@ -255,11 +178,11 @@ public class PuzzleTestsB
 
 		tap(l.areas[2][0], puzzle.process); // frozen: not selected
 		tap(l.areas[1][1], puzzle.process); // so nothing moves here
-		frames(2, puzzle.process);
+		frames(puzzle.process, 2);
 		Assert.True(l.ice.visible);
 		Assert.False(puzzle.isSolved());
 
-		frames(2, puzzle.process); // 0.15 s after the hit the ice goes and the beam is traced again
+		frames(puzzle.process, 2); // 0.15 s after the hit the ice goes and the beam is traced again
 		Assert.False(l.ice.visible);
 		Assert.True(puzzle.isSolved());
 	}
@@ -283,8 +206,8 @@ public class PuzzleTestsB
 					cells[y, x] = new GameObject("cell" + x + y).transform;
 					cells[y, x].position = new Vector3(x, -y, 0);
 				}
-			shape = element("shape", cells[startY, startX].position);
-			up = element("up"); down = element("down"); left = element("left"); right = element("right");
+			shape = el("shape", startX, -startY);
+			up = el("up"); down = el("down"); left = el("left"); right = el("right");
 		}
 
 		public MazePuzzle build(int startX, int startY)
@@ -299,12 +222,12 @@ public class PuzzleTestsB
 		public void press(Element button, MazePuzzle puzzle)
 		{
 			tap(button, puzzle.process);
-			frames(20, puzzle.process, up, down, left, right);
+			frames(puzzle.process, 20);
 		}
 	}
 
 	[Fact]
-	public void MazePuzzle_SlidingToTheWallThenThroughTheTeleporterReachesTheGoal()
+	public void mazePuzzleSlidingToTheWallThenThroughTheTeleporterReachesTheGoal()
 	{
 		begin();
 		Maze m = new Maze(0, 0);
@@ -316,29 +239,29 @@ public class PuzzleTestsB
 
 		m.press(m.right, puzzle); // (1, 1) teleports to (1, 2), and the slide goes on to the goal
 		Assert.True(puzzle.isSolved());
+		near(m.cells[2, 2].position, m.shape.gameObject.transform.position); // drawn on the end cell
 	}
 
 	[Fact]
-	public void MazePuzzle_SaveLoadRoundTrip()
+	public void mazePuzzleSaveLoadRoundTripsTheCellAndAJitter()
 	{
 		begin();
 		Maze m = new Maze(0, 0);
-		register(m.shape, m.up, m.down, m.left, m.right);
 		MazePuzzle puzzle = m.build(0, 0);
 		m.press(m.down, puzzle);
 		tap(m.down, puzzle.process); // into the wall: saved mid-jitter
-		frames(1, puzzle.process);
-		byte[] saved = save(puzzle.save);
+		frames(puzzle.process);
+		byte[] saved = bytes(puzzle.save);
 
 		MazePuzzle loaded = m.build(0, 0);
-		roundTrip(saved, loaded.load, loaded.save);
-		frames(20, loaded.process, m.down);
+		roundTrip(saved, loaded.save, loaded.load);
+		frames(loaded.process, 20);
 		m.press(m.right, loaded); // from (0, 1), not (0, 0)
 		Assert.True(loaded.isSolved());
 	}
 
 	[Fact]
-	public void MazePuzzle_PushIntoAWallIsRefusedAndPressesWaitForTheJitter()
+	public void mazePuzzleRefusesAPushIntoAWallAndPressesDuringTheJitter()
 	{
 		begin();
 		Maze m = new Maze(0, 2);
@@ -346,7 +269,7 @@ public class PuzzleTestsB
 
 		tap(m.up, puzzle.process); // the wall below (0, 1), read from the cell beneath it
 		tap(m.right, puzzle.process); // ignored while the piece jitters
-		frames(20, puzzle.process, m.up, m.right);
+		frames(puzzle.process, 20);
 		near(m.cells[2, 0].position, m.shape.gameObject.transform.position);
 		Assert.False(puzzle.isSolved());
 
@@ -370,9 +293,9 @@ public class PuzzleTestsB
 			for (int y = 0; y < 3; y++)
 				for (int x = 0; x < 3; x++)
 					positions[y, x] = new Vector3(x, -y, 0);
-			a = element("a", positions[0, 0]);
-			b = element("b", positions[1, 0]);
-			up = element("up"); down = element("down"); left = element("left"); right = element("right");
+			a = el("a");
+			b = el("b", 0, -1);
+			up = el("up"); down = el("down"); left = el("left"); right = el("right");
 		}
 
 		public MultiMovePuzzle build()
@@ -388,12 +311,12 @@ public class PuzzleTestsB
 		public void press(Element button, MultiMovePuzzle puzzle)
 		{
 			tap(button, puzzle.process);
-			frames(20, puzzle.process, up, down, left, right);
+			frames(puzzle.process, 20);
 		}
 	}
 
 	[Fact]
-	public void MultiMovePuzzle_MovingBothShapesOntoTheDotsSolves()
+	public void multiMovePuzzleIsSolvedByMovingBothShapesOntoTheDots()
 	{
 		begin();
 		Multi m = new Multi();
@@ -413,25 +336,24 @@ public class PuzzleTestsB
 	}
 
 	[Fact]
-	public void MultiMovePuzzle_SaveLoadRoundTrip()
+	public void multiMovePuzzleSaveLoadRoundTripsShapesOnTheirWay()
 	{
 		begin();
 		Multi m = new Multi();
-		register(m.a, m.b, m.up, m.down, m.left, m.right);
 		MultiMovePuzzle puzzle = m.build();
 		tap(m.down, puzzle.process); // saved with both shapes still on their way
-		byte[] saved = save(puzzle.save);
+		byte[] saved = bytes(puzzle.save);
 
 		MultiMovePuzzle loaded = m.build();
-		roundTrip(saved, loaded.load, loaded.save);
-		frames(20, loaded.process, m.down);
+		roundTrip(saved, loaded.save, loaded.load);
+		frames(loaded.process, 20);
 		m.press(m.right, loaded);
 		m.press(m.down, loaded);
 		Assert.True(loaded.isSolved());
 	}
 
 	[Fact]
-	public void MultiMovePuzzle_PressIsIgnoredWhileAButtonAnimates()
+	public void multiMovePuzzleIgnoresAPressWhileAButtonAnimates()
 	{
 		begin();
 		Multi m = new Multi();
@@ -439,7 +361,7 @@ public class PuzzleTestsB
 
 		tap(m.down, puzzle.process);
 		tap(m.right, puzzle.process); // the down button is still moving
-		frames(20, puzzle.process, m.down, m.right);
+		frames(puzzle.process, 20);
 		near(m.positions[2, 0], m.b.gameObject.transform.position);
 	}
 }
