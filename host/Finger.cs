@@ -95,7 +95,8 @@ public static class Finger
 	}
 
 	/// <summary>
-	/// Clicks a shown UI button whose object name starts with the given word, e.g. back, help, note.
+	/// Clicks a shown UI button whose object name starts with the given word, e.g. back, help, note,
+	/// else the shown IMGUI control of that label, e.g. Recording or Level 2 in the Testing scene.
 	/// </summary>
 	public static string pressButton(string word)
 	{
@@ -105,7 +106,9 @@ public static class Finger
 			press(RectTransformUtility.WorldToScreenPoint(null, button.transform.position), Vector3.zero);
 			return null;
 		}
-		return "no " + word + " button is shown";
+		if (!UnityEngine.Player.Click(word)) return "no " + word + " button is shown";
+		run(3f);
+		return null;
 	}
 
 	/// <summary>

@@ -27,7 +27,7 @@ public static class Program
 			{
 				case "tap" when words.Length == 2: error = Finger.tap(words[1]); break;
 				case "drag" when words.Length == 4: error = Finger.drag(words[1], float.Parse(words[2]), float.Parse(words[3])); break;
-				case "press" when words.Length == 2: error = Finger.pressButton(words[1]); break;
+				case "press" when words.Length >= 2: error = Finger.pressButton(string.Join(" ", words, 1, words.Length - 1)); break;
 				case "wait" when words.Length == 2: Finger.run(float.Parse(words[1])); break;
 				case "pause": UnityEngine.Player.Pause(true); UnityEngine.Player.Pause(false); break;
 				case "quit": UnityEngine.Player.Quit(); return 0;

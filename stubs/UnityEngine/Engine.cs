@@ -22,6 +22,14 @@ namespace UnityEngine
 
 		public static void Quit() { Engine.broadcast("OnApplicationQuit", null); }
 
+		/// <summary>Clicks the IMGUI control of this label on the next frame; false when the last frame showed none.</summary>
+		public static bool Click(string label)
+		{
+			if (!GUILayout.shown.Exists(text => string.Equals(text, label, StringComparison.OrdinalIgnoreCase))) return false;
+			GUILayout.clicked = label;
+			return true;
+		}
+
 		/// <summary>Unloads every scene and clears the engine's state, as a new start of the player.</summary>
 		public static void Reset() { Engine.reset(); }
 	}
@@ -53,7 +61,7 @@ namespace UnityEngine
 			scenes.Clear();
 			activeScene = null;
 			loadingScene = null;
-			SceneManager.pending.Clear();
+			SceneManager.reset();
 			Time.time = 0f;
 			Time.deltaTime = 0f;
 			Time.frameCount = 0;
@@ -217,9 +225,15 @@ namespace UnityEngine
 			}
 			catch (TargetInvocationException e)
 			{
-				Player.exceptions.Add(e.InnerException);
-				Debug.LogError(e.InnerException.GetType().Name + ": " + e.InnerException.Message + "\n" + e.InnerException.StackTrace);
+				logException(e.InnerException);
 			}
+		}
+
+		/// <summary>An exception thrown by a script: Unity logs it and goes on.</summary>
+		internal static void logException(Exception e)
+		{
+			Player.exceptions.Add(e);
+			Debug.LogError(e.GetType().Name + ": " + e.Message + "\n" + e.StackTrace);
 		}
 
 		internal static void broadcast(string name, object arg)
@@ -250,6 +264,7 @@ namespace UnityEngine
 				Event.current = new Event { type = EventType.Repaint };
 				foreach (Behaviour b in list)
 					if (!b.destroyed && b.started && b.isActiveAndEnabled) send(b, "OnGUI");
+				GUILayout.endPass();
 			}
 			finally
 			{

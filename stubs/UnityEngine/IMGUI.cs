@@ -1,4 +1,8 @@
-// Stand-in for Unity's immediate-mode GUI: nothing is drawn, a button is never pressed, a toggle keeps its value.
+// Stand-in for Unity's immediate-mode GUI: nothing is drawn. A GUILayout button or toggle takes the click that the start
+// program names by its label (Player.Click) on the next OnGUI pass; else a button is never pressed, a toggle keeps its value.
+using System;
+using System.Collections.Generic;
+
 namespace UnityEngine
 {
 	public enum EventType { MouseDown = 0, MouseUp = 1, Repaint = 7, Layout = 8 }
@@ -36,7 +40,24 @@ namespace UnityEngine
 
 	public class GUILayout
 	{
-		public static bool Button(string text, params GUILayoutOption[] options) { return false; }
-		public static bool Toggle(bool value, string text, params GUILayoutOption[] options) { return value; }
+		/// <summary>The label clicked on the next OnGUI pass; the labels of the controls of the last pass and this one.</summary>
+		internal static string clicked;
+		internal static List<string> shown = new List<string>(), drawing = new List<string>();
+
+		public static bool Button(string text, params GUILayoutOption[] options) { return take(text); }
+		public static bool Toggle(bool value, string text, params GUILayoutOption[] options) { return take(text) ? !value : value; }
+
+		static bool take(string text)
+		{
+			drawing.Add(text);
+			return string.Equals(text, clicked, StringComparison.OrdinalIgnoreCase);
+		}
+
+		internal static void endPass()
+		{
+			(shown, drawing) = (drawing, shown);
+			drawing.Clear();
+			clicked = null;
+		}
 	}
 }

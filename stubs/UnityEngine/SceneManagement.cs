@@ -59,6 +59,13 @@ namespace UnityEngine.SceneManagement
 			else load(sceneName, mode);
 		}
 
+		/// <summary>A new start of the player: no load waits and no script listens.</summary>
+		internal static void reset()
+		{
+			pending.Clear();
+			activeSceneChanged = null;
+		}
+
 		internal static void loadPending()
 		{
 			while (pending.Count > 0)
@@ -95,7 +102,12 @@ namespace UnityEngine.SceneManagement
 			}
 			if (mode == LoadSceneMode.Single || Engine.activeScene == null) Engine.activeScene = scene;
 			if (saved == null) Engine.awakeAll();
-			if (mode == LoadSceneMode.Single) activeSceneChanged?.Invoke(new Scene(old), new Scene(scene));
+			if (mode == LoadSceneMode.Single && activeSceneChanged != null)
+				foreach (UnityAction<Scene, Scene> handler in activeSceneChanged.GetInvocationList())
+				{
+					try { handler(new Scene(old), new Scene(scene)); }
+					catch (Exception e) { Engine.logException(e); }
+				}
 		}
 	}
 }

@@ -88,4 +88,36 @@ public class StartTests
 		Assert.Equal(8, CameraControls.levelContainer.levelId);
 		Assert.Empty(UnityEngine.Player.exceptions);
 	}
+
+	[Fact]
+	public void aRecordingFromTheTestingScenePlaysBackAndGoesOnPastTheLevelsEnd()
+	{
+		try
+		{
+			Finger.start("Testing", freshSaveFolder());
+			Assert.Null(Finger.pressButton("Recording"));
+			Assert.Null(Finger.pressButton("Level 2"));
+			Finger.tap("cb1");
+			UnityEngine.Player.Quit();
+			Assert.True(File.Exists("Level2Steps.txt"));
+
+			// A new run of the program: the recorder's statics start over.
+			TestRecorder.isRecording = false;
+
+			Finger.start("Level2", freshSaveFolder());
+			Finger.run(3f);
+			Assert.DoesNotContain("CollectZeroBlock", LevelBase.openQuests);
+			Assert.Equal("Weight2", LevelBase.items[CameraControls.inventory[0].itemId]);
+
+			// The Ads scene has no steps file: the recorder's exception is logged and the next level loads.
+			CameraControls.finishLevel(LevelBase2.camThroughPortal);
+			Finger.run(4f);
+			Assert.Equal(8, CameraControls.levelContainer.levelId);
+		}
+		finally
+		{
+			File.Delete("Level2Steps.txt");
+			TestRecorder.isPlayback = TestRecorder.isRecording = false;
+		}
+	}
 }
