@@ -1,10 +1,12 @@
 // Stand-in for Unity's Resources and asset types. Resources.Load reads src/Resources as copied beside the build:
 // a TextAsset is a file <path>.bytes or <path>.txt, and a TextAsset with no file is null, as in Unity. The art is
-// missing, so a prefab, material, audio clip or mixer that has no file is a blank object of that kind. The asset
-// bundles are missing too: a bundle is a blank one that holds no assets.
+// missing, so a prefab, material, audio clip or mixer that has no file is a blank object of that kind. An asset
+// bundle is a zip archive whose entries are its assets, each loaded as a TextAsset; with no file it is a blank one
+// that holds no assets.
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.IO.Compression;
 using UnityEngine.Audio;
 
 namespace UnityEngine
@@ -62,10 +64,28 @@ namespace UnityEngine
 
 	public class AssetBundle : Object
 	{
-		public static AssetBundle LoadFromFile(string path) { return new AssetBundle { name = Path.GetFileName(path) }; }
+		Dictionary<string, byte[]> assets = new Dictionary<string, byte[]>(StringComparer.OrdinalIgnoreCase);
 
-		public string[] AllAssetNames() { return new string[0]; }
-		public Object LoadAsset(string name) { return null; }
+		public static AssetBundle LoadFromFile(string path)
+		{
+			AssetBundle bundle = new AssetBundle { name = Path.GetFileName(path) };
+			if (!File.Exists(path)) return bundle;
+			using (ZipArchive zip = ZipFile.OpenRead(path))
+				foreach (ZipArchiveEntry entry in zip.Entries)
+				{
+					MemoryStream bytes = new MemoryStream();
+					using (Stream s = entry.Open()) s.CopyTo(bytes);
+					bundle.assets[entry.FullName] = bytes.ToArray();
+				}
+			return bundle;
+		}
+
+		public string[] AllAssetNames() { return new List<string>(assets.Keys).ToArray(); }
+
+		public Object LoadAsset(string name)
+		{
+			return assets.TryGetValue(name, out byte[] bytes) ? new TextAsset { name = name, bytes = bytes } : null;
+		}
 		public void Unload(bool unloadAllLoadedObjects) { }
 	}
 }

@@ -88,4 +88,35 @@ public class StartTests
 		Assert.Equal(8, CameraControls.levelContainer.levelId);
 		Assert.Empty(UnityEngine.Player.exceptions);
 	}
+
+	[Fact]
+	public void helpPlaysTheRecordedWalkthroughOfTheFirstOpenQuestOnTheCloneAndHelpAgainStopsIt()
+	{
+		string bundle = Recorder.record(new[] { "tap cb1" }, UnityEngine.Application.streamingAssetsPath);
+		try
+		{
+			Finger.start("Level2", freshSaveFolder());
+			UnityEngine.Transform view = UnityEngine.Camera.main.transform;
+			// The recording's camera stands at camMain; the live view moves away from it.
+			UnityEngine.Vector3 recorded = LevelBase2.camMain.gameObject.transform.position;
+			LevelBase2.camMain.gameObject.transform.position = recorded + new UnityEngine.Vector3(0f, 10f, 0f);
+			Finger.run(1f);
+
+			Assert.Null(Finger.pressButton("help"));
+			Assert.True(CameraControls.hiddenClone.activeSelf);
+			Assert.False(CameraControls.levelContainer.gameObject.activeSelf);
+			Assert.True(view.position == recorded);
+			Assert.NotEqual(0, view.GetComponent<CameraControls>().inventorySlotsConnectorWalkthrough[0].transform.childCount);
+
+			Assert.Null(Finger.pressButton("help"));
+			Assert.False(CameraControls.hiddenClone.activeSelf);
+			Assert.True(CameraControls.levelContainer.gameObject.activeSelf);
+			Assert.True(view.position != recorded);
+			Assert.Empty(UnityEngine.Player.exceptions);
+		}
+		finally
+		{
+			File.Delete(bundle);
+		}
+	}
 }
