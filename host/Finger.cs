@@ -126,7 +126,8 @@ public static class Finger
 	}
 
 	/// <summary>
-	/// One line: the current camera element, the inventory (the selected item in brackets) and the open quests.
+	/// One line: the current camera element, the inventory (the selected item in brackets), the open quests and
+	/// whether help plays a walkthrough.
 	/// </summary>
 	public static string status()
 	{
@@ -139,6 +140,7 @@ public static class Finger
 		}
 		return "camera: " + CameraControls.cameraStack[CameraControls.cameraStack.Count - 1].reference.name
 			+ " | inventory: " + string.Join(", ", items)
-			+ " | quests: " + string.Join(", ", LevelBase.openQuests);
+			+ " | quests: " + string.Join(", ", LevelBase.openQuests)
+			+ (CameraControls.hiddenClone != null && CameraControls.hiddenClone.activeSelf ? " | help: a walkthrough plays" : "");
 	}
 }
