@@ -265,7 +265,7 @@ public class Level21 : LevelBase21
 					// stamped. The speed scales with lever deflection.
 					if (handle.current > 0f && !wasStamped(bridge))
 					{
-						stateOffset(bridge, 0.350f * handle.current * LevelTime.deltaTime);
+						stateOffset(bridge, 0.350f * handle.current * LevelTime.deltaTime, true);
 					}
 				}
 				else
@@ -274,7 +274,7 @@ public class Level21 : LevelBase21
 					// small deflections.
 					if (!wasStamped(bridge) || bridge.current > 0.85f)
 					{
-						stateOffset(handle, -2f * Mathf.Max(0.1f, handle.current) * LevelTime.deltaTime);
+						stateOffset(handle, -2f * Mathf.Max(0.1f, handle.current) * LevelTime.deltaTime, true);
 					}
 				}
 
