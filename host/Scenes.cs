@@ -77,6 +77,11 @@ public static class Scenes
 			t.rotation = placed.rotation;
 			t.localScale = placed.scale;
 		}
+		// A tag parent:NAME puts an object that the level registers by its own name under another in the
+		// scene, keeping its place, so that it turns with it (a beam on the ball that aims it).
+		foreach (Instance instance in data.instances)
+			foreach (Tag tag in instance.tags)
+				if (tag.name == "parent") made[instance.identifier].transform.SetParent(made[tag.properties[0]].transform, true);
 
 		RenderSettings.skybox = new Material((Shader)null) { name = "Skybox" };
 		GameObject camera = new GameObject("Main Camera");
