@@ -22,7 +22,7 @@ public class Level32 : LevelBase32 {
     /// </summary>
     private enum RotDir { Up = 1, Down, Left, Right, UpRight, DownLeft }
 
-    private static string[] quests = { "RotationPuzzle1", "GetAxe", "BrickPuzzle1", "TurnOnLights", "GetHandleForRotator", "BrickPuzzle3", "RotationPuzzle2", "RotationPuzzle3", "GetPortalKey", "UsePortal Key" };
+    private static string[] quests = { "RotationPuzzle1", "GetAxe", "BrickPuzzle1", "TurnOnLights", "GetHandleForRotator", "BrickPuzzle3", "RotationPuzzle2", "RotationPuzzle3", "GetPortalKey", "UsePortalKey" };
 
     private static Hotspot[] hotspot7;
     private static Hotspot[] hotspot6;
@@ -1062,12 +1062,12 @@ public class Level32 : LevelBase32 {
                 // The push element advances by itself only after pushBrick seeds it with 0.001. A
                 // value of 0 leaves it idle.
                 if (empPushBrickList[i].current>0.0001 && empPushBrickList[i].current <= 0.5f) {
-                    LevelBase.stateOffset(empPushBrickList[i], pushSpeed * LevelTime.deltaTime);
+                    LevelBase.stateOffset(empPushBrickList[i], pushSpeed * LevelTime.deltaTime, true);
                 }
                 // Once the brick has reached its destination hotspot, its stamp is reversed so it
                 // can be pushed again later.
                 if (empPushBrickList[i].current > 0.5f && selectedHotspotIndex == clickedBrickDestIndex) {
-                    LevelBase.stateOffset(empPushBrickList[i], pushSpeed * LevelTime.deltaTime);
+                    LevelBase.stateOffset(empPushBrickList[i], pushSpeed * LevelTime.deltaTime, true);
                     LevelBase.stampNow(brickList[i], -1, 0);
                 }
                 if (empPushBrickList[i].current > 0.5f) {
@@ -1086,7 +1086,7 @@ public class Level32 : LevelBase32 {
     /// </summary>
     private static void pushBrick(int i, int destination, Element[] empPushList, Element[] brickList, int[] brickCurrent) {
         brickCurrent[i] = destination;
-        LevelBase.stateSet(empPushList[i], 0.001f);
+        LevelBase.stateSet(empPushList[i], 0.001f, true);
         LevelBase.stampNow(brickList[i], 1f, 0f);
     }
 
@@ -1137,7 +1137,7 @@ public class Level32 : LevelBase32 {
     private static bool HandleRotationPuzzle(Element[] rotList, float[] rotSpeeds, int[] rotDirections, RotDir[] rotCorrectDirections, int[] rotCorrectSpeedLevels) {
         bool puzzleCorrect = true;
         for (int i = 0; i < rotList.Length; i++) {
-            LevelBase.stateOffset(rotList[i], rotSpeeds[i] * LevelTime.deltaTime);
+            LevelBase.stateOffset(rotList[i], rotSpeeds[i] * LevelTime.deltaTime, true);
             if (!rotList[i].focused) {
                 if ((rotSpeeds[i] == 0) || (rotDirections[i] != (int)rotCorrectDirections[i])) {
                     puzzleCorrect = false;
