@@ -19,11 +19,14 @@ public static class Finger
 
 	/// <summary>
 	/// Starts the player on a scene; with a recorded steps file for it, the game's TestRecorder plays
-	/// the steps back.
+	/// the steps back. Random starts from the same seed every time, so a puzzle that starts at a
+	/// random turn (Level44's rings) starts at the same turn in every run and the typed commands that
+	/// solve it stay the same.
 	/// </summary>
 	public static void start(string scene, string saveFolder)
 	{
 		UnityEngine.Player.Reset();
+		UnityEngine.Random.InitState(0);
 		Application.persistentDataPath = saveFolder;
 		Scenes.install();
 		if (File.Exists(scene + "Steps.txt"))
