@@ -112,6 +112,32 @@ public static class Finger
 	}
 
 	/// <summary>
+	/// Presses on the first named object and slides over each next one in turn, a frame on each, then
+	/// releases: a finger tracing a path through tiles or buttons.
+	/// </summary>
+	public static string path(string[] names)
+	{
+		Vector3[] points = new Vector3[names.Length];
+		for (int i = 0; i < names.Length; i++)
+		{
+			Vector3? at = screenPoint(names[i]);
+			if (at == null) return names[i] + " is not on the screen";
+			points[i] = at.Value;
+		}
+		Input.mousePosition = points[0];
+		Input.setMouseButton(true);
+		run(FrameTime * 2);
+		foreach (Vector3 p in points)
+		{
+			Input.mousePosition = p;
+			run(FrameTime);
+		}
+		Input.setMouseButton(false);
+		run(1.5f);
+		return null;
+	}
+
+	/// <summary>
 	/// Clicks a shown UI button whose object name starts with the given word, e.g. back, help, note.
 	/// </summary>
 	public static string pressButton(string word)
