@@ -77,7 +77,7 @@ public static class Finger
 		return new Vector3(Mathf.Clamp(p.x, 0f, Screen.width - 1), Mathf.Clamp(p.y, 0f, Screen.height - 1), 0f);
 	}
 
-	static void press(Vector3 at, Vector3 move)
+	static void press(Vector3 at, Vector3 move, float hold = 0f)
 	{
 		Input.mousePosition = onScreen(at);
 		Input.setMouseButton(true);
@@ -87,6 +87,7 @@ public static class Finger
 			Input.mousePosition = onScreen(at + move * (i / 10f));
 			run(FrameTime);
 		}
+		run(hold);
 		Input.setMouseButton(false);
 		run(1.5f);
 	}
@@ -100,14 +101,15 @@ public static class Finger
 	}
 
 	/// <summary>
-	/// Presses at (fromX, fromY) pixels from where the object shows, moves by (dx, dy) and releases. A
-	/// handle that turns about its centre turns by the angle that the finger sweeps around it.
+	/// Presses at (fromX, fromY) pixels from where the object shows, moves by (dx, dy), keeps the finger
+	/// down for hold seconds and releases. A handle that turns about its centre turns by the angle that
+	/// the finger sweeps around it; a lever that works while it is held works for the hold.
 	/// </summary>
-	public static string drag(string name, float dx, float dy, float fromX = 0f, float fromY = 0f)
+	public static string drag(string name, float dx, float dy, float fromX = 0f, float fromY = 0f, float hold = 0f)
 	{
 		Vector3? at = screenPoint(name);
 		if (at == null) return name + " is not on the screen";
-		press(at.Value + new Vector3(fromX, fromY, 0f), new Vector3(dx, dy, 0f));
+		press(at.Value + new Vector3(fromX, fromY, 0f), new Vector3(dx, dy, 0f), hold);
 		return null;
 	}
 
