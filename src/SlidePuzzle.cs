@@ -554,7 +554,7 @@ public class SlidePuzzle {
 						float move = LevelBase.dragRotate(type, rotBlockers[i].element, false);
 
 						if(!rotBlockers[i].hitSomething(objects, rotBlockers, move)) {
-							LevelBase.stateOffset(rotBlockers[i].element, -move);
+							LevelBase.stateOffset(rotBlockers[i].element, -move, true);
 						}
 					}
 				}
