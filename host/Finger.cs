@@ -19,11 +19,14 @@ public static class Finger
 
 	/// <summary>
 	/// Starts the player on a scene; with a recorded steps file for it, the game's TestRecorder plays
-	/// the steps back.
+	/// the steps back. Random starts from the same seed every time, so a puzzle that starts at a
+	/// random turn (Level44's rings) starts at the same turn in every run and the typed commands that
+	/// solve it stay the same.
 	/// </summary>
 	public static void start(string scene, string saveFolder)
 	{
 		UnityEngine.Player.Reset();
+		UnityEngine.Random.InitState(0);
 		Application.persistentDataPath = saveFolder;
 		Scenes.install();
 		if (File.Exists(scene + "Steps.txt"))
@@ -74,7 +77,7 @@ public static class Finger
 		return new Vector3(Mathf.Clamp(p.x, 0f, Screen.width - 1), Mathf.Clamp(p.y, 0f, Screen.height - 1), 0f);
 	}
 
-	static void press(Vector3 at, Vector3 move)
+	static void press(Vector3 at, Vector3 move, float hold = 0f)
 	{
 		Input.mousePosition = onScreen(at);
 		Input.setMouseButton(true);
@@ -84,6 +87,7 @@ public static class Finger
 			Input.mousePosition = onScreen(at + move * (i / 10f));
 			run(FrameTime);
 		}
+		run(hold);
 		Input.setMouseButton(false);
 		run(1.5f);
 	}
@@ -97,14 +101,41 @@ public static class Finger
 	}
 
 	/// <summary>
-	/// Presses at (fromX, fromY) pixels from where the object shows, moves by (dx, dy) and releases. A
-	/// handle that turns about its centre turns by the angle that the finger sweeps around it.
+	/// Presses at (fromX, fromY) pixels from where the object shows, moves by (dx, dy), keeps the finger
+	/// down for hold seconds and releases. A handle that turns about its centre turns by the angle that
+	/// the finger sweeps around it; a lever that works while it is held works for the hold.
 	/// </summary>
-	public static string drag(string name, float dx, float dy, float fromX = 0f, float fromY = 0f)
+	public static string drag(string name, float dx, float dy, float fromX = 0f, float fromY = 0f, float hold = 0f)
 	{
 		Vector3? at = screenPoint(name);
 		if (at == null) return name + " is not on the screen";
-		press(at.Value + new Vector3(fromX, fromY, 0f), new Vector3(dx, dy, 0f));
+		press(at.Value + new Vector3(fromX, fromY, 0f), new Vector3(dx, dy, 0f), hold);
+		return null;
+	}
+
+	/// <summary>
+	/// Presses on the first named object and slides over each next one in turn, a frame on each, then
+	/// releases: a finger tracing a path through tiles or buttons.
+	/// </summary>
+	public static string path(string[] names)
+	{
+		Vector3[] points = new Vector3[names.Length];
+		for (int i = 0; i < names.Length; i++)
+		{
+			Vector3? at = screenPoint(names[i]);
+			if (at == null) return names[i] + " is not on the screen";
+			points[i] = at.Value;
+		}
+		Input.mousePosition = points[0];
+		Input.setMouseButton(true);
+		run(FrameTime * 2);
+		foreach (Vector3 p in points)
+		{
+			Input.mousePosition = p;
+			run(FrameTime);
+		}
+		Input.setMouseButton(false);
+		run(1.5f);
 		return null;
 	}
 
