@@ -1,6 +1,7 @@
 // Stand-in for Unity's physics queries: raycasts, sphere and box casts and overlaps against the box and sphere
 // colliders of active objects, with layer masks, triggers and hits sorted by distance where Unity sorts them.
-// Casts with a volume are answered by casting a ray against the colliders grown by the cast's size.
+// Casts with a volume are answered by casting a ray against the colliders grown by the cast's size. A ray misses a
+// collider it starts inside, as in Unity; a cast with a volume reports such a collider at distance 0.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -70,7 +71,7 @@ namespace UnityEngine
 				if (tmin > tmax) return -1f;
 			}
 			if (tmax < 0f) return -1f;
-			if (tmin < 0f) return 0f;
+			if (tmin < 0f) return grow > 0f ? 0f : -1f;
 			Vector3 n = Vector3.zero;
 			n[axis] = d[axis] > 0f ? -1f : 1f;
 			normal = transform.TransformDirection(n);
@@ -106,7 +107,7 @@ namespace UnityEngine
 			float r = worldRadius + grow;
 			Vector3 oc = ray.origin - c;
 			float b = Vector3.Dot(oc, ray.direction), q = oc.sqrMagnitude - r * r;
-			if (q <= 0f) return 0f;
+			if (q <= 0f) return grow > 0f ? 0f : -1f;
 			float disc = b * b - q;
 			if (disc < 0f || b > 0f) return -1f;
 			float t = -b - Mathf.Sqrt(disc);
