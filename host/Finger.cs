@@ -109,6 +109,30 @@ public static class Finger
 	}
 
 	/// <summary>
+	/// Presses on the object, moves 60 pixels to its right and goes round its centre by the given
+	/// degrees (counter-clockwise when positive) in steps of at most 10 degrees, then releases: a
+	/// wheel turned further than a straight drag can sweep.
+	/// </summary>
+	public static string turn(string name, float degrees)
+	{
+		Vector3? at = screenPoint(name);
+		if (at == null) return name + " is not on the screen";
+		Input.mousePosition = at.Value;
+		Input.setMouseButton(true);
+		run(FrameTime * 2);
+		int steps = Math.Max((int)Math.Ceiling(Math.Abs(degrees) / 10f), 1);
+		for (int i = 0; i <= steps; i++)
+		{
+			double angle = degrees * Math.PI / 180 * i / steps;
+			Input.mousePosition = onScreen(at.Value + 60f * new Vector3((float)Math.Cos(angle), (float)Math.Sin(angle), 0f));
+			run(FrameTime);
+		}
+		Input.setMouseButton(false);
+		run(1.5f);
+		return null;
+	}
+
+	/// <summary>
 	/// Clicks a shown UI button whose object name starts with the given word, e.g. back, help, note.
 	/// </summary>
 	public static string pressButton(string word)
