@@ -249,12 +249,12 @@ public class Level27 : LevelBase27 {
         // thirdPuzzleStartB. Those arrays must be at least as long as the handle lists.
         for (int i = 0; i < puzzleRightMovableAList.Length; i++) {
             CameraControls.setElementAxis(puzzleRightMovableAList[i], Vector3.right, RepeatMode.Repeat, float.NaN, float.NaN);
-            stateSet(puzzleRightMovableAList[i], hotspot10[thirdPuzzleStartA[i]].position);
+            stateSet(puzzleRightMovableAList[i], hotspot10[thirdPuzzleStartA[i]].position, true);
         }
         
         for (int i = 0; i < puzzleRightMovableBList.Length; i++) {
             CameraControls.setElementAxis(puzzleRightMovableBList[i], Vector3.right, RepeatMode.Repeat, float.NaN, float.NaN);
-            stateSet(puzzleRightMovableBList[i], hotspot10[thirdPuzzleStartB[i]].position);
+            stateSet(puzzleRightMovableBList[i], hotspot10[thirdPuzzleStartB[i]].position, true);
         }
         
         for (int i = 0; i < item_s1PlacedKeyList.Length; i++)
@@ -871,12 +871,12 @@ public class Level27 : LevelBase27 {
 
                     if (position < neighbourElements[next].current - spacing &&
                         (prevEnd == neighbourElements[prev].current || position > prevEnd)) {
-                        stateOffset(neighbourElements[i], difference);
+                        stateOffset(neighbourElements[i], difference, true);
                     }
                 } else if (neighbourElements[i].current < neighbourElements[next].current) {
                     if (position < neighbourElements[next].current - spacing &&
                         position > neighbourElements[prev].current + spacing) {
-                        stateOffset(neighbourElements[i], difference);
+                        stateOffset(neighbourElements[i], difference, true);
                     }
                 } else {
                     float nextStart = neighbourElements[next].current;
@@ -886,7 +886,7 @@ public class Level27 : LevelBase27 {
 
                     if (position > neighbourElements[prev].current + spacing) {
                         if (nextStart == neighbourElements[next].current || position < nextStart) {
-                            stateOffset(neighbourElements[i], difference);
+                            stateOffset(neighbourElements[i], difference, true);
                         }
                     }
                 }
