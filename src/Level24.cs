@@ -818,7 +818,7 @@ public class Level24 : LevelBase24 {
 						rotators[i],
 						Mathf.Repeat(rotators[i].current + Mathf.Clamp(diff, -0.5f * LevelTime.deltaTime, 0.5f * LevelTime.deltaTime), 1)
 					);
-				} else stateSet(rotators[i], targetHotspots[i].position);
+				} else stateSet(rotators[i], targetHotspots[i].position, true);
 			}
 	}
 

@@ -2,7 +2,7 @@ using System.IO;
 using Xunit;
 
 /// <summary>
-/// Level 27 played through the start as the player plays it.
+/// Levels 27 and 24 played through the start as the player plays them.
 /// </summary>
 public class LevelPlayTestsC
 {
@@ -33,6 +33,21 @@ public class LevelPlayTestsC
 		Finger.drag("puzzleRightMovableA3", 0f, 38f, 22f, 0f);
 
 		Assert.Equal(before + 2f / 12f, LevelBase27.puzzleRightMovableA3.commited, 3);
+		Assert.Empty(UnityEngine.Player.exceptions);
+	}
+
+	[Fact]
+	public void level24FirstRotatorsTurnedHomeSolveTheirPuzzle()
+	{
+		start("Level24");
+		Finger.tap("firstPuzzleZoom");
+
+		Finger.tap("puzzle1Button6");
+		Finger.tap("puzzle1Button5");
+		Finger.tap("puzzle1Button5");
+
+		Assert.DoesNotContain("RotatorPuzzle1", LevelBase.openQuests);
+		Assert.True(LevelBase24.laserSnake2.visible);
 		Assert.Empty(UnityEngine.Player.exceptions);
 	}
 }
