@@ -126,17 +126,46 @@ public static class Finger
 			if (at == null) return names[i] + " is not on the screen";
 			points[i] = at.Value;
 		}
-		Input.mousePosition = points[0];
+		trace(points);
+		return null;
+	}
+
+	/// <summary>
+	/// Presses on the object, moves 60 pixels to its right and goes round its centre by the given
+	/// degrees (counter-clockwise when positive) in steps of at most 10 degrees, then releases: a
+	/// wheel turned further than a straight drag can sweep.
+	/// </summary>
+	public static string turn(string name, float degrees)
+	{
+		Vector3? at = screenPoint(name);
+		if (at == null) return name + " is not on the screen";
+		int steps = Math.Max((int)Math.Ceiling(Math.Abs(degrees) / 10f), 1);
+		Vector3[] points = new Vector3[steps + 2];
+		points[0] = at.Value;
+		for (int i = 0; i <= steps; i++)
+		{
+			double angle = degrees * Math.PI / 180 * i / steps;
+			points[i + 1] = at.Value + 60f * new Vector3((float)Math.Cos(angle), (float)Math.Sin(angle), 0f);
+		}
+		trace(points);
+		return null;
+	}
+
+	/// <summary>
+	/// Presses at the first point, moves through each point in turn, a frame on each, and releases.
+	/// </summary>
+	static void trace(Vector3[] points)
+	{
+		Input.mousePosition = onScreen(points[0]);
 		Input.setMouseButton(true);
 		run(FrameTime * 2);
 		foreach (Vector3 p in points)
 		{
-			Input.mousePosition = p;
+			Input.mousePosition = onScreen(p);
 			run(FrameTime);
 		}
 		Input.setMouseButton(false);
 		run(1.5f);
-		return null;
 	}
 
 	/// <summary>
