@@ -1,0 +1,136 @@
+using System.IO;
+using Xunit;
+
+/// <summary>
+/// The levels' own faults mended so that each plays to its end, played through the start as the player plays them.
+/// </summary>
+public class LevelPlayTests
+{
+	static void start(string level)
+	{
+		PlayerSave.current = null;
+		Finger.start(level, Path.Combine(Path.GetTempPath(), "game-test-" + Path.GetRandomFileName()));
+	}
+
+	[Fact]
+	public void level21LeverHeldAgainAndAgainBuildsTheBridge()
+	{
+		start("Level21");
+		Finger.drag("door", 0f, -200f);
+		Finger.tap("bridgeZoom");
+
+		for (int i = 0; i < 5; i++) Finger.drag("handle", 150f, 0f);
+
+		Assert.DoesNotContain("UseLever", LevelBase.openQuests);
+		Assert.True(LevelBase21.islandZoom.usable);
+		Assert.Empty(UnityEngine.Player.exceptions);
+	}
+
+	[Fact]
+	public void level32PushedBricksSlideAndOpenTheLeftHallDoor()
+	{
+		start("Level32");
+		Finger.tap("templeHallwayDoorLeftZoom");
+
+		foreach (string brick in new[] { "left_A6", "left_A4", "left_A3", "left_A2" })
+		{
+			Finger.tap(brick);
+			Finger.run(3f);
+		}
+
+		Assert.DoesNotContain("BrickPuzzle1", LevelBase.openQuests);
+		Assert.True(LevelBase32.enterLeftZoom.usable);
+		Assert.Empty(UnityEngine.Player.exceptions);
+	}
+
+	[Fact]
+	public void level32RotatorKeepsTurningAfterTheDrag()
+	{
+		start("Level32");
+		Finger.tap("frontDoorZoom");
+		Finger.drag("frontDoor_rot1", 0f, -30f);
+		float turned = LevelBase32.frontDoor_rot1.current;
+
+		Finger.run(0.5f);
+
+		Assert.NotEqual(turned, LevelBase32.frontDoor_rot1.current);
+	}
+
+	[Fact]
+	public void level32PlacingThePortalKeyClosesTheLastQuest()
+	{
+		start("Level32");
+		CameraControls.takeItem(2);
+		int open = LevelBase.openQuests.Count;
+
+		Finger.tap("Slot0");
+		Finger.tap("portalKeyHit");
+
+		Assert.True(LevelBase32.prednji.visible);
+		Assert.Equal(open - 1, LevelBase.openQuests.Count);
+	}
+
+	[Fact]
+	public void level27TowerTwoHandlesRestApartOnTheirStartSpots()
+	{
+		start("Level27");
+
+		Element[] ring = LevelBase27.puzzleRightMovableAList;
+		for (int i = 1; i < ring.Length; i++) Assert.True(ring[i - 1].current < ring[i].current);
+		Assert.Equal(LevelBase27.puzzleRightMovableB1.commited, LevelBase27.puzzleRightMovableB1.current);
+		Assert.Empty(UnityEngine.Player.exceptions);
+	}
+
+	[Fact]
+	public void level27TowerTwoHandleTurnsAlongItsRing()
+	{
+		start("Level27");
+		Finger.tap("tower2PuzzleZoom");
+		float before = LevelBase27.puzzleRightMovableA3.commited;
+
+		Finger.drag("puzzleRightMovableA3", 0f, 38f, 22f, 0f);
+
+		Assert.Equal(before + 2f / 12f, LevelBase27.puzzleRightMovableA3.commited, 3);
+		Assert.Empty(UnityEngine.Player.exceptions);
+	}
+
+	[Fact]
+	public void level24FirstRotatorsTurnedHomeSolveTheirPuzzle()
+	{
+		start("Level24");
+		Finger.tap("firstPuzzleZoom");
+
+		Finger.tap("puzzle1Button6");
+		Finger.tap("puzzle1Button5");
+		Finger.tap("puzzle1Button5");
+
+		Assert.DoesNotContain("RotatorPuzzle1", LevelBase.openQuests);
+		Assert.True(LevelBase24.laserSnake2.visible);
+		Assert.Empty(UnityEngine.Player.exceptions);
+	}
+
+	[Fact]
+	public void level60ThirdSlidePuzzlesBlockerTurnsByTheDragAndStaysAtTheQuarter()
+	{
+		start("Level60");
+		Finger.tap("puzzle1Zoom");
+		Finger.drag("puzzle1Mover1", 0, 200);
+		Finger.drag("puzzle1Mover2", 0, -200);
+		Finger.drag("puzzle1Mover3", 0, 200);
+		Finger.drag("puzzle1GoalMover", 250, 0);
+		Finger.run(3f);
+		Finger.drag("puzzle2GoalMover", 0, 200);
+		Finger.drag("puzzle2Mover4", 100, 0);
+		Finger.drag("puzzle2Mover3", 0, -300);
+		Finger.drag("puzzle2Mover2", 0, -300);
+		Finger.drag("puzzle2Mover1", -200, 0);
+		Finger.drag("puzzle2GoalMover", 0, 400);
+		Finger.run(2f);
+		Assert.DoesNotContain("SolveSlide2", LevelBase.openQuests);
+
+		Finger.drag("puzzle3RotatingPlaster", 0, 60, -30, -19);
+		Finger.run(2f);
+
+		Assert.Equal(0.25f, LevelBase60.puzzle3RotatingPlaster.current, 3);
+	}
+}
