@@ -109,6 +109,17 @@ public static class Finger
 	}
 
 	/// <summary>
+	/// What the player sees of the named object: where it shows and how it is turned (Euler degrees).
+	/// </summary>
+	public static string look(string name)
+	{
+		Vector3? at = screenPoint(name);
+		if (at == null) return name + " is not on the screen";
+		Vector3 turn = find(name).transform.eulerAngles;
+		return name + " at " + at.Value.x.ToString("0") + ", " + at.Value.y.ToString("0") + " turned " + turn.x.ToString("0.0") + ", " + turn.y.ToString("0.0") + ", " + turn.z.ToString("0.0");
+	}
+
+	/// <summary>
 	/// Clicks a shown UI button whose object name starts with the given word, e.g. back, help, note.
 	/// </summary>
 	public static string pressButton(string word)

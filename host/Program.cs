@@ -5,7 +5,7 @@ using System.IO;
 /// <summary>
 /// The start: dotnet run --project host -- Level2. Plays the Unity player's part and reads the
 /// player's commands from standard input: tap NAME, drag NAME DX DY [FROMX FROMY], press BUTTON,
-/// wait SECONDS, pause, quit.
+/// wait SECONDS, look NAME, pause, quit.
 /// </summary>
 public static class Program
 {
@@ -28,11 +28,12 @@ public static class Program
 				case "tap" when words.Length == 2: error = Finger.tap(words[1]); break;
 				case "drag" when words.Length == 4: error = Finger.drag(words[1], float.Parse(words[2]), float.Parse(words[3])); break;
 				case "drag" when words.Length == 6: error = Finger.drag(words[1], float.Parse(words[2]), float.Parse(words[3]), float.Parse(words[4]), float.Parse(words[5])); break;
+				case "look" when words.Length == 2: Console.WriteLine(Finger.look(words[1])); break;
 				case "press" when words.Length == 2: error = Finger.pressButton(words[1]); break;
 				case "wait" when words.Length == 2: Finger.run(float.Parse(words[1])); break;
 				case "pause": UnityEngine.Player.Pause(true); UnityEngine.Player.Pause(false); break;
 				case "quit": UnityEngine.Player.Quit(); return 0;
-				default: error = "commands: tap NAME, drag NAME DX DY [FROMX FROMY], press BUTTON, wait SECONDS, pause, quit"; break;
+				default: error = "commands: tap NAME, drag NAME DX DY [FROMX FROMY], press BUTTON, wait SECONDS, look NAME, pause, quit"; break;
 			}
 			if (error != null) Console.WriteLine(error);
 			Console.WriteLine(Finger.status());
