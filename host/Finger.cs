@@ -77,19 +77,12 @@ public static class Finger
 		return new Vector3(Mathf.Clamp(p.x, 0f, Screen.width - 1), Mathf.Clamp(p.y, 0f, Screen.height - 1), 0f);
 	}
 
+	/// <summary>Presses at a point, moves by move over ten frames, holds for hold seconds and releases.</summary>
 	static void press(Vector3 at, Vector3 move, float hold = 0f)
 	{
-		Input.mousePosition = onScreen(at);
-		Input.setMouseButton(true);
-		run(FrameTime * 2);
-		for (int i = 1; i <= 10; i++)
-		{
-			Input.mousePosition = onScreen(at + move * (i / 10f));
-			run(FrameTime);
-		}
-		run(hold);
-		Input.setMouseButton(false);
-		run(1.5f);
+		Vector3[] points = new Vector3[11];
+		for (int i = 0; i <= 10; i++) points[i] = at + move * (i / 10f);
+		trace(points, hold);
 	}
 
 	public static string tap(string name)
@@ -119,13 +112,14 @@ public static class Finger
 	/// </summary>
 	public static string path(string[] names)
 	{
-		Vector3[] points = new Vector3[names.Length];
+		Vector3[] points = new Vector3[names.Length + 1];
 		for (int i = 0; i < names.Length; i++)
 		{
 			Vector3? at = screenPoint(names[i]);
 			if (at == null) return names[i] + " is not on the screen";
-			points[i] = at.Value;
+			points[i + 1] = at.Value;
 		}
+		points[0] = points[1];
 		trace(points);
 		return null;
 	}
@@ -140,30 +134,32 @@ public static class Finger
 		Vector3? at = screenPoint(name);
 		if (at == null) return name + " is not on the screen";
 		int steps = Math.Max((int)Math.Ceiling(Math.Abs(degrees) / 10f), 1);
-		Vector3[] points = new Vector3[steps + 2];
-		points[0] = at.Value;
+		Vector3[] points = new Vector3[steps + 3];
+		points[0] = points[1] = at.Value;
 		for (int i = 0; i <= steps; i++)
 		{
 			double angle = degrees * Math.PI / 180 * i / steps;
-			points[i + 1] = at.Value + 60f * new Vector3((float)Math.Cos(angle), (float)Math.Sin(angle), 0f);
+			points[i + 2] = at.Value + 60f * new Vector3((float)Math.Cos(angle), (float)Math.Sin(angle), 0f);
 		}
 		trace(points);
 		return null;
 	}
 
 	/// <summary>
-	/// Presses at the first point, moves through each point in turn, a frame on each, and releases.
+	/// Presses at the first point for two frames, moves through each next point in turn, a frame on each,
+	/// keeps the finger down for hold seconds and releases.
 	/// </summary>
-	static void trace(Vector3[] points)
+	static void trace(Vector3[] points, float hold = 0f)
 	{
 		Input.mousePosition = onScreen(points[0]);
 		Input.setMouseButton(true);
 		run(FrameTime * 2);
-		foreach (Vector3 p in points)
+		for (int i = 1; i < points.Length; i++)
 		{
-			Input.mousePosition = onScreen(p);
+			Input.mousePosition = onScreen(points[i]);
 			run(FrameTime);
 		}
+		run(hold);
 		Input.setMouseButton(false);
 		run(1.5f);
 	}

@@ -1,4 +1,3 @@
-using System.IO;
 using Xunit;
 
 /// <summary>
@@ -8,8 +7,7 @@ public class LevelPlayTests
 {
 	static void start(string level)
 	{
-		PlayerSave.current = null;
-		Finger.start(level, Path.Combine(Path.GetTempPath(), "game-test-" + Path.GetRandomFileName()));
+		Finger.start(level, StartTests.freshSaveFolder());
 	}
 
 	[Fact]

@@ -9,12 +9,9 @@ using Xunit;
 /// </summary>
 public class SaveTests
 {
-	static string startLevel2()
+	static void startLevel2()
 	{
-		string folder = Path.Combine(Path.GetTempPath(), "game-test-" + Path.GetRandomFileName());
-		PlayerSave.current = null;
-		Finger.start("Level2", folder);
-		return folder;
+		Finger.start("Level2", StartTests.freshSaveFolder());
 	}
 
 	[Fact]

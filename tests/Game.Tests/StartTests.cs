@@ -6,7 +6,8 @@ using Xunit;
 /// </summary>
 public class StartTests
 {
-	static string freshSaveFolder()
+	/// <summary>A save folder no run has used, with no player save loaded, as at a first start.</summary>
+	internal static string freshSaveFolder()
 	{
 		string folder = Path.Combine(Path.GetTempPath(), "game-test-" + Path.GetRandomFileName());
 		PlayerSave.current = null;
