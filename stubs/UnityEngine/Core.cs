@@ -1,5 +1,5 @@
 // Stand-in for Unity's Time, Input (values the start program sets for each frame), Screen, Debug (one console line
-// each), Random, Application, LayerMask (a fixed table of the named layers), QualitySettings and the
+// each), Random (seedable), Application, LayerMask (a fixed table of the named layers), QualitySettings and the
 // script attributes.
 using System;
 using System.Collections.Generic;
@@ -69,7 +69,6 @@ namespace UnityEngine
 		static System.Random random = new System.Random();
 
 		public static void InitState(int seed) { random = new System.Random(seed); }
-
 		public static float value { get { return (float)random.NextDouble(); } }
 		public static float Range(float minInclusive, float maxInclusive) { return minInclusive + (maxInclusive - minInclusive) * value; }
 		public static int Range(int minInclusive, int maxExclusive) { return maxExclusive > minInclusive ? random.Next(minInclusive, maxExclusive) : minInclusive; }

@@ -117,7 +117,8 @@ public class Recorder : MonoBehaviour
 	}
 
 	/// <summary>
-	/// A sample each frame, 30 a second as the start runs them: a key wherever a value changed.
+	/// A sample each frame of the start (0.034 s, about WalkthroughSystem's 30 a second): a key wherever a
+	/// value changed.
 	/// </summary>
 	void LateUpdate()
 	{
