@@ -80,8 +80,6 @@ namespace UnityEngine.SceneManagement
 		{
 			Debug.Log("Loading scene " + name + (mode == LoadSceneMode.Additive ? " (additive)" : ""));
 			SceneData old = Engine.activeScene;
-			if (mode == LoadSceneMode.Single)
-				foreach (SceneData s in Engine.scenes.ToArray()) Engine.unloadScene(s);
 			SceneData scene = Engine.newScene(name);
 			SceneData saved = Engine.loadingScene;
 			Engine.loadingScene = scene;
@@ -100,6 +98,9 @@ namespace UnityEngine.SceneManagement
 				Debug.LogError("Scene '" + name + "' couldn't be loaded because it has not been added to the build settings or the AssetBundle has not been loaded.");
 				return;
 			}
+			if (mode == LoadSceneMode.Single)
+				foreach (SceneData s in Engine.scenes.ToArray())
+					if (s != scene) Engine.unloadScene(s);
 			if (mode == LoadSceneMode.Single || Engine.activeScene == null) Engine.activeScene = scene;
 			if (saved == null) Engine.awakeAll();
 			if (mode == LoadSceneMode.Single && activeSceneChanged != null)
