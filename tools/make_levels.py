@@ -4,8 +4,9 @@
 Every instance gets group 1, so every object can be tapped from every camera, and no tags or frames
 unless a `set` line gives them. Every camera element stands at the viewpoint (the origin, looking
 along +z); every other object stands on a grid in front of it, spaced so that the game's lenient tap
-(a sphere cast of radius 0.5) from one object's centre reaches no other, and sized to the part of a
-720x1280 screen that the in-game buttons leave free. A `set` line places an object elsewhere.
+(a sphere cast of radius 0.5) from one object's centre reaches no other, even where a `set` line
+scales objects on the grid, and sized to the part of a 720x1280 screen that the in-game buttons
+leave free. A `set` line places an object elsewhere.
 Run from anywhere: python3 tools/make_levels.py
 """
 import math
@@ -53,7 +54,9 @@ def read_listing():
     """levels: level -> list of [kind, full name, settings]. A `set` line's settings are key=value words:
     at=x,y,z (world point: x right, y up, z away from the viewpoint), near=other,dx,dy,dz (another
     object's point plus an offset), rot=x,y,z (Euler degrees), scale=x,y,z, tags=break;fw:target (tags
-    split by ';', a tag's properties by ':'), frames=x,y,z,rx,ry,rz;... (local pose per frame)."""
+    split by ';', a tag's properties by ':'), frames=x,y,z,rx,ry,rz;... (local pose per frame),
+    groups=1;5 (the instance's groups: an object is tapped only from a camera that shares one; a
+    camera given groups lists group 1 too, so it still reaches the objects no line names)."""
     levels = {}
     for line in open(os.path.join(HERE, "levels.txt")):
         if not line.strip() or line.startswith("#"):
@@ -71,8 +74,8 @@ def read_listing():
     return levels
 
 
-def grid(count):
-    """Columns, rows and depth of the largest grid of count objects that fits the free part of the screen."""
+def grid(count, spacing):
+    """Columns, rows and depth of the largest grid of count objects, spacing apart, that fits the free part of the screen."""
     best = None
     for columns in range(1, max(count, 1) + 1):
         rows = math.ceil(count / columns)
@@ -80,7 +83,7 @@ def grid(count):
         if best is None or step > best[2]:
             best = (columns, rows, step)
     columns, rows, step = best
-    return columns, rows, SPACING / step
+    return columns, rows, spacing / step
 
 
 def frame_bytes(values, parented):
@@ -107,16 +110,19 @@ def write_level(path, objects):
         frames = [numbers(f) for f in settings["frames"].split(";")] if "frames" in settings else []
         out.append(struct.pack("<i", len(frames)))
         out += [frame_bytes(f, parent != "") for f in frames]
-        out += [struct.pack("<i", 1), struct.pack("<i", 1)]
+        groups = [int(g) for g in settings.get("groups", "1").split(";")]
+        out += [struct.pack("<i", len(groups))] + [struct.pack("<i", g) for g in groups]
     out.append(struct.pack("<i", 0))
     out.append(struct.pack("<i", len(objects)))
     on_grid = [o for o in objects if o[0] != "Camera" and "at" not in o[2] and "near" not in o[2]]
-    columns, rows, depth = grid(len(on_grid))
+    # Scaled objects on the grid keep the clear space between them that unscaled ones have.
+    spacing = SPACING - 1 + max([1] + [max(numbers(o[2]["scale"])) for o in on_grid if "scale" in o[2]])
+    columns, rows, depth = grid(len(on_grid), spacing)
     middle_y = (FREE_Y[0] + FREE_Y[1]) / 2 * depth
     points = {}
     for index, (kind, full, settings) in enumerate(on_grid):
         row, column = divmod(index, columns)
-        points[full] = ((column - (columns - 1) / 2) * SPACING, middle_y + ((rows - 1) / 2 - row) * SPACING, depth)
+        points[full] = ((column - (columns - 1) / 2) * spacing, middle_y + ((rows - 1) / 2 - row) * spacing, depth)
     for kind, full, settings in objects:
         if kind == "Camera":
             points[full] = (0.0, 0.0, 0.0)
