@@ -25,6 +25,21 @@ public class LevelPlayTests
 	}
 
 	[Fact]
+	public void level21PortalKeyIsTakenOnlyFromTheCameraThatDoorZoomLeadsTo()
+	{
+		start("Level21");
+		Finger.tap("item_portalKey");
+		Assert.Null(CameraControls.inventory[0]);
+
+		CameraControls.pushCamera(LevelBase21.camTop);
+		Finger.run(2f);
+		Finger.tap("item_portalKey");
+
+		Assert.NotNull(CameraControls.inventory[0]);
+		Assert.DoesNotContain("GetKey", LevelBase.openQuests);
+	}
+
+	[Fact]
 	public void level32PushedBricksSlideAndOpenTheLeftHallDoor()
 	{
 		start("Level32");
