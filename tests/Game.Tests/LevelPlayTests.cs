@@ -93,6 +93,24 @@ public class LevelPlayTests
 	}
 
 	[Fact]
+	public void level27CrossbowHitsTheTargetOnlyOnceAimed()
+	{
+		start("Level27");
+		Finger.tap("mainCrossbowZoom");
+		Finger.turn("crossbowArrowCharger", 200f);
+		Finger.run(2f);
+		Assert.Contains("Crossbow", LevelBase.openQuests);
+
+		Finger.turn("crossbowPuller", 200f);
+		Finger.drag("empCrossbowRotator", 24f, -21f);
+		Finger.turn("crossbowArrowCharger", 200f);
+		Finger.run(2f);
+
+		Assert.DoesNotContain("Crossbow", LevelBase.openQuests);
+		Assert.Empty(UnityEngine.Player.exceptions);
+	}
+
+	[Fact]
 	public void level24FirstRotatorsTurnedHomeSolveTheirPuzzle()
 	{
 		start("Level24");
