@@ -1,8 +1,8 @@
 #!/usr/bin/env python3
 """Makes src/Resources/Levels/Level<N>.bytes, in the .sap format that Level.cs reads, from levels.txt.
 
-Every instance gets group 1, so every object can be tapped from every camera, and no tags or frames
-unless a `set` line gives them. Every camera element stands at the viewpoint (the origin, looking
+Every instance gets group 1, so every object can be tapped from every camera, and no tags or frames,
+unless a `set` line gives it others. Every camera element stands at the viewpoint (the origin, looking
 along +z); every other object stands on a grid in front of it, spaced so that the game's lenient tap
 (a sphere cast of radius 0.5) from one object's centre reaches no other, even where a `set` line
 scales objects on the grid, and sized to the part of a 720x1280 screen that the in-game buttons
