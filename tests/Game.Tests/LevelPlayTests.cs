@@ -1,7 +1,8 @@
 using Xunit;
 
 /// <summary>
-/// The levels' own faults mended so that each plays to its end, played through the start as the player plays them.
+/// The levels played through the start as the player plays them: the faults mended so that each plays to its end, and
+/// the steps that only the level's progress opens.
 /// </summary>
 public class LevelPlayTests
 {
