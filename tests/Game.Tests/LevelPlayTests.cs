@@ -160,7 +160,7 @@ public class LevelPlayTests
 		Finger.run(2f);
 		Assert.DoesNotContain("SolveSlide2", LevelBase.openQuests);
 
-		Finger.drag("puzzle3RotatingPlaster", 0, 60, -30, -19);
+		Finger.drag("puzzle3RotatingPlaster", -60, 26, 0, -30);
 		Finger.run(2f);
 
 		Assert.Equal(0.25f, LevelBase60.puzzle3RotatingPlaster.current, 3);
