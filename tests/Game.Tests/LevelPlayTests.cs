@@ -165,4 +165,24 @@ public class LevelPlayTests
 
 		Assert.Equal(0.25f, LevelBase60.puzzle3RotatingPlaster.current, 3);
 	}
+
+	static float alongTrack(Element element)
+	{
+		return UnityEngine.Vector3.Distance(LevelBase60.wp0.gameObject.transform.position, element.gameObject.transform.position);
+	}
+
+	[Fact]
+	public void level60CartStopsAtTheBigDoorUntilItOpens()
+	{
+		start("Level60");
+		LevelBase.stateSet(LevelBase60.roPlatformStart, 1f / 6f, true);
+		Finger.tap("cartEnterZoom");
+
+		Finger.drag("cartControl", 0, 100, 0, 0, 1f);
+		Assert.InRange(alongTrack(LevelBase60.cart), alongTrack(LevelBase60.wp2), alongTrack(LevelBase60.wp3) - 0.1f);
+
+		LevelBase.stateSet(LevelBase60.doorBig1, 1f, true);
+		Finger.drag("cartControl", 0, 100, 0, 0, 1f);
+		Assert.True(alongTrack(LevelBase60.cart) > alongTrack(LevelBase60.wp3));
+	}
 }
