@@ -223,11 +223,15 @@ public class AudioPlayer
 	}
 
 	/// <summary>
-	/// The source is null when all ten pooled sources are busy.
+	/// The request is skipped when all ten pooled sources are busy.
 	/// </summary>
 	public static void play2D(Sound sound){
 
-		sound.source = getFree2DSource ();
+		AudioSource freeSource = getFree2DSource ();
+		if (freeSource == null) {
+			return;
+		}
+		sound.source = freeSource;
 		play (sound);
 	}
 
