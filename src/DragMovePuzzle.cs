@@ -396,14 +396,14 @@ public class DragMovePuzzle
 
 	private bool hasVerticalSibling(int x, int y)
 	{
-		// The check is x - 1 > 0, not >= 0, so row 0 never counts as a sibling from row 1. The
+		// The check is x - 1 >= 0, so row 0 counts as a sibling from row 1. The
 		// same holds for column 0 in hasHorizontalSibling.
-		return (x - 1 > 0 && this.puzzleLayout[x - 1][y] == DragMovePuzzle.GridMark.Empty) || (x + 1 < this.puzzleLayout.Length && this.puzzleLayout[x + 1][y] == DragMovePuzzle.GridMark.Empty);
+		return (x - 1 >= 0 && this.puzzleLayout[x - 1][y] == DragMovePuzzle.GridMark.Empty) || (x + 1 < this.puzzleLayout.Length && this.puzzleLayout[x + 1][y] == DragMovePuzzle.GridMark.Empty);
 	}
 
 	private bool hasHorizontalSibling(int x, int y)
 	{
-		return (y - 1 > 0 && this.puzzleLayout[x][y - 1] == DragMovePuzzle.GridMark.Empty) || (y + 1 < this.puzzleLayout[x].Length && this.puzzleLayout[x][y + 1] == DragMovePuzzle.GridMark.Empty);
+		return (y - 1 >= 0 && this.puzzleLayout[x][y - 1] == DragMovePuzzle.GridMark.Empty) || (y + 1 < this.puzzleLayout[x].Length && this.puzzleLayout[x][y + 1] == DragMovePuzzle.GridMark.Empty);
 	}
 
 	private void initLastDifferences()
