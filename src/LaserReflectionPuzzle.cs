@@ -228,7 +228,10 @@ public class LaserReflectionPuzzle
 
     // Line GameObjects are not saved; they are rebuilt from the restored grid. This also resets
     // isFinished before the trace recomputes it.
-    updateLines();
+    if (usable)
+      updateLines();
+    else
+      deleteLines();
   }
 
   public void save(System.IO.BinaryWriter writer)
@@ -387,7 +390,7 @@ public class LaserReflectionPuzzle
               updateLines();
               AudioPlayer.play(objects[i][j].element.soundCustom);
             }
-            else // If an element is selected and an element exist so swap both elements.
+            else if ((puzzleLayout[i][j] & GridMark.Frozen) == 0) // If an element is selected and an element exist so swap both elements.
             {
               swapX = i;
               swapY = j;
