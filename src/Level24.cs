@@ -941,7 +941,7 @@ public class Level24 : LevelBase24 {
 					var targetedCube = getCubeForGameObject(hit.transform.gameObject);
 					// The item is consumed and shown only when the grid accepts the cell. A
 					// blocked or out-of-grid cell leaves it in the inventory.
-					if (updateGridElement(targetedCube, element, getDirection(vector))) {
+					if (targetedCube != null && updateGridElement(targetedCube, element, getDirection(vector))) {
 						element.gameObject.transform.rotation = hit.transform.rotation;
 						// The new cube sits 5 units along the face normal from the cube it was
 						// placed against. This step must match the grid cube spacing.
@@ -956,7 +956,7 @@ public class Level24 : LevelBase24 {
 			for (var i = 0; i < lastPuzzlePlacerHolderList.Length; i++)
 				if (lastPuzzlePlacerHolderList[i].focused && usedCubeIndex != -1)
 					if (usingItem(usedCubeIndex))
-						if (testfloor0[i] == -1) {
+						if (testfloor0[i] == -1 && cubes[0][i / 3][i % 3] == null) {
 							var offset = new Vector3(0, 2, 0);
 							var element = item_cubeList[usedCubeIndex];
 							element.gameObject.transform.rotation = lastPuzzlePlacerHolderList[i].gameObject.transform.rotation;
