@@ -1329,7 +1329,7 @@ public class Level28 : LevelBase28 {
                 lighthouseInsideZoom.visible = true;
             }
 
-            bool showBigLight = true;
+            bool showBigLight = false;
             for (int i = 0; i < lighthouseLightsMins.Length; i++) {
                 if (lighthouseLight1.current > lighthouseLightsMins[i] && lighthouseLight1.current < lighthouseLightsMaxs[i]) {
                     showBigLight = true;
