@@ -385,7 +385,7 @@ public class Level48 : LevelBase48 {
 
 		Element[,] empP5 = {
 			{empP5_1, empP5_2, empP5_3, empP5_4,empP5_5},
-			{empP5_6, empP4_7, empP4_8, empP5_9, empP5_10},
+			{empP5_6, empP5_7, empP5_8, empP5_9, empP5_10},
 			{empP5_11, empP5_12, empP5_13, empP5_14, empP5_15},
 			{empP5_16, empP5_17, empP5_18, empP5_19, empP5_20},
 			{empP5_21, empP5_22, empP5_23, empP5_24, empP5_25},

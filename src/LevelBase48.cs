@@ -284,6 +284,8 @@ public class LevelBase48 : LevelBase {
 	public static Element empP5_4;
 	public static Element empP5_5;
 	public static Element empP5_6;
+	public static Element empP5_7;
+	public static Element empP5_8;
 	public static Element empP5_9;
 	public static Element empP5_10;
 	public static Element empP5_11;
@@ -721,6 +723,8 @@ public class LevelBase48 : LevelBase {
 		empP5_4 = CameraControls.registerElement ("empP5_4");
 		empP5_5 = CameraControls.registerElement ("empP5_5");
 		empP5_6 = CameraControls.registerElement ("empP5_6");
+		empP5_7 = CameraControls.registerElement ("empP5_7");
+		empP5_8 = CameraControls.registerElement ("empP5_8");
 		empP5_9 = CameraControls.registerElement ("empP5_9");
 		empP5_10 = CameraControls.registerElement ("empP5_10");
 		empP5_11 = CameraControls.registerElement ("empP5_11");
