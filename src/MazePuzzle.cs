@@ -433,7 +433,7 @@ public class MazePuzzle
 					// carries on into the next cell.
 					if (!canShapeMove())
 					{
-						shape.basePosition = targetTransform.position;
+						shape.basePosition = gridWorldSpaceTransforms[shape.y, shape.x].position;
 						shape.moveDirectionX = 0;
 						shape.moveDirectionY = 0;
 					}
