@@ -393,23 +393,23 @@ public class RotatorMazePuzzle {
                         (LevelBase.closeEnough(panelTargetRotation, 0.7425f, 0.01f) && panelOuterPaths[1]))) {
                             moverCurrentPos = new Vector2(0, 0);
                         }
-                    } else if (moverCurrentPos.x == empties.GetLength(0) - 1 && moverCurrentPos.y == empties.GetLength(1) - 1) {
+                    } else if (moverCurrentPos.x == empties.GetLength(1) - 1 && moverCurrentPos.y == empties.GetLength(0) - 1) {
                         // Leaving to the end position is only possible from the last cell, with
                         // its rotator facing right (direction 1). The panel indices here are
                         // offset by two quarter turns from the entry check.
-                        if (isRotatorInDirection(new Vector2(empties.GetLength(0) - 1, empties.GetLength(1) - 1), 1) && (panelOuterPaths == null || panelPosition != new Vector2(0, 0) ||
+                        if (isRotatorInDirection(new Vector2(empties.GetLength(1) - 1, empties.GetLength(0) - 1), 1) && (panelOuterPaths == null || panelPosition != new Vector2(0, 0) ||
                         (LevelBase.closeEnough(panelTargetRotation, 0.0000f, 0.01f) && panelOuterPaths[3]) ||
                         (LevelBase.closeEnough(panelTargetRotation, 0.2475f, 0.01f) && panelOuterPaths[1]) ||
                         (LevelBase.closeEnough(panelTargetRotation, 0.4950f, 0.01f) && panelOuterPaths[7]) ||
                         (LevelBase.closeEnough(panelTargetRotation, 0.7425f, 0.01f) && panelOuterPaths[5]))) {
                             moverCurrentPos = moverEndPos;
                         }
-                    } else if (pathExists(moverCurrentPos, position) && position.x < empties.GetLength(0) && isRotatorInDirection(moverCurrentPos, 1) && isRotatorInDirection(position, 3)) {
+                    } else if (pathExists(moverCurrentPos, position) && position.x < empties.GetLength(1) && isRotatorInDirection(moverCurrentPos, 1) && isRotatorInDirection(position, 3)) {
                         moverCurrentPos = position;
                     }
                 } else if (buttons[2].focused && moverCurrentPos != moverStartPos) {
                     Vector2 position = moverCurrentPos + new Vector2(0, 1);
-                    if (pathExists(moverCurrentPos, position) && position.y < empties.GetLength(1) && isRotatorInDirection(moverCurrentPos, 2) && isRotatorInDirection(position, 0)) {
+                    if (pathExists(moverCurrentPos, position) && position.y < empties.GetLength(0) && isRotatorInDirection(moverCurrentPos, 2) && isRotatorInDirection(position, 0)) {
                         moverCurrentPos = position;
                     }
                 } else if (buttons[3].focused && moverCurrentPos != moverStartPos) {
