@@ -401,7 +401,7 @@ public class SlidePuzzle {
 			}
 		}
 		// Blocker A always takes the first element in rotationBlockers. If there is no A pivot,
-		// blocker B takes element 0. Slots with no pivot mark stay null.
+		// blocker B takes element 0. The array is then trimmed to the blockers found.
 		int c = 0;
 		if(aX != -1) {
 			// size is the arm length on each side. For example, 5 marked cells, pivot included,
@@ -413,6 +413,8 @@ public class SlidePuzzle {
 			rotBlockers[c] = new RotBlocker(bXs.ToArray(), bYs.ToArray(), bX, bY, (bXs.Count - 1) / 2, rotationBlockers[c], GridMark.BlockerB);
 			c ++;
 		}
+
+		System.Array.Resize(ref rotBlockers, c);
 
 		hotspot4 = LevelBase.regularHotspots(4);
 	}
