@@ -69,9 +69,9 @@ public class SwapRotatorPuzzle
 
 		public bool IsAnimating()
 		{
-			// Only overshoot above the target hotspot counts as animating, because the difference
-			// is not taken as an absolute value.
-			return element.current - hotspots[currentHotspotIndex].position > 0.01f;
+			// Any distance from the target hotspot in either direction counts as animating,
+			// because the difference is taken as an absolute value.
+			return Mathf.Abs(element.current - hotspots[currentHotspotIndex].position) > 0.01f;
 		}
 
 		public void Update()
