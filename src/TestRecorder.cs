@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Text;
 using UnityEngine;
@@ -40,21 +41,21 @@ public class TestRecorder : MonoBehaviour
 
     public static void RecordStep(float timeSinceLastStep) {
         if (mouseDragPosition.Count == 0) {
-            recordedParameters.AppendLine(mouseStartPosition.x + "," +
-                                          mouseStartPosition.y + "," +
-                                          timeSinceLastStep + "," +
+            recordedParameters.AppendLine(mouseStartPosition.x.ToString(CultureInfo.InvariantCulture) + "," +
+                                          mouseStartPosition.y.ToString(CultureInfo.InvariantCulture) + "," +
+                                          timeSinceLastStep.ToString(CultureInfo.InvariantCulture) + "," +
                                           uiElement);
         }
         else {
-            recordedParameters.Append(mouseStartPosition.x + "," +
-                                      mouseStartPosition.y + ",");
+            recordedParameters.Append(mouseStartPosition.x.ToString(CultureInfo.InvariantCulture) + "," +
+                                      mouseStartPosition.y.ToString(CultureInfo.InvariantCulture) + ",");
             for (int i = 0; i < mouseDragPosition.Count; i++) {
-                recordedParameters.Append(mouseDragPosition[i].x + "," +
-                                          mouseDragPosition[i].y + ",");
+                recordedParameters.Append(mouseDragPosition[i].x.ToString(CultureInfo.InvariantCulture) + "," +
+                                          mouseDragPosition[i].y.ToString(CultureInfo.InvariantCulture) + ",");
             }
-            recordedParameters.AppendLine(mouseEndPosition.x + "," +
-                                          mouseEndPosition.y + "," +
-                                          timeSinceLastStep + "," +
+            recordedParameters.AppendLine(mouseEndPosition.x.ToString(CultureInfo.InvariantCulture) + "," +
+                                          mouseEndPosition.y.ToString(CultureInfo.InvariantCulture) + "," +
+                                          timeSinceLastStep.ToString(CultureInfo.InvariantCulture) + "," +
                                           uiElement);
             mouseDragPosition.Clear();
         }
@@ -105,15 +106,15 @@ public class TestRecorder : MonoBehaviour
                         while ((line = streamReader.ReadLine()) != null) {
                             string[] words = line.Split(',');
                             if (words.Length == 4) {
-                                recordedSteps[currentStepNum] = new RecordedStep(new[] { new Vector3(float.Parse(words[0]), float.Parse(words[1])) }, float.Parse(words[2]), false,
+                                recordedSteps[currentStepNum] = new RecordedStep(new[] { new Vector3(float.Parse(words[0], CultureInfo.InvariantCulture), float.Parse(words[1], CultureInfo.InvariantCulture)) }, float.Parse(words[2], CultureInfo.InvariantCulture), false,
                                                                                 (UiElements)System.Enum.Parse(typeof(UiElements), words[3]));
                             }
                             else if (words.Length > 4) {
                                 Vector3[] points = new Vector3[(words.Length - 2) / 2];
                                 for (int i = 0; i < (words.Length - 2) / 2; i++) {
-                                    points[i] = new Vector3(float.Parse(words[2 * i]), float.Parse(words[2 * i + 1]));
+                                    points[i] = new Vector3(float.Parse(words[2 * i], CultureInfo.InvariantCulture), float.Parse(words[2 * i + 1], CultureInfo.InvariantCulture));
                                 }
-                                recordedSteps[currentStepNum] = new RecordedStep(points, float.Parse(words[words.Length - 2]), true,
+                                recordedSteps[currentStepNum] = new RecordedStep(points, float.Parse(words[words.Length - 2], CultureInfo.InvariantCulture), true,
                                                                                 (UiElements)System.Enum.Parse(typeof(UiElements), words[words.Length - 1]));
                             }
                             currentStepNum++;
