@@ -498,21 +498,22 @@ public class TetrisPuzzle
       {
         int isSat = 0;
         solved = false;
-        // Counts matches, not distinct solutions. If two brick points sit on the same solution
-        // point, both are counted, so the total can reach solutions.Length while some solution
-        // point stays uncovered.
+        // Counts distinct solution points that are covered by at least one brick point.
         for(int i = 0; i < solutions.Length;i++)
         {
+          bool covered = false;
           for(int a = 0;a < bricks.Length;a++)
           {
             for(int b = 0;b < points[a].Length;b++)
             {
               if(LevelBase.closeEnough((points[a][b] - solutions[i]).sqrMagnitude, 0.0f))
               {
-                isSat += 1;
+                covered = true;
               }
             }
           }
+          if (covered)
+            isSat += 1;
         }
         if (isSat == solutions.Length)
         {
@@ -564,9 +565,9 @@ public class TetrisPuzzle
 
     //get the start and end dimensions of the grid
     Vector2 start = new Vector2(0, 0);
-    // x is compared against dimension 0 and y against dimension 1. nodeEmpty stores x as the
-    // column and y as the row, so on non-square grids the two checks use different axes.
-    Vector2 end = new Vector2(grid.GetLength(0) - 1, grid.GetLength(1) - 1);
+    // x is compared against dimension 1 and y against dimension 0, as nodeEmpty stores x as the
+    // column and y as the row.
+    Vector2 end = new Vector2(grid.GetLength(1) - 1, grid.GetLength(0) - 1);
 
     //for each adjusted point in the hotspots
     for (int i = 0; i < adjustedPoints.Length; i++)
