@@ -173,7 +173,7 @@ public class WalkthroughSystem {
 	) {
 		// preview holds the start time while playing. It is 0 before the first play and -1 after
 		// stop.
-		if (preview > 0) {
+		if (preview > 0 && recordingCompressed != null) {
 			// Loops playback over the recording: with duration 10 and 23 s elapsed at speed 1,
 			// timestamp is 3.
 			float timestamp = Mathf.Repeat((Time.time - preview) * replaySpeed, recordingCompressed.duration);
@@ -227,7 +227,7 @@ public class WalkthroughSystem {
 							closestScaleLeftTimestamp = timestampFromUShort(frame.scale[scaleCheck].timestamp);
 						}
 					}
-					int closestScaleRight = Mathf.Max(0, closestScaleLeft - 1);
+					int closestScaleRight = Mathf.Min(frame.scale.Length - 1, closestScaleLeft + 1);
 					float closestScaleRightTimestamp = timestampFromUShort(frame.scale[closestScaleRight].timestamp);
 
 					playbackObjects[index].gameObject.transform.localScale = Vector3.Lerp(frame.scale[closestScaleRight].data, frame.scale[closestScaleLeft].data, closestScaleLeftTimestamp == closestScaleRightTimestamp ? 0 : (timestamp - closestScaleRightTimestamp) / (closestScaleLeftTimestamp - closestScaleRightTimestamp));
@@ -334,9 +334,12 @@ public class WalkthroughSystem {
 			deserializer.SurrogateSelector = surrogateForVectorsQuaternions();
 			deserializer.Binder = new RecordingBinder();
 			// Any failure here, including a missing asset, bad data or a rejected type, is
-			// swallowed, and the previously loaded recording stays in place.
+			// logged, and no recording stays loaded.
 			recordingCompressed = (RecordingCompressed)deserializer.Deserialize(openFileStream);
-		} catch { }
+		} catch (Exception e) {
+			Debug.LogError("Could not load walkthrough " + quest + ": " + e);
+			recordingCompressed = null;
+		}
 	}
 
 	public static void play() {
