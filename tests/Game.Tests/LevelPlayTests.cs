@@ -142,6 +142,54 @@ public class LevelPlayTests
 	}
 
 	[Fact]
+	public void level28LighthouseShowsTheBigLightOnlyInItsWindows()
+	{
+		start("Level28");
+		bool big = false, small = false;
+
+		for (int i = 0; i < 40; i++)
+		{
+			Finger.run(0.25f); // 10 s, one turn of the light
+			big |= LevelBase28.lighthouseLight1.visible;
+			small |= LevelBase28.lighthouseLightSmall1.visible;
+		}
+
+		Assert.True(big && small);
+	}
+
+	static void slide(string slider, float dx, float dy)
+	{
+		Finger.drag(slider, dx, dy);
+		Finger.run(1f);
+	}
+
+	[Fact]
+	public void level48TetrisFiveSquareCrossesItsOwnSecondRowToTheSolution()
+	{
+		start("Level48");
+		CameraControls.pushCamera(LevelBase48.camPuzzle5);
+		Finger.run(3f);
+
+		slide("p5sqr1Click", 0, -3); // down to the third row, above the line brick
+		slide("p5sqr1Click", 0, 1.5f); // up to the second row
+		slide("p5sqr1Click", 1.5f, 0); // along the second row to the T brick
+		Assert.Equal(0f, UnityEngine.Vector3.Distance(LevelBase48.empP5_8.gameObject.transform.position, LevelBase48.p5Square1.gameObject.transform.position), 3);
+
+		slide("p5sqr1Click", 0, 1.5f);
+		slide("p5sqr1Click", 1.5f, 0);
+		slide("p5sqr2Click", -1.5f, 0);
+		slide("p5sqr3Click", -1.5f, 0);
+		slide("p5sqr3Click", 0, 0.8f);
+		slide("p5sqr3Click", 0, 0.8f);
+		slide("p5sqr3Click", 1.5f, 0);
+		Finger.turn("p5Line1", 180);
+		Finger.run(1f);
+
+		Assert.DoesNotContain("SolveTetrisRight", LevelBase.openQuests);
+		Assert.Empty(UnityEngine.Player.exceptions);
+	}
+
+	[Fact]
 	public void level60ThirdSlidePuzzlesBlockerTurnsByTheDragAndStaysAtTheQuarter()
 	{
 		start("Level60");
