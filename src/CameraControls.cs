@@ -1940,14 +1940,14 @@ public class CameraControls : MonoBehaviour
 
     public static void eraseLevelSave(int levelIndex)
     {
-        String path9 = Path.Combine(Application.persistentDataPath, "Faraway-LevelId" + levelIndex + ".save");
+        String savePath = Path.Combine(Application.persistentDataPath, "Faraway-LevelId" + levelIndex + ".save");
         try
         {
-            File.Delete(path9);
+            File.Delete(savePath);
         }
         catch
         {
-            Debug.Log("File delete failed: " + path9);
+            Debug.Log("File delete failed: " + savePath);
         }
     }
 
@@ -1957,9 +1957,9 @@ public class CameraControls : MonoBehaviour
     /// </summary>
     public bool saveLevel()
     {
-        String path9 = Path.Combine(Application.persistentDataPath, "Faraway-LevelId" + levelContainer.levelId + ".save");
-        Debug.Log("Saving file: " + path9);
-        using (BinaryWriter writer = new BinaryWriter(File.Open(path9, FileMode.Create)))
+        String savePath = Path.Combine(Application.persistentDataPath, "Faraway-LevelId" + levelContainer.levelId + ".save");
+        Debug.Log("Saving file: " + savePath);
+        using (BinaryWriter writer = new BinaryWriter(File.Open(savePath, FileMode.Create)))
         {
             writeLevelSave(writer, levelContainer.levelId);
         }
@@ -1973,10 +1973,10 @@ public class CameraControls : MonoBehaviour
     /// </summary>
     void loadLevel()
     {
-        String path9 = Path.Combine(Application.persistentDataPath, "Faraway-LevelId" + levelContainer.levelId + ".save");
-        if (File.Exists(path9))
+        String savePath = Path.Combine(Application.persistentDataPath, "Faraway-LevelId" + levelContainer.levelId + ".save");
+        if (File.Exists(savePath))
         {
-            using (BinaryReader reader = new BinaryReader(File.Open(path9, FileMode.Open)))
+            using (BinaryReader reader = new BinaryReader(File.Open(savePath, FileMode.Open)))
             {
                 // A rejected file is left on disk and the level keeps its fresh state.
                 if (!readLevelSave(reader, levelContainer.levelId)) { return; }
@@ -2002,7 +2002,7 @@ public class CameraControls : MonoBehaviour
         }
         else
         {
-            Debug.Log("Save file not found: " + path9);
+            Debug.Log("Save file not found: " + savePath);
         }
     }
 
