@@ -278,8 +278,8 @@ public class CameraControls : MonoBehaviour
     /// </summary>
     public static int cameraStackLockIndex = 1;
 
-    static Vector3 originalPosition2;
-    static Quaternion originalRotation2;
+    static Vector3 transitionStartPosition;
+    static Quaternion transitionStartRotation;
     static Vector3 currentPosition;
     static Quaternion currentRotation;
     static int currentVia;
@@ -2701,8 +2701,8 @@ public class CameraControls : MonoBehaviour
                 }
                 cameraStack.Add(escapeCamera);
                 rotationHintTimestamp = -100f;
-                currentPosition = originalPosition2 = transform.position;
-                currentRotation = originalRotation2 = transform.rotation;
+                currentPosition = transitionStartPosition = transform.position;
+                currentRotation = transitionStartRotation = transform.rotation;
                 currentVia = 0;
                 currentVelocity = 0f;
                 currentTime = 0f;
@@ -2736,8 +2736,8 @@ public class CameraControls : MonoBehaviour
                     }
                     escapeCamera.via[escapeCamera.via.Length - 1] = escapeCamera.reference;
                     rotationHintTimestamp = -100f;
-                    currentPosition = originalPosition2 = transform.position;
-                    currentRotation = originalRotation2 = transform.rotation;
+                    currentPosition = transitionStartPosition = transform.position;
+                    currentRotation = transitionStartRotation = transform.rotation;
                     currentVia = 0;
                     currentVelocity = 0f;
                     currentTime = 0f;
@@ -2786,7 +2786,7 @@ public class CameraControls : MonoBehaviour
             float segmentDuration = transitionDuration;
             float segmentTime = currentTime;
             int viaIndex = 0;
-            viaPercentBuffer[0] = calculateCameraKeyframeDistance(originalPosition2, originalRotation2, escapeCamera.via[0].gameObject.transform.position, escapeCamera.via[0].gameObject.transform.rotation * Quaternion.Euler(0f, -90f, 0f));
+            viaPercentBuffer[0] = calculateCameraKeyframeDistance(transitionStartPosition, transitionStartRotation, escapeCamera.via[0].gameObject.transform.position, escapeCamera.via[0].gameObject.transform.rotation * Quaternion.Euler(0f, -90f, 0f));
             float totalDistance = viaPercentBuffer[0];
             for (int i = 0; i < escapeCamera.via.Length - 1; i++)
             {
