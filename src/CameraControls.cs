@@ -1591,15 +1591,15 @@ public class CameraControls : MonoBehaviour
     private static ObjectFrame sampleFrame(ObjectFrame[] frames, float samplePosition)
     {
         float clamped = Mathf.Clamp01(samplePosition);
-        float samplePosition2 = frames.Length * clamped;
-        int index1 = (int)samplePosition2 + 1 >= frames.Length ? frames.Length - 1 : (int)samplePosition2;
+        float framePosition = frames.Length * clamped;
+        int index1 = (int)framePosition + 1 >= frames.Length ? frames.Length - 1 : (int)framePosition;
         int index2 = index1 + 1 >= frames.Length ? index1 : (index1 + 1);
-        float timePosition = samplePosition2 - index1;
-        ObjectFrame rv = new ObjectFrame();
-        rv.position = Vector3.Lerp(frames[index1].position, frames[index2].position, timePosition);
-        rv.rotation = Quaternion.Lerp(frames[index1].rotation, frames[index2].rotation, timePosition);
-        rv.scale = Vector3.Lerp(frames[index1].scale, frames[index2].scale, timePosition);
-        return rv;
+        float timePosition = framePosition - index1;
+        ObjectFrame sampled = new ObjectFrame();
+        sampled.position = Vector3.Lerp(frames[index1].position, frames[index2].position, timePosition);
+        sampled.rotation = Quaternion.Lerp(frames[index1].rotation, frames[index2].rotation, timePosition);
+        sampled.scale = Vector3.Lerp(frames[index1].scale, frames[index2].scale, timePosition);
+        return sampled;
     }
 
     /// <summary>
