@@ -360,8 +360,8 @@ public class CameraControls : MonoBehaviour
 
     public static Element readElement(BinaryReader reader)
     {
-        int element = reader.ReadInt32();
-        return elements[element];
+        int elementIndex = reader.ReadInt32();
+        return elements[elementIndex];
     }
 
     /// <summary>
@@ -3269,10 +3269,10 @@ public class CameraControls : MonoBehaviour
             if (focusObject != null && focusObject.usable && focusObject.breakable)
             {
                 AudioPlayer.play(focusObject.soundActivate);
-                Transform children = focusObject.gameObject.transform;
-                for (int i = 0; i < children.childCount; i++)
+                Transform breakableTransform = focusObject.gameObject.transform;
+                for (int i = 0; i < breakableTransform.childCount; i++)
                 {
-                    var eref = children.GetChild(i).GetComponent<ElementReference>();
+                    var eref = breakableTransform.GetChild(i).GetComponent<ElementReference>();
                     if (eref != null)
                     {
                         LevelBase.stampNow(eref.reference);
@@ -3293,9 +3293,9 @@ public class CameraControls : MonoBehaviour
                 }
 
                 bool gotAll = true;
-                foreach (int element1 in Menu.levelMapping[0])
+                foreach (int levelId in Menu.levelMapping[0])
                 {
-                    if (Convert.ToBoolean(PlayerSave.current.allBreakablesOnLevel[element1 - 1]) == false)
+                    if (Convert.ToBoolean(PlayerSave.current.allBreakablesOnLevel[levelId - 1]) == false)
                     {
                         gotAll = false;
                         break;
@@ -3328,12 +3328,12 @@ public class CameraControls : MonoBehaviour
                 // Rotation due to user clicking on part of the locked crane camera
                 if (escapeCamera.reference.cameraCrane != null && ((focusObject == escapeCamera.reference.cameraCrane && escapeCamera.reference.cameraType == CameraType.Fixed) || escapeCamera.reference.cameraType == CameraType.LookCraneFree))
                 {
-                    Vector3 euler2 = escapeCamera.reference.cameraCrane.gameObject.transform.eulerAngles;
+                    Vector3 craneEuler = escapeCamera.reference.cameraCrane.gameObject.transform.eulerAngles;
                     // Drags turn the crane at 15° per screen-quad unit, clamped to the camera's
                     // min and max angles.
-                    euler2.y = Mathf.Clamp(euler2.y + differenceFrame.x * 15, escapeCamera.reference.cameraMinX, escapeCamera.reference.cameraMaxX);
-                    euler2.x = Mathf.Clamp(euler2.x - differenceFrame.y * 15, escapeCamera.reference.cameraMinY, escapeCamera.reference.cameraMaxY);
-                    escapeCamera.reference.cameraCrane.gameObject.transform.eulerAngles = euler2;
+                    craneEuler.y = Mathf.Clamp(craneEuler.y + differenceFrame.x * 15, escapeCamera.reference.cameraMinX, escapeCamera.reference.cameraMaxX);
+                    craneEuler.x = Mathf.Clamp(craneEuler.x - differenceFrame.y * 15, escapeCamera.reference.cameraMinY, escapeCamera.reference.cameraMaxY);
+                    escapeCamera.reference.cameraCrane.gameObject.transform.eulerAngles = craneEuler;
                     if (type != InteractionEventType.DragEnd)
                     {
                         rotationHintTimestamp = LevelTime.time;
@@ -3521,9 +3521,9 @@ public class CameraControls : MonoBehaviour
         }
 
         int totalCompletedLevels = 0;
-        foreach (int element in Menu.levelMapping[0])
+        foreach (int levelId in Menu.levelMapping[0])
         {
-            if (PlayerSave.current.levelFinished[element - 1] == 1)
+            if (PlayerSave.current.levelFinished[levelId - 1] == 1)
             {
                 totalCompletedLevels++;
             }
