@@ -1354,8 +1354,8 @@ public class CameraControls : MonoBehaviour
         // Create via point list
         List<Element> list = new List<Element>(via);
         list.Add(cameraElement);
-        newCamera.viaBack = list.ToArray() as Element[];
-        newCamera.via = list.ToArray() as Element[];
+        newCamera.viaBack = list.ToArray();
+        newCamera.via = list.ToArray();
         
         // The path length counts the step from the current camera to the first via point plus each
         // step between via points. On the very first push there is no current camera, so the
@@ -1812,7 +1812,7 @@ public class CameraControls : MonoBehaviour
                             GameObject clone = null;
                             if (elements[i].gameObject.GetComponent<MeshRenderer>())
                             {
-                                clone = Instantiate(elements[i].gameObject) as GameObject;
+                                clone = Instantiate(elements[i].gameObject);
                                 clone.transform.SetParent(elements[i].gameObject.transform.parent);
                                 clone.transform.position = elements[i].gameObject.transform.position;
                                 clone.transform.rotation = elements[i].gameObject.transform.rotation;
@@ -1824,7 +1824,7 @@ public class CameraControls : MonoBehaviour
                             {
                                 if (Vector3.Distance(elements[i].gameObject.transform.position, mainCamera.transform.position) > 5)
                                 {
-                                    clone = GameObject.CreatePrimitive(PrimitiveType.Sphere) as GameObject;
+                                    clone = GameObject.CreatePrimitive(PrimitiveType.Sphere);
                                     clone.transform.position = elements[i].gameObject.transform.position;
                                     clone.transform.localScale += new Vector3(1, 1, 1);
                                 }
