@@ -235,10 +235,10 @@ public class LevelBase
 
 				// direction must be considered inside the animation calculation
 				float target = element.currentAtStamp + diff;
-				float target2 = element.currentAtStamp - diff;
+				float backwardTarget = element.currentAtStamp - diff;
 
 				float current = element.current;
-				stateSet(element, element.direction >= 0 ? target : target2, commit);
+				stateSet(element, element.direction >= 0 ? target : backwardTarget, commit);
 
 				if (element.animateMaterialTo != 0 && current != element.current) {
 					syncHighlightMaterial (element);
