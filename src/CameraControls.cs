@@ -290,7 +290,7 @@ public class CameraControls : MonoBehaviour
     /// Maps an element index to the laser key, the transform's right vector plus its position, that
     /// was last raycast. A laser is recast only when that key changes or the cache is invalidated.
     /// </summary>
-    static Dictionary<int, Vector3> elementCache;
+    static Dictionary<int, Vector3> laserKeyCache;
 
     static List<CameraSegment> cameraAnimationSegments = new List<CameraSegment>();
     static RaycastHitComparer raycastHitComparer = new RaycastHitComparer();
@@ -690,7 +690,7 @@ public class CameraControls : MonoBehaviour
         activeNote = null;
         escapeCamera = new EscapeCamera();
         mainCamera = GetComponent<Camera>();
-        elementCache = new Dictionary<int, Vector3>();
+        laserKeyCache = new Dictionary<int, Vector3>();
         cameraStackLockIndex = 1;
         hintHintTimestamp = 0;
         levelStartTimestamp = -1;
@@ -1044,7 +1044,7 @@ public class CameraControls : MonoBehaviour
     {
         // A fresh dictionary forces every laser to recast on the next Update, because no cached
         // key will match.
-        elementCache = new Dictionary<int, Vector3>();
+        laserKeyCache = new Dictionary<int, Vector3>();
     }
 
     /// <summary>
@@ -2531,13 +2531,13 @@ public class CameraControls : MonoBehaviour
                 Vector3 cachedKey;
                 // The laser is recast when it moved, when the focused object or the object it hits
                 // is flagged invalidateLaser, or when the cache was cleared.
-                if (!elementCache.TryGetValue(i, out cachedKey) || (focusObject != null && focusObject.invalidateLaser) || (element.laserHit != null && element.laserHit.invalidateLaser))
+                if (!laserKeyCache.TryGetValue(i, out cachedKey) || (focusObject != null && focusObject.invalidateLaser) || (element.laserHit != null && element.laserHit.invalidateLaser))
                 {
                     cachedKey = Vector3.zero;
                 }
                 if (cachedKey != laserKey)
                 {
-                    elementCache[i] = laserKey;
+                    laserKeyCache[i] = laserKey;
                     int laserMask = ~((1 << LayerMask.NameToLayer("ItemSlot")) | (1 << LayerMask.NameToLayer("Item")) | (1 << LayerMask.NameToLayer("Area")) | (1 << LayerMask.NameToLayer("ScreenQuad")));
                     float laserLength = element.laserMaxLength;
                     Vector3 laserHitPoint = Vector3.zero;
