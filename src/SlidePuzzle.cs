@@ -272,20 +272,20 @@ public class SlidePuzzle {
 
 			// The first cast uses the rotation the move would produce. The second cast uses the
 			// present rotation, so a piece already overlapping the blocker also counts as a hit.
-			RaycastHit[] hits = Physics.BoxCastAll(col.bounds.center, col.size * 50,
+			RaycastHit[] hitsAfterMove = Physics.BoxCastAll(col.bounds.center, col.size * 50,
 				col.transform.up,
 				col.transform.rotation * Quaternion.Euler(0,move*-200,0),
 				100);
 
-			RaycastHit[] hits2 = Physics.BoxCastAll(col.bounds.center, col.size * 50,
+			RaycastHit[] hitsNow = Physics.BoxCastAll(col.bounds.center, col.size * 50,
 				col.transform.up,
 				col.transform.rotation,
 				100);
 
-			if(checkHitObjects(hits, puzzleObjects, puzzleRotObjects)) {
+			if(checkHitObjects(hitsAfterMove, puzzleObjects, puzzleRotObjects)) {
 				return true;
 			}
-			if(checkHitObjects(hits2, puzzleObjects, puzzleRotObjects)) {
+			if(checkHitObjects(hitsNow, puzzleObjects, puzzleRotObjects)) {
 				return true;
 			}
 
@@ -402,19 +402,19 @@ public class SlidePuzzle {
 		}
 		// Blocker A always takes the first element in rotationBlockers. If there is no A pivot,
 		// blocker B takes element 0. The array is then trimmed to the blockers found.
-		int c = 0;
+		int found = 0;
 		if(aX != -1) {
 			// size is the arm length on each side. For example, 5 marked cells, pivot included,
 			// gives (5-1)/2 = 2, so the arm reaches pivot±1 and pivot±2.
-			rotBlockers[c] = new RotBlocker(aXs.ToArray(), aYs.ToArray(), aX, aY, (aXs.Count - 1) / 2, rotationBlockers[c], GridMark.BlockerA);
-			c ++;
+			rotBlockers[found] = new RotBlocker(aXs.ToArray(), aYs.ToArray(), aX, aY, (aXs.Count - 1) / 2, rotationBlockers[found], GridMark.BlockerA);
+			found ++;
 		}
 		if(bX != -1) {
-			rotBlockers[c] = new RotBlocker(bXs.ToArray(), bYs.ToArray(), bX, bY, (bXs.Count - 1) / 2, rotationBlockers[c], GridMark.BlockerB);
-			c ++;
+			rotBlockers[found] = new RotBlocker(bXs.ToArray(), bYs.ToArray(), bX, bY, (bXs.Count - 1) / 2, rotationBlockers[found], GridMark.BlockerB);
+			found ++;
 		}
 
-		System.Array.Resize(ref rotBlockers, c);
+		System.Array.Resize(ref rotBlockers, found);
 
 		hotspot4 = LevelBase.regularHotspots(4);
 	}
@@ -472,8 +472,8 @@ public class SlidePuzzle {
 						}
 						// CONVERT TO VERTICAL MOVE IF SIBLING IS EMPTY AND X MOVEMENT
 						if(Mathf.Abs(obj.dragElement.gameObject.transform.localPosition.y - positions[obj.currentX][obj.currentY].y) < 0.015f) {
-							Vector3 frame = getLast5DifferenceSum();
-							if(Mathf.Abs(frame.x) < Mathf.Abs(frame.y)) {
+							Vector3 recentDrag = getLast5DifferenceSum();
+							if(Mathf.Abs(recentDrag.x) < Mathf.Abs(recentDrag.y)) {
 								if(hasVerticalEmptySibling(obj, obj.currentX, obj.currentY)) {
 									obj.state = SliderState.Vertical;
 								}
@@ -527,8 +527,8 @@ public class SlidePuzzle {
 						}
 						// CONVERT TO HORIZONTAL MOVE IF SIBLING IS EMPTY AND Y MOVEMENT
 						if(Mathf.Abs(obj.dragElement.gameObject.transform.localPosition.x - positions[obj.currentX][obj.currentY].x) < 0.01f) {
-							Vector3 frame = getLast5DifferenceSum();
-							if(Mathf.Abs(frame.x) > Mathf.Abs(frame.y)) {
+							Vector3 recentDrag = getLast5DifferenceSum();
+							if(Mathf.Abs(recentDrag.x) > Mathf.Abs(recentDrag.y)) {
 								if(hasHorizontalEmptySibling(obj, obj.currentX, obj.currentY)) {
 									obj.state = SliderState.Horizontal;
 								}
@@ -607,8 +607,8 @@ public class SlidePuzzle {
 						// Pushes the blocker back toward the hotspot picked for its current angle,
 						// at 5 units per second. The sign points from the current angle toward
 						// that hotspot, and this push is what the hit test checks.
-						float dif = rotBlockers[i].element.current - hotspot4[pickHotspotIndex].position > 0 ? LevelTime.deltaTime * 5 : -LevelTime.deltaTime * 5;
-						bool hitSomething = rotBlockers[i].hitSomething(objects, rotBlockers, dif);
+						float push = rotBlockers[i].element.current - hotspot4[pickHotspotIndex].position > 0 ? LevelTime.deltaTime * 5 : -LevelTime.deltaTime * 5;
+						bool hitSomething = rotBlockers[i].hitSomething(objects, rotBlockers, push);
 
 						float currentDif = rotBlockers[i].element.current - rotBlockers[i].lastFrameCurrent;
 						rotBlockers[i].lastFrameCurrent = rotBlockers[i].element.current;
@@ -663,11 +663,11 @@ public class SlidePuzzle {
 
 	private void printGrid() {
 		for(int i = 0; i < positions.Length; i ++) {
-			string a = "";
+			string line = "";
 			for(int j = 0; j < positions[i].Length; j ++) {
-				a += "i: " + i + "j: " + j + "pos: " + positions[i][j];
+				line += "i: " + i + "j: " + j + "pos: " + positions[i][j];
 			}
-			Debug.Log(a);
+			Debug.Log(line);
 		}
 		Debug.Log("-------------------");
 	}
@@ -856,12 +856,12 @@ public class SlidePuzzle {
 	/// parts is used.
 	/// </summary>
 	private Vector3 getLast5DifferenceSum() {
-		Vector3 a = Vector3.zero;
+		Vector3 sum = Vector3.zero;
 		for (int i = 0; i < last5FrameDifference.Length; i++) {
-			a += last5FrameDifference[i];
+			sum += last5FrameDifference[i];
 		}
-		a /= 5;
-		return a;
+		sum /= 5;
+		return sum;
 	}
 
 	private void resetDifferences() {
