@@ -236,11 +236,11 @@ public class Level60 : LevelBase60
 			},
 			new SlidePuzzle.GridMark[]
 			{
-				(SlidePuzzle.GridMark)6,
-				(SlidePuzzle.GridMark)6,
-				(SlidePuzzle.GridMark)6,
-				(SlidePuzzle.GridMark)6,
-				(SlidePuzzle.GridMark)14
+				SlidePuzzle.GridMark.Empty | SlidePuzzle.GridMark.SliderPath,
+				SlidePuzzle.GridMark.Empty | SlidePuzzle.GridMark.SliderPath,
+				SlidePuzzle.GridMark.Empty | SlidePuzzle.GridMark.SliderPath,
+				SlidePuzzle.GridMark.Empty | SlidePuzzle.GridMark.SliderPath,
+				SlidePuzzle.GridMark.Empty | SlidePuzzle.GridMark.SliderPath | SlidePuzzle.GridMark.Goal
 			},
 			new SlidePuzzle.GridMark[]
 			{
@@ -321,27 +321,27 @@ public class Level60 : LevelBase60
 			new SlidePuzzle.GridMark[]
 			{
 				SlidePuzzle.GridMark.Wall,
-				(SlidePuzzle.GridMark)14
+				SlidePuzzle.GridMark.Empty | SlidePuzzle.GridMark.SliderPath | SlidePuzzle.GridMark.Goal
 			},
 			new SlidePuzzle.GridMark[]
 			{
 				SlidePuzzle.GridMark.Empty,
-				(SlidePuzzle.GridMark)6
+				SlidePuzzle.GridMark.Empty | SlidePuzzle.GridMark.SliderPath
 			},
 			new SlidePuzzle.GridMark[]
 			{
 				SlidePuzzle.GridMark.Empty,
-				(SlidePuzzle.GridMark)5
+				SlidePuzzle.GridMark.Wall | SlidePuzzle.GridMark.SliderPath
 			},
 			new SlidePuzzle.GridMark[]
 			{
 				SlidePuzzle.GridMark.Empty,
-				(SlidePuzzle.GridMark)6
+				SlidePuzzle.GridMark.Empty | SlidePuzzle.GridMark.SliderPath
 			},
 			new SlidePuzzle.GridMark[]
 			{
 				SlidePuzzle.GridMark.Wall,
-				(SlidePuzzle.GridMark)6
+				SlidePuzzle.GridMark.Empty | SlidePuzzle.GridMark.SliderPath
 			}
 		};
 		Element[][] initElementsGrid2 = new Element[][]
@@ -391,17 +391,17 @@ public class Level60 : LevelBase60
 		{
 			new SlidePuzzle.GridMark[]
 			{
-				(SlidePuzzle.GridMark)6,
-				(SlidePuzzle.GridMark)5,
-				(SlidePuzzle.GridMark)21,
-				(SlidePuzzle.GridMark)5,
-				(SlidePuzzle.GridMark)14
+				SlidePuzzle.GridMark.Empty | SlidePuzzle.GridMark.SliderPath,
+				SlidePuzzle.GridMark.Wall | SlidePuzzle.GridMark.SliderPath,
+				SlidePuzzle.GridMark.Wall | SlidePuzzle.GridMark.SliderPath | SlidePuzzle.GridMark.BlockerA,
+				SlidePuzzle.GridMark.Wall | SlidePuzzle.GridMark.SliderPath,
+				SlidePuzzle.GridMark.Empty | SlidePuzzle.GridMark.SliderPath | SlidePuzzle.GridMark.Goal
 			},
 			new SlidePuzzle.GridMark[]
 			{
 				SlidePuzzle.GridMark.Empty,
 				SlidePuzzle.GridMark.Wall,
-				(SlidePuzzle.GridMark)17,
+				SlidePuzzle.GridMark.Wall | SlidePuzzle.GridMark.BlockerA,
 				SlidePuzzle.GridMark.Wall,
 				SlidePuzzle.GridMark.Empty
 			},
@@ -409,7 +409,7 @@ public class Level60 : LevelBase60
 			{
 				SlidePuzzle.GridMark.Empty,
 				SlidePuzzle.GridMark.Wall,
-				(SlidePuzzle.GridMark)33,
+				SlidePuzzle.GridMark.Wall | SlidePuzzle.GridMark.BlockerAPivot,
 				SlidePuzzle.GridMark.Wall,
 				SlidePuzzle.GridMark.Empty
 			},
@@ -417,7 +417,7 @@ public class Level60 : LevelBase60
 			{
 				SlidePuzzle.GridMark.Empty,
 				SlidePuzzle.GridMark.Empty,
-				(SlidePuzzle.GridMark)17,
+				SlidePuzzle.GridMark.Wall | SlidePuzzle.GridMark.BlockerA,
 				SlidePuzzle.GridMark.Empty,
 				SlidePuzzle.GridMark.Empty
 			},
@@ -425,7 +425,7 @@ public class Level60 : LevelBase60
 			{
 				SlidePuzzle.GridMark.Wall,
 				SlidePuzzle.GridMark.Empty,
-				(SlidePuzzle.GridMark)18,
+				SlidePuzzle.GridMark.Empty | SlidePuzzle.GridMark.BlockerA,
 				SlidePuzzle.GridMark.Empty,
 				SlidePuzzle.GridMark.Wall
 			}
