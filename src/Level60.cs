@@ -103,10 +103,10 @@ public class Level60 : LevelBase60
 		Level60.camInsideCartPastFramePos = UnityUtils.readVector3(reader);
 		// -1 means no dock array was saved. Otherwise the count must not exceed docks.Length,
 		// since elements are written into the existing array from init.
-		int num = reader.ReadInt32();
-		if (num != -1)
+		int dockCount = reader.ReadInt32();
+		if (dockCount != -1)
 		{
-			for (int i = 0; i < num; i++)
+			for (int i = 0; i < dockCount; i++)
 			{
 				Level60.docks[i] = CameraControls.readElement(reader);
 			}
@@ -200,17 +200,13 @@ public class Level60 : LevelBase60
 			LevelBase60.wp38,
 			LevelBase60.wp58
 		};
-		Element[] array = LevelBase60.roPlatformList;
-		for (int i = 0; i < array.Length; i++)
+		for (int i = 0; i < LevelBase60.roPlatformList.Length; i++)
 		{
-			Element element = array[i];
-			CameraControls.setElementAxis(element, Vector3.forward);
+			CameraControls.setElementAxis(LevelBase60.roPlatformList[i], Vector3.forward);
 		}
-		Element[] array2 = LevelBase60.ro2PlatformList;
-		for (int i = 0; i < array2.Length; i++)
+		for (int i = 0; i < LevelBase60.ro2PlatformList.Length; i++)
 		{
-			Element element2 = array2[i];
-			CameraControls.setElementAxis(element2, Vector3.forward);
+			CameraControls.setElementAxis(LevelBase60.ro2PlatformList[i], Vector3.forward);
 			LevelBase60.platforms2rotatorList[i].dragPriority = true;
 		}
 		LevelBase60.goPortZoom.usable = true;
@@ -302,19 +298,17 @@ public class Level60 : LevelBase60
 				null
 			}
 		};
-		SlidePuzzle.DragObject[] array3 = new SlidePuzzle.DragObject[]
+		SlidePuzzle.DragObject[] slide1Pieces = new SlidePuzzle.DragObject[]
 		{
 			new SlidePuzzle.DragObject(LevelBase60.puzzle1GoalMover, 2, 0),
 			new SlidePuzzle.DragObject(LevelBase60.puzzle1Mover1, 2, 1),
 			new SlidePuzzle.DragObject(LevelBase60.puzzle1Mover2, 2, 2),
 			new SlidePuzzle.DragObject(LevelBase60.puzzle1Mover3, 2, 3)
 		};
-		Level60.slide1 = new SlidePuzzle(gridMarks, initElementsGrid, array3, LevelBase60.puzzle1GoalMover);
-		SlidePuzzle.DragObject[] array5 = array3;
-		for (int i = 0; i < array5.Length; i++)
+		Level60.slide1 = new SlidePuzzle(gridMarks, initElementsGrid, slide1Pieces, LevelBase60.puzzle1GoalMover);
+		for (int i = 0; i < slide1Pieces.Length; i++)
 		{
-			SlidePuzzle.DragObject dragObject = array5[i];
-			dragObject.dragElement.soundCustom = new Sound(AudioLib.rockSlide_04_F3, false);
+			slide1Pieces[i].dragElement.soundCustom = new Sound(AudioLib.rockSlide_04_F3, false);
 		}
 		gridMarks = new SlidePuzzle.GridMark[][]
 		{
@@ -372,7 +366,7 @@ public class Level60 : LevelBase60
 				LevelBase60.empPuzzle2_7
 			}
 		};
-		SlidePuzzle.DragObject[] array7 = new SlidePuzzle.DragObject[]
+		SlidePuzzle.DragObject[] slide2Pieces = new SlidePuzzle.DragObject[]
 		{
 			new SlidePuzzle.DragObject(LevelBase60.puzzle2GoalMover, 4, 1),
 			new SlidePuzzle.DragObject(LevelBase60.puzzle2Mover4, 3, 0),
@@ -380,12 +374,10 @@ public class Level60 : LevelBase60
 			new SlidePuzzle.DragObject(LevelBase60.puzzle2Mover2, 1, 0),
 			new SlidePuzzle.DragObject(LevelBase60.puzzle2Mover1, 1, 1)
 		};
-		Level60.slide2 = new SlidePuzzle(gridMarks, initElementsGrid2, array7, LevelBase60.puzzle2GoalMover);
-		SlidePuzzle.DragObject[] array9 = array7;
-		for (int i = 0; i < array9.Length; i++)
+		Level60.slide2 = new SlidePuzzle(gridMarks, initElementsGrid2, slide2Pieces, LevelBase60.puzzle2GoalMover);
+		for (int i = 0; i < slide2Pieces.Length; i++)
 		{
-			SlidePuzzle.DragObject dragObject2 = array9[i];
-			dragObject2.dragElement.soundCustom = new Sound(AudioLib.rockSlide_04_F3, false);
+			slide2Pieces[i].dragElement.soundCustom = new Sound(AudioLib.rockSlide_04_F3, false);
 		}
 		gridMarks = new SlidePuzzle.GridMark[][]
 		{
@@ -473,7 +465,7 @@ public class Level60 : LevelBase60
 				null
 			}
 		};
-		SlidePuzzle.DragObject[] array11 = new SlidePuzzle.DragObject[]
+		SlidePuzzle.DragObject[] slide3Pieces = new SlidePuzzle.DragObject[]
 		{
 			new SlidePuzzle.DragObject(LevelBase60.puzzle3GoalMover, 0, 0),
 			new SlidePuzzle.DragObject(LevelBase60.puzzle3Mover1, 4, 1),
@@ -483,18 +475,14 @@ public class Level60 : LevelBase60
 		{
 			LevelBase60.puzzle3RotatingPlaster
 		};
-		Element[] array12 = rotatingPlaster;
-		for (int i = 0; i < array12.Length; i++)
+		for (int i = 0; i < rotatingPlaster.Length; i++)
 		{
-			Element element3 = array12[i];
-			CameraControls.setElementAxis(element3, Vector3.up);
+			CameraControls.setElementAxis(rotatingPlaster[i], Vector3.up);
 		}
-		Level60.slide3 = new SlidePuzzle(gridMarks, initElementsGrid3, array11, LevelBase60.puzzle3GoalMover, rotatingPlaster);
-		SlidePuzzle.DragObject[] array14 = array11;
-		for (int i = 0; i < array14.Length; i++)
+		Level60.slide3 = new SlidePuzzle(gridMarks, initElementsGrid3, slide3Pieces, LevelBase60.puzzle3GoalMover, rotatingPlaster);
+		for (int i = 0; i < slide3Pieces.Length; i++)
 		{
-			SlidePuzzle.DragObject dragObject3 = array14[i];
-			dragObject3.dragElement.soundCustom = new Sound(AudioLib.rockSlide_04_F3, false);
+			slide3Pieces[i].dragElement.soundCustom = new Sound(AudioLib.rockSlide_04_F3, false);
 		}
 		JoinedRotationPuzzle.RotationGrid[][] grid = new JoinedRotationPuzzle.RotationGrid[][]
 		{
@@ -552,11 +540,9 @@ public class Level60 : LevelBase60
 		};
 		for (int i = 0; i < rotationGroups.Length; i++)
 		{
-			Element[] array15 = rotationGroups[i];
-			for (int j = 0; j < array15.Length; j++)
+			for (int j = 0; j < rotationGroups[i].Length; j++)
 			{
-				Element element4 = array15[j];
-				CameraControls.setElementAxis(element4, Vector3.forward);
+				CameraControls.setElementAxis(rotationGroups[i][j], Vector3.forward);
 			}
 		}
 		Level60.rot1 = new JoinedRotationPuzzle(grid, rotationGroups, blockerLists, goalWidths);
@@ -624,11 +610,9 @@ public class Level60 : LevelBase60
 		};
 		for (int i = 0; i < rotationGroups.Length; i++)
 		{
-			Element[] array16 = rotationGroups[i];
-			for (int j = 0; j < array16.Length; j++)
+			for (int j = 0; j < rotationGroups[i].Length; j++)
 			{
-				Element element5 = array16[j];
-				CameraControls.setElementAxis(element5, Vector3.forward);
+				CameraControls.setElementAxis(rotationGroups[i][j], Vector3.forward);
 			}
 		}
 		Level60.rot2 = new JoinedRotationPuzzle(grid, rotationGroups, blockerLists, goalWidths);
@@ -716,11 +700,9 @@ public class Level60 : LevelBase60
 		};
 		for (int i = 0; i < rotationGroups.Length; i++)
 		{
-			Element[] array17 = rotationGroups[i];
-			for (int j = 0; j < array17.Length; j++)
+			for (int j = 0; j < rotationGroups[i].Length; j++)
 			{
-				Element element6 = array17[j];
-				CameraControls.setElementAxis(element6, Vector3.forward);
+				CameraControls.setElementAxis(rotationGroups[i][j], Vector3.forward);
 			}
 		}
 		Level60.rot3 = new JoinedRotationPuzzle(grid, rotationGroups, blockerLists, goalWidths);
@@ -769,102 +751,86 @@ public class Level60 : LevelBase60
 		Element[] p1bRightList = LevelBase60.p1bRightList;
 		for (int i = 0; i < p1bRightList.Length; i++)
 		{
-			Element element7 = p1bRightList[i];
-			element7.soundActivate = new Sound(AudioLib.rockDragShort, false);
+			p1bRightList[i].soundActivate = new Sound(AudioLib.rockDragShort, false);
 		}
 		Element[] p1bTopList = LevelBase60.p1bTopList;
 		for (int i = 0; i < p1bTopList.Length; i++)
 		{
-			Element element8 = p1bTopList[i];
-			element8.soundActivate = new Sound(AudioLib.rockDragShort, false);
+			p1bTopList[i].soundActivate = new Sound(AudioLib.rockDragShort, false);
 		}
 		Element[] p1bLeftList = LevelBase60.p1bLeftList;
 		for (int i = 0; i < p1bLeftList.Length; i++)
 		{
-			Element element9 = p1bLeftList[i];
-			element9.soundActivate = new Sound(AudioLib.rockDragShort, false);
+			p1bLeftList[i].soundActivate = new Sound(AudioLib.rockDragShort, false);
 		}
 		Element[] p1bBotList = LevelBase60.p1bBotList;
 		for (int i = 0; i < p1bBotList.Length; i++)
 		{
-			Element element10 = p1bBotList[i];
-			element10.soundActivate = new Sound(AudioLib.rockDragShort, false);
+			p1bBotList[i].soundActivate = new Sound(AudioLib.rockDragShort, false);
 		}
 		LevelBase60.temple1p2Blocker.soundSlide = new Sound(AudioLib.rockSlide_05_F3, false);
 		Element[] p2bRightList = LevelBase60.p2bRightList;
 		for (int i = 0; i < p2bRightList.Length; i++)
 		{
-			Element element11 = p2bRightList[i];
-			element11.soundActivate = new Sound(AudioLib.rockDragShort, false);
+			p2bRightList[i].soundActivate = new Sound(AudioLib.rockDragShort, false);
 		}
 		Element[] p2bTopList = LevelBase60.p2bTopList;
 		for (int i = 0; i < p2bTopList.Length; i++)
 		{
-			Element element12 = p2bTopList[i];
-			element12.soundActivate = new Sound(AudioLib.rockDragShort, false);
+			p2bTopList[i].soundActivate = new Sound(AudioLib.rockDragShort, false);
 		}
 		Element[] p2bLeftList = LevelBase60.p2bLeftList;
 		for (int i = 0; i < p2bLeftList.Length; i++)
 		{
-			Element element13 = p2bLeftList[i];
-			element13.soundActivate = new Sound(AudioLib.rockDragShort, false);
+			p2bLeftList[i].soundActivate = new Sound(AudioLib.rockDragShort, false);
 		}
 		Element[] p2bBotList = LevelBase60.p2bBotList;
 		for (int i = 0; i < p2bBotList.Length; i++)
 		{
-			Element element14 = p2bBotList[i];
-			element14.soundActivate = new Sound(AudioLib.rockDragShort, false);
+			p2bBotList[i].soundActivate = new Sound(AudioLib.rockDragShort, false);
 		}
 		LevelBase60.handleDoor2.soundSlide = new Sound(AudioLib.rockSlide_04_F3, false);
 		Element[] p3bRightList = LevelBase60.p3bRightList;
 		for (int i = 0; i < p3bRightList.Length; i++)
 		{
-			Element element15 = p3bRightList[i];
-			element15.soundActivate = new Sound(AudioLib.rockDragShort, false);
+			p3bRightList[i].soundActivate = new Sound(AudioLib.rockDragShort, false);
 		}
 		Element[] p3bTopList = LevelBase60.p3bTopList;
 		for (int i = 0; i < p3bTopList.Length; i++)
 		{
-			Element element16 = p3bTopList[i];
-			element16.soundActivate = new Sound(AudioLib.rockDragShort, false);
+			p3bTopList[i].soundActivate = new Sound(AudioLib.rockDragShort, false);
 		}
 		Element[] p3bLeftList = LevelBase60.p3bLeftList;
 		for (int i = 0; i < p3bLeftList.Length; i++)
 		{
-			Element element17 = p3bLeftList[i];
-			element17.soundActivate = new Sound(AudioLib.rockDragShort, false);
+			p3bLeftList[i].soundActivate = new Sound(AudioLib.rockDragShort, false);
 		}
 		Element[] p3bBotList = LevelBase60.p3bBotList;
 		for (int i = 0; i < p3bBotList.Length; i++)
 		{
-			Element element18 = p3bBotList[i];
-			element18.soundActivate = new Sound(AudioLib.rockDragShort, false);
+			p3bBotList[i].soundActivate = new Sound(AudioLib.rockDragShort, false);
 		}
 		LevelBase60.doorBig2.soundSlide = new Sound(AudioLib.rockSlide_05_F3, false, 50f, 500f);
 		LevelBase60.portalOpenHandle.soundSlide = new Sound(AudioLib.rockSlide_04_F3, false);
 		Element[] p4bRightList = LevelBase60.p4bRightList;
 		for (int i = 0; i < p4bRightList.Length; i++)
 		{
-			Element element19 = p4bRightList[i];
-			element19.soundActivate = new Sound(AudioLib.rockDragShort, false);
+			p4bRightList[i].soundActivate = new Sound(AudioLib.rockDragShort, false);
 		}
 		Element[] p4bTopList = LevelBase60.p4bTopList;
 		for (int i = 0; i < p4bTopList.Length; i++)
 		{
-			Element element20 = p4bTopList[i];
-			element20.soundActivate = new Sound(AudioLib.rockDragShort, false);
+			p4bTopList[i].soundActivate = new Sound(AudioLib.rockDragShort, false);
 		}
 		Element[] p4bLeftList = LevelBase60.p4bLeftList;
 		for (int i = 0; i < p4bLeftList.Length; i++)
 		{
-			Element element21 = p4bLeftList[i];
-			element21.soundActivate = new Sound(AudioLib.rockDragShort, false);
+			p4bLeftList[i].soundActivate = new Sound(AudioLib.rockDragShort, false);
 		}
 		Element[] p4bBotList = LevelBase60.p4bBotList;
 		for (int i = 0; i < p4bBotList.Length; i++)
 		{
-			Element element22 = p4bBotList[i];
-			element22.soundActivate = new Sound(AudioLib.rockDragShort, false);
+			p4bBotList[i].soundActivate = new Sound(AudioLib.rockDragShort, false);
 		}
 		LevelBase60.puzzle4RotatingPlaster1.soundSlide = new Sound(AudioLib.rockSlide_03_F3, false);
 		LevelBase60.puzzle4RotatingPlaster2.soundSlide = new Sound(AudioLib.rockSlide_03_F3, false);
@@ -988,22 +954,18 @@ public class Level60 : LevelBase60
 			{
 				LevelBase.stateOffset(LevelBase60.leverStartRotator2, CameraControls.difference.y * 0.8f, isDragEnd);
 			}
-			Element[] array = LevelBase60.rotatorPlatformList;
-			for (int i = 0; i < array.Length; i++)
+			for (int i = 0; i < LevelBase60.rotatorPlatformList.Length; i++)
 			{
-				Element element = array[i];
-				if (element.focused)
+				if (LevelBase60.rotatorPlatformList[i].focused)
 				{
-					LevelBase.stateOffset(element, CameraControls.difference.y * 0.8f, isDragEnd);
+					LevelBase.stateOffset(LevelBase60.rotatorPlatformList[i], CameraControls.difference.y * 0.8f, isDragEnd);
 				}
 			}
-			array = LevelBase60.platforms2rotatorList;
-			for (int i = 0; i < array.Length; i++)
+			for (int i = 0; i < LevelBase60.platforms2rotatorList.Length; i++)
 			{
-				Element element2 = array[i];
-				if (element2.focused)
+				if (LevelBase60.platforms2rotatorList[i].focused)
 				{
-					LevelBase.stateOffset(element2, CameraControls.difference.y * 0.8f, isDragEnd);
+					LevelBase.stateOffset(LevelBase60.platforms2rotatorList[i], CameraControls.difference.y * 0.8f, isDragEnd);
 				}
 			}
 			if (LevelBase60.cartControl.focused)
