@@ -907,7 +907,7 @@ public class Level60 : LevelBase60
 	{
 		// The active camera is captured before any push or pop in this event, so the Update checks
 		// compare against the view at the start of the frame.
-		Element reference = CameraControls.cameraStack[CameraControls.cameraStack.Count - 1].reference;
+		Element activeCamera = CameraControls.cameraStack[CameraControls.cameraStack.Count - 1].reference;
 		if (!Level60.slide1.isSolved())
 		{
 			Level60.slide1.process(type);
@@ -1216,7 +1216,7 @@ public class Level60 : LevelBase60
 			// While riding past waypoint 1 the camera stack is limited so the player can't back
 			// out of a moving cart. It is unlocked only when back near the start on the standard
 			// route.
-			if (reference == LevelBase60.camCart)
+			if (activeCamera == LevelBase60.camCart)
 			{
 				if (Level60.currentCartWP > 1)
 				{
@@ -1232,7 +1232,7 @@ public class Level60 : LevelBase60
 				if (Level60.currentCartWP == 12 && Level60.secretHintRenderer.isVisible && LevelBase60.platformDownSecret.current < 0.1f)
 				{
 					Level60.secretLookingAtHint += LevelTime.deltaTime;
-					if (Level60.secretLookingAtHint > (float)SECRET_LOOKING_TIME)
+					if (Level60.secretLookingAtHint > SECRET_LOOKING_TIME)
 					{
 						LevelBase.stampNow(LevelBase60.platformDownSecret, 1f, 0f, false);
 						LevelBase60.cart.gameObject.transform.SetParent(LevelBase60.platformDownSecret.gameObject.transform);
@@ -1243,7 +1243,7 @@ public class Level60 : LevelBase60
 					Level60.secretLookingAtHint = 0f;
 				}
 			}
-			else if (reference == LevelBase60.camElevator)
+			else if (activeCamera == LevelBase60.camElevator)
 			{
 				if (LevelBase60.elevator.current > 0.1f)
 				{
@@ -1350,61 +1350,61 @@ public class Level60 : LevelBase60
 			{
 				Level60.cartFallingState = 2;
 			}
-			// flag means the cart moves this frame. The lever counts as forward above 0.6 and back
+			// cartMoves means the cart moves this frame. The lever counts as forward above 0.6 and back
 			// below 0.4. The index update runs even when movement is refused, so the waypoint
 			// target keeps up with the cart.
-			bool flag = false;
-			Element[] array = LevelBase60.wpList;
+			bool cartMoves = false;
+			Element[] waypoints = LevelBase60.wpList;
 			if (Level60.currentCartRoute == Level60.Route.A)
 			{
-				array = LevelBase60.wpaList;
+				waypoints = LevelBase60.wpaList;
 			}
 			if (Level60.currentCartRoute == Level60.Route.B)
 			{
-				array = LevelBase60.wpbList;
+				waypoints = LevelBase60.wpbList;
 			}
 			if (Level60.cartFallingState == 1)
 			{
-				flag = true;
-				Level60.currentCartWP = Level60.updateWp(Level60.currentCartWP, ref array, true);
+				cartMoves = true;
+				Level60.currentCartWP = Level60.updateWp(Level60.currentCartWP, ref waypoints, true);
 			}
-			if (!flag && LevelBase60.cartControl.current > 0.6f)
+			if (!cartMoves && LevelBase60.cartControl.current > 0.6f)
 			{
 				if (Level60.canMoveForward())
 				{
-					flag = true;
+					cartMoves = true;
 				}
-				Level60.currentCartWP = Level60.updateWp(Level60.currentCartWP, ref array, true);
+				Level60.currentCartWP = Level60.updateWp(Level60.currentCartWP, ref waypoints, true);
 			}
-			if (!flag && LevelBase60.cartControl.current < 0.4f)
+			if (!cartMoves && LevelBase60.cartControl.current < 0.4f)
 			{
 				if (Level60.canMoveBack())
 				{
-					flag = true;
+					cartMoves = true;
 				}
-				Level60.currentCartWP = Level60.updateWp(Level60.currentCartWP, ref array, false);
+				Level60.currentCartWP = Level60.updateWp(Level60.currentCartWP, ref waypoints, false);
 			}
 			// Docking stops the cart unless the player is actively holding the control. Movement
 			// also only happens while the camera is the cart camera.
-			if (flag && Level60.slowDownForDock && !LevelBase60.cartControl.focused)
+			if (cartMoves && Level60.slowDownForDock && !LevelBase60.cartControl.focused)
 			{
-				flag = false;
+				cartMoves = false;
 			}
-			if (reference != LevelBase60.camCart)
+			if (activeCamera != LevelBase60.camCart)
 			{
-				flag = false;
+				cartMoves = false;
 			}
-			if (flag)
+			if (cartMoves)
 			{
 				Level60.cartInitialMoved = true;
 				Vector3 position = LevelBase60.cart.gameObject.transform.position;
 				// Both the position and the rotation advance at 100 units (degrees) per second
 				// toward the waypoint. The waypoint rotation is offset by -90 degrees about Y to
 				// match the cart model's facing.
-				position = Vector3.MoveTowards(position, array[Level60.currentCartWP].gameObject.transform.position, LevelTime.deltaTime * 100f);
+				position = Vector3.MoveTowards(position, waypoints[Level60.currentCartWP].gameObject.transform.position, LevelTime.deltaTime * 100f);
 				LevelBase60.cart.gameObject.transform.position = position;
 				Quaternion rotation = LevelBase60.cart.gameObject.transform.rotation;
-				rotation = Quaternion.RotateTowards(rotation, array[Level60.currentCartWP].gameObject.transform.rotation * Quaternion.Euler(0f, -90f, 0f), LevelTime.deltaTime * 100f);
+				rotation = Quaternion.RotateTowards(rotation, waypoints[Level60.currentCartWP].gameObject.transform.rotation * Quaternion.Euler(0f, -90f, 0f), LevelTime.deltaTime * 100f);
 				LevelBase60.cart.gameObject.transform.rotation = rotation;
 				if (LevelBase60.cart.soundCustom != null && LevelBase60.cart.soundCustom.source != null && !LevelBase60.cart.soundCustom.isPlaying())
 				{
@@ -1591,8 +1591,8 @@ public class Level60 : LevelBase60
 			}
 			if (Level60.currentCartWP == 15)
 			{
-				int num = LevelBase.pickHotspotIndex(LevelBase60.roPlatform1, Level60.hotspot6);
-				if (num != 1 && num != 3)
+				int roPlatform1Hotspot = LevelBase.pickHotspotIndex(LevelBase60.roPlatform1, Level60.hotspot6);
+				if (roPlatform1Hotspot != 1 && roPlatform1Hotspot != 3)
 				{
 					return false;
 				}
@@ -1611,8 +1611,8 @@ public class Level60 : LevelBase60
 			}
 			if (Level60.currentCartWP == 43)
 			{
-				int num2 = LevelBase.pickHotspotIndex(LevelBase60.ro2Platform2, Level60.hotspot6);
-				if (num2 != 1 && num2 != 5)
+				int ro2Platform2Hotspot = LevelBase.pickHotspotIndex(LevelBase60.ro2Platform2, Level60.hotspot6);
+				if (ro2Platform2Hotspot != 1 && ro2Platform2Hotspot != 5)
 				{
 					return false;
 				}
@@ -1669,10 +1669,10 @@ public class Level60 : LevelBase60
 	{
 		// The index only advances once the cart is within 0.1 units of its current target, so the
 		// cart visits every waypoint in turn instead of skipping ahead while in transit.
-		bool flag = Vector3.Distance(wps[currentWP].gameObject.transform.position, LevelBase60.cart.gameObject.transform.position) < 0.1f;
+		bool reachedTarget = Vector3.Distance(wps[currentWP].gameObject.transform.position, LevelBase60.cart.gameObject.transform.position) < 0.1f;
 		if (forward)
 		{
-			if (flag)
+			if (reachedTarget)
 			{
 				// Arriving at a dock waypoint sets slowDownForDock, which stops an unattended cart
 				// there until the player grabs cartControl again.
@@ -1701,15 +1701,15 @@ public class Level60 : LevelBase60
 			// 43..47. Both restart at index 0 of the new list.
 			if (Level60.currentCartRoute == Level60.Route.Standard)
 			{
-				int num = LevelBase.pickHotspotIndex(LevelBase60.roPlatform1, Level60.hotspot6);
-				if (currentWP >= 15 && currentWP <= 18 && num == 1)
+				int roPlatform1Hotspot = LevelBase.pickHotspotIndex(LevelBase60.roPlatform1, Level60.hotspot6);
+				if (currentWP >= 15 && currentWP <= 18 && roPlatform1Hotspot == 1)
 				{
 					Level60.currentCartRoute = Level60.Route.A;
 					currentWP = 0;
 					wps = LevelBase60.wpaList;
 				}
-				int num2 = LevelBase.pickHotspotIndex(LevelBase60.ro2Platform2, Level60.hotspot6);
-				if (currentWP >= 43 && currentWP <= 47 && num2 == 5)
+				int ro2Platform2Hotspot = LevelBase.pickHotspotIndex(LevelBase60.ro2Platform2, Level60.hotspot6);
+				if (currentWP >= 43 && currentWP <= 47 && ro2Platform2Hotspot == 5)
 				{
 					Level60.currentCartRoute = Level60.Route.B;
 					currentWP = 0;
@@ -1719,7 +1719,7 @@ public class Level60 : LevelBase60
 		}
 		else
 		{
-			if (flag)
+			if (reachedTarget)
 			{
 				for (int j = 0; j < Level60.docks.Length; j++)
 				{
