@@ -1175,22 +1175,22 @@ public class Level60 : LevelBase60
 			// can't be grabbed during the animation.
 			if (LevelBase60.item_handle.focused && LevelBase60.portalOpenHandle.current > 0.9f)
 			{
-				CameraControls.takeItem(LevelBase60.item_handle, 0, true, true);
+				CameraControls.takeItem(LevelBase60.item_handle, (int)Level60.Items.Handle, true, true);
 				LevelBase.solveQuest("GetHandle");
 			}
 			if (LevelBase60.portalKeyPickup.focused && LevelBase.wasStamped(LevelBase60.handleDoor1))
 			{
-				CameraControls.takeItem(LevelBase60.portalKeyPickup, 1, true, true);
+				CameraControls.takeItem(LevelBase60.portalKeyPickup, (int)Level60.Items.Key, true, true);
 				LevelBase.solveQuest("SolveRotation3AndGetPortalKey");
 			}
-			if (LevelBase60.handlePlace.hit && LevelBase.usingItem(0))
+			if (LevelBase60.handlePlace.hit && LevelBase.usingItem((int)Level60.Items.Handle))
 			{
 				CameraControls.removeUsedItem();
 				LevelBase60.platforms2rotator5.visible = true;
 				LevelBase60.handlePlace.usable = false;
 				LevelBase60.rightThing.visible = false;
 			}
-			if (LevelBase60.portalKeyPlace.hit && LevelBase.usingItem(1))
+			if (LevelBase60.portalKeyPlace.hit && LevelBase.usingItem((int)Level60.Items.Key))
 			{
 				Level60.portalGateUsable = true;
 				CameraControls.removeUsedItem();
