@@ -29,10 +29,10 @@ public class SwapRotatorPuzzle
 		/// </summary>
 		public void load(BinaryReader reader)
 		{
-			int num = reader.ReadInt32();
-			if (num != -1)
+			int colorCount = reader.ReadInt32();
+			if (colorCount != -1)
 			{
-				for (int i = 0; i < num; i++)
+				for (int i = 0; i < colorCount; i++)
 				{
 					colors[i] = (SwapColors)reader.ReadInt32();
 				}
@@ -133,7 +133,7 @@ public class SwapRotatorPuzzle
 
 		private SwapRotatorPuzzle parentPuzzle;
 
-		private Swap swapSwap;
+		private Swap partner;
 
 		private Element element;
 
@@ -157,10 +157,10 @@ public class SwapRotatorPuzzle
 			floatLevel = reader.ReadSingle();
 			x = reader.ReadInt32();
 			y = reader.ReadInt32();
-			int num = reader.ReadInt32();
-			if (num != -1)
+			int colorCount = reader.ReadInt32();
+			if (colorCount != -1)
 			{
-				for (int i = 0; i < num; i++)
+				for (int i = 0; i < colorCount; i++)
 				{
 					colors[i] = (SwapColors)reader.ReadInt32();
 				}
@@ -169,7 +169,7 @@ public class SwapRotatorPuzzle
 			// partner, so the partner reference must already be set.
 			if (reader.ReadBoolean())
 			{
-				swapSwap.load(reader);
+				partner.load(reader);
 			}
 		}
 
@@ -193,10 +193,10 @@ public class SwapRotatorPuzzle
 					writer.Write((int)colors[i]);
 				}
 			}
-			writer.Write(swapSwap != null);
-			if (swapSwap != null)
+			writer.Write(partner != null);
+			if (partner != null)
 			{
-				swapSwap.save(writer);
+				partner.save(writer);
 			}
 		}
 
@@ -220,22 +220,22 @@ public class SwapRotatorPuzzle
 			// The exchange runs only after both tiles reach their lifted positions, so they
 			// visibly rise before trading places. The partner's waiting flag is cleared so both
 			// can settle.
-			if (swapSwap != null && !isAnimating() && !swapSwap.isAnimating())
+			if (partner != null && !isAnimating() && !partner.isAnimating())
 			{
-				int num = x;
-				x = swapSwap.x;
-				swapSwap.x = num;
-				num = y;
-				y = swapSwap.y;
-				swapSwap.y = num;
+				int ownCoord = x;
+				x = partner.x;
+				partner.x = ownCoord;
+				ownCoord = y;
+				y = partner.y;
+				partner.y = ownCoord;
 				refreshTargetPos();
-				swapSwap.refreshTargetPos();
-				swapSwap.waitingForSwap = false;
-				swapSwap = null;
+				partner.refreshTargetPos();
+				partner.waitingForSwap = false;
+				partner = null;
 			}
 			// A tile settles back to the grid plane only once it has arrived and is not paired or
 			// waiting.
-			if (swapSwap == null && !waitingForSwap && floatLevel != 0f && !isAnimating())
+			if (partner == null && !waitingForSwap && floatLevel != 0f && !isAnimating())
 			{
 				floatLevel = 0f;
 				refreshTargetPos();
@@ -264,7 +264,7 @@ public class SwapRotatorPuzzle
 
 		public void activateAsSecond(Swap swapToSwapWith)
 		{
-			swapSwap = swapToSwapWith;
+			partner = swapToSwapWith;
 			floatLevel = 2f;
 			refreshTargetPos();
 			AudioPlayer.play(element.soundCustom);
@@ -275,7 +275,7 @@ public class SwapRotatorPuzzle
 		/// </summary>
 		public void deactivate()
 		{
-			if (swapSwap == null)
+			if (partner == null)
 			{
 				floatLevel = 0f;
 				waitingForSwap = false;
@@ -364,14 +364,14 @@ public class SwapRotatorPuzzle
 		usable = reader.ReadBoolean();
 		width = reader.ReadInt32();
 		height = reader.ReadInt32();
-		int num = reader.ReadInt32();
-		for (int i = 0; i < num; i++)
+		int swapCount = reader.ReadInt32();
+		for (int i = 0; i < swapCount; i++)
 		{
 			swaps[i].load(reader);
 		}
-		int num2 = reader.ReadInt32();
-		int num3 = reader.ReadInt32();
-		if (num2 != -1 && num3 != -1)
+		int positionRows = reader.ReadInt32();
+		int positionColumns = reader.ReadInt32();
+		if (positionRows != -1 && positionColumns != -1)
 		{
 			for (int j = 0; j < swapPositions.GetLength(0); j++)
 			{
@@ -381,9 +381,9 @@ public class SwapRotatorPuzzle
 				}
 			}
 		}
-		int num4 = reader.ReadInt32();
-		num2 = reader.ReadInt32();
-		if (num4 != -1 && num2 != -1)
+		int horizontalRows = reader.ReadInt32();
+		int horizontalColumns = reader.ReadInt32();
+		if (horizontalRows != -1 && horizontalColumns != -1)
 		{
 			for (int l = 0; l < horizontalRotators.GetLength(0); l++)
 			{
@@ -393,15 +393,15 @@ public class SwapRotatorPuzzle
 				}
 			}
 		}
-		int num5 = reader.ReadInt32();
-		num3 = reader.ReadInt32();
-		if (num5 != -1 && num3 != -1)
+		int verticalRows = reader.ReadInt32();
+		int verticalColumns = reader.ReadInt32();
+		if (verticalRows != -1 && verticalColumns != -1)
 		{
 			for (int n = 0; n < verticalRotators.GetLength(0); n++)
 			{
-				for (int num6 = 0; num6 < verticalRotators.GetLength(1); num6++)
+				for (int o = 0; o < verticalRotators.GetLength(1); o++)
 				{
-					verticalRotators[n, num6].load(reader);
+					verticalRotators[n, o].load(reader);
 				}
 			}
 		}
@@ -466,9 +466,9 @@ public class SwapRotatorPuzzle
 			writer.Write(verticalRotators.GetLength(1));
 			for (int n = 0; n < verticalRotators.GetLength(0); n++)
 			{
-				for (int num = 0; num < verticalRotators.GetLength(1); num++)
+				for (int o = 0; o < verticalRotators.GetLength(1); o++)
 				{
-					verticalRotators[n, num].save(writer);
+					verticalRotators[n, o].save(writer);
 				}
 			}
 		}
@@ -495,22 +495,22 @@ public class SwapRotatorPuzzle
 				swaps.Add(new Swap(swapElements[i, j], j, i, swapColors[i, j], this));
 			}
 		}
-		int length = horizontalRotators.GetLength(1);
-		int length2 = horizontalRotators.GetLength(0);
-		this.horizontalRotators = new ColorRotator[length2, length];
-		for (int k = 0; k < length; k++)
+		int columns = horizontalRotators.GetLength(1);
+		int rows = horizontalRotators.GetLength(0);
+		this.horizontalRotators = new ColorRotator[rows, columns];
+		for (int k = 0; k < columns; k++)
 		{
-			for (int l = 0; l < length2; l++)
+			for (int l = 0; l < rows; l++)
 			{
 				this.horizontalRotators[l, k] = new ColorRotator(horizontalRotators[l, k], horizontalRotatorColors[l, k], rotatorHotspots);
 			}
 		}
-		length = verticalRotators.GetLength(1);
-		length2 = verticalRotators.GetLength(0);
-		this.verticalRotators = new ColorRotator[length2, length];
-		for (int m = 0; m < length; m++)
+		columns = verticalRotators.GetLength(1);
+		rows = verticalRotators.GetLength(0);
+		this.verticalRotators = new ColorRotator[rows, columns];
+		for (int m = 0; m < columns; m++)
 		{
-			for (int n = 0; n < length2; n++)
+			for (int n = 0; n < rows; n++)
 			{
 				this.verticalRotators[n, m] = new ColorRotator(verticalRotators[n, m], verticalRotatorColors[n, m], rotatorHotspots);
 			}
@@ -578,14 +578,13 @@ public class SwapRotatorPuzzle
 				}
 				break;
 			}
-			ColorRotator[,] array = horizontalRotators;
-			int upperBound = array.GetUpperBound(0);
-			int upperBound2 = array.GetUpperBound(1);
-			for (int num = array.GetLowerBound(0); num <= upperBound; num++)
+			int lastRow = horizontalRotators.GetUpperBound(0);
+			int lastColumn = horizontalRotators.GetUpperBound(1);
+			for (int row = horizontalRotators.GetLowerBound(0); row <= lastRow; row++)
 			{
-				for (int i = array.GetLowerBound(1); i <= upperBound2; i++)
+				for (int i = horizontalRotators.GetLowerBound(1); i <= lastColumn; i++)
 				{
-					ColorRotator colorRotator = array[num, i];
+					ColorRotator colorRotator = horizontalRotators[row, i];
 					if (colorRotator.element.focused)
 					{
 						// Toggles between hotspot 0 and 1. Rotators flip even while they are still
@@ -594,17 +593,16 @@ public class SwapRotatorPuzzle
 					}
 				}
 			}
-			array = verticalRotators;
-			upperBound2 = array.GetUpperBound(0);
-			upperBound = array.GetUpperBound(1);
-			for (int num2 = array.GetLowerBound(0); num2 <= upperBound2; num2++)
+			lastRow = verticalRotators.GetUpperBound(0);
+			lastColumn = verticalRotators.GetUpperBound(1);
+			for (int row = verticalRotators.GetLowerBound(0); row <= lastRow; row++)
 			{
-				for (int j = array.GetLowerBound(1); j <= upperBound; j++)
+				for (int j = verticalRotators.GetLowerBound(1); j <= lastColumn; j++)
 				{
-					ColorRotator colorRotator2 = array[num2, j];
-					if (colorRotator2.element.focused)
+					ColorRotator colorRotator = verticalRotators[row, j];
+					if (colorRotator.element.focused)
 					{
-						colorRotator2.currentHotspotIndex = (colorRotator2.currentHotspotIndex + 1) % 2;
+						colorRotator.currentHotspotIndex = (colorRotator.currentHotspotIndex + 1) % 2;
 					}
 				}
 			}
@@ -614,28 +612,26 @@ public class SwapRotatorPuzzle
 		{
 			return;
 		}
-		foreach (Swap swap2 in swaps)
+		foreach (Swap swap in swaps)
 		{
-			swap2.update();
+			swap.update();
 		}
-		ColorRotator[,] array2 = horizontalRotators;
-		int upperBound3 = array2.GetUpperBound(0);
-		int upperBound4 = array2.GetUpperBound(1);
-		for (int num3 = array2.GetLowerBound(0); num3 <= upperBound3; num3++)
+		int lastHorizontalRow = horizontalRotators.GetUpperBound(0);
+		int lastHorizontalColumn = horizontalRotators.GetUpperBound(1);
+		for (int row = horizontalRotators.GetLowerBound(0); row <= lastHorizontalRow; row++)
 		{
-			for (int k = array2.GetLowerBound(1); k <= upperBound4; k++)
+			for (int k = horizontalRotators.GetLowerBound(1); k <= lastHorizontalColumn; k++)
 			{
-				array2[num3, k].Update();
+				horizontalRotators[row, k].Update();
 			}
 		}
-		array2 = verticalRotators;
-		upperBound4 = array2.GetUpperBound(0);
-		upperBound3 = array2.GetUpperBound(1);
-		for (int num4 = array2.GetLowerBound(0); num4 <= upperBound4; num4++)
+		int lastVerticalRow = verticalRotators.GetUpperBound(0);
+		int lastVerticalColumn = verticalRotators.GetUpperBound(1);
+		for (int row = verticalRotators.GetLowerBound(0); row <= lastVerticalRow; row++)
 		{
-			for (int l = array2.GetLowerBound(1); l <= upperBound3; l++)
+			for (int l = verticalRotators.GetLowerBound(1); l <= lastVerticalColumn; l++)
 			{
-				array2[num4, l].Update();
+				verticalRotators[row, l].Update();
 			}
 		}
 	}
@@ -658,27 +654,25 @@ public class SwapRotatorPuzzle
 				return true;
 			}
 		}
-		ColorRotator[,] array = verticalRotators;
-		int upperBound = array.GetUpperBound(0);
-		int upperBound2 = array.GetUpperBound(1);
-		for (int num = array.GetLowerBound(0); num <= upperBound; num++)
+		int lastRow = verticalRotators.GetUpperBound(0);
+		int lastColumn = verticalRotators.GetUpperBound(1);
+		for (int row = verticalRotators.GetLowerBound(0); row <= lastRow; row++)
 		{
-			for (int i = array.GetLowerBound(1); i <= upperBound2; i++)
+			for (int i = verticalRotators.GetLowerBound(1); i <= lastColumn; i++)
 			{
-				if (array[num, i].IsAnimating())
+				if (verticalRotators[row, i].IsAnimating())
 				{
 					return true;
 				}
 			}
 		}
-		array = horizontalRotators;
-		upperBound2 = array.GetUpperBound(0);
-		upperBound = array.GetUpperBound(1);
-		for (int num2 = array.GetLowerBound(0); num2 <= upperBound2; num2++)
+		lastRow = horizontalRotators.GetUpperBound(0);
+		lastColumn = horizontalRotators.GetUpperBound(1);
+		for (int row = horizontalRotators.GetLowerBound(0); row <= lastRow; row++)
 		{
-			for (int j = array.GetLowerBound(1); j <= upperBound; j++)
+			for (int j = horizontalRotators.GetLowerBound(1); j <= lastColumn; j++)
 			{
-				if (array[num2, j].IsAnimating())
+				if (horizontalRotators[row, j].IsAnimating())
 				{
 					return true;
 				}
