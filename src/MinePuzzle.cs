@@ -36,13 +36,10 @@ public class MinePuzzle
 	/// </summary>
 	public void load(BinaryReader reader)
 	{
-		int num = reader.ReadInt32();
-		int num2;
-		int num3;
-		int num4;
-		if (num != -1)
+		int buttonCount = reader.ReadInt32();
+		if (buttonCount != -1)
 		{
-			for (int i = 0; i < num; i++)
+			for (int i = 0; i < buttonCount; i++)
 			{
 				this.buttons[i] = CameraControls.readElement(reader);
 			}
@@ -59,26 +56,26 @@ public class MinePuzzle
 				}
 			}
 		}
-		num2 = reader.ReadInt32();
-		if (num2 != -1)
+		int midCount = reader.ReadInt32();
+		if (midCount != -1)
 		{
-			for (int l = 0; l < num2; l++)
+			for (int l = 0; l < midCount; l++)
 			{
 				this.lightsMid[l] = UnityUtils.readVector3(reader);
 			}
 		}
-		num3 = reader.ReadInt32();
-		if (num3 != -1)
+		int selectionCount = reader.ReadInt32();
+		if (selectionCount != -1)
 		{
-			for (int m = 0; m < num3; m++)
+			for (int m = 0; m < selectionCount; m++)
 			{
 				this.selections[m] = reader.ReadBoolean();
 			}
 		}
-		num4 = reader.ReadInt32();
-		if (num4 != -1)
+		int solutionCount = reader.ReadInt32();
+		if (solutionCount != -1)
 		{
-			for (int n = 0; n < num4; n++)
+			for (int n = 0; n < solutionCount; n++)
 			{
 				this.solutions[n] = reader.ReadInt32();
 			}
@@ -86,19 +83,19 @@ public class MinePuzzle
 		this.solved = reader.ReadBoolean();
 		this.animating = reader.ReadBoolean();
 		this.distAdjMin = reader.ReadSingle();
-		int num5 = reader.ReadInt32();
-		Debug.Log("L " + num5);
+		int groupCount = reader.ReadInt32();
+		Debug.Log("L " + groupCount);
 		// adjacents is written without a -1 null marker, so it is always rebuilt from the stored
 		// count.
-		this.adjacents = new List<int>[num5];
-		for (int num6 = 0; num6 < num5; num6++)
+		this.adjacents = new List<int>[groupCount];
+		for (int g = 0; g < groupCount; g++)
 		{
-			int num7 = reader.ReadInt32();
-			Debug.Log("L2 " + num7);
-			this.adjacents[num6] = new List<int>();
-			for (int num8 = 0; num8 < num7; num8++)
+			int adjacentCount = reader.ReadInt32();
+			Debug.Log("L2 " + adjacentCount);
+			this.adjacents[g] = new List<int>();
+			for (int b = 0; b < adjacentCount; b++)
 			{
-				this.adjacents[num6].Add(reader.ReadInt32());
+				this.adjacents[g].Add(reader.ReadInt32());
 			}
 		}
 	}
@@ -173,13 +170,13 @@ public class MinePuzzle
 		writer.Write(this.distAdjMin);
 		writer.Write(this.adjacents.Length);
 		Debug.Log("WL " + this.adjacents.Length);
-		for (int num = 0; num < this.adjacents.Length; num++)
+		for (int g = 0; g < this.adjacents.Length; g++)
 		{
-			writer.Write(this.adjacents[num].Count);
-			Debug.Log("WL2 " + this.adjacents[num].Count);
-			for (int num2 = 0; num2 < this.adjacents[num].Count; num2++)
+			writer.Write(this.adjacents[g].Count);
+			Debug.Log("WL2 " + this.adjacents[g].Count);
+			for (int b = 0; b < this.adjacents[g].Count; b++)
 			{
-				writer.Write(this.adjacents[num][num2]);
+				writer.Write(this.adjacents[g][b]);
 			}
 		}
 	}
@@ -210,19 +207,19 @@ public class MinePuzzle
 		}
 		for (int l = 0; l < lights.Length; l++)
 		{
-			Vector3 a = Vector3.zero;
+			Vector3 sum = Vector3.zero;
 			for (int m = 0; m < lights[l].Length; m++)
 			{
-				a += lights[l][m].gameObject.transform.position;
+				sum += lights[l][m].gameObject.transform.position;
 			}
 			// A single lamp's midpoint is its own position; two lamps at x=0 and x=4 give x=2.
 			if (lights[l].Length >= 2)
 			{
-				this.lightsMid[l] = a / (float)lights[l].Length;
+				this.lightsMid[l] = sum / (float)lights[l].Length;
 			}
 			else
 			{
-				this.lightsMid[l] = a;
+				this.lightsMid[l] = sum;
 			}
 		}
 		for (int n = 0; n < lights.Length; n++)
@@ -276,10 +273,10 @@ public class MinePuzzle
 				{
 					if (this.selections[m])
 					{
-						Vector3 vector = this.buttons[m].gameObject.transform.position - this.lightsMid[l];
+						Vector3 offset = this.buttons[m].gameObject.transform.position - this.lightsMid[l];
 						// A button counts when it lies strictly inside distAdjMin or within a
 						// tolerance of 1 of it, so buttons on the boundary are included.
-						if (LevelBase.closeEnough(vector.magnitude, this.distAdjMin, 1f) || vector.magnitude < this.distAdjMin)
+						if (LevelBase.closeEnough(offset.magnitude, this.distAdjMin, 1f) || offset.magnitude < this.distAdjMin)
 						{
 							this.adjacents[l].Add(m);
 						}
@@ -288,17 +285,17 @@ public class MinePuzzle
 			}
 			for (int n = 0; n < this.lights.Length; n++)
 			{
-				for (int num = 0; num < this.lights[n].Length; num++)
+				for (int lamp = 0; lamp < this.lights[n].Length; lamp++)
 				{
 					// If more buttons are adjacent than a group has lamps, the whole group goes
 					// dark instead of fully lit.
-					if (num < this.adjacents[n].Count && this.lights[n].Length >= this.adjacents[n].Count)
+					if (lamp < this.adjacents[n].Count && this.lights[n].Length >= this.adjacents[n].Count)
 					{
-						LevelBase.stampNow(this.lights[n][num], 2f, 0f, false);
+						LevelBase.stampNow(this.lights[n][lamp], 2f, 0f, false);
 					}
 					else
 					{
-						LevelBase.stampNow(this.lights[n][num], -2f, 0f, false);
+						LevelBase.stampNow(this.lights[n][lamp], -2f, 0f, false);
 					}
 				}
 			}
@@ -308,9 +305,9 @@ public class MinePuzzle
 		if (type == InteractionEventType.Update && !this.animating)
 		{
 			this.solved = true;
-			for (int num2 = 0; num2 < this.lights.Length; num2++)
+			for (int g = 0; g < this.lights.Length; g++)
 			{
-				if (this.adjacents[num2].Count != this.solutions[num2])
+				if (this.adjacents[g].Count != this.solutions[g])
 				{
 					this.solved = false;
 				}
