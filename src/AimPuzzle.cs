@@ -28,37 +28,34 @@ public class AimPuzzle
 	/// </summary>
 	public void load(BinaryReader reader)
 	{
-		int num = reader.ReadInt32();
-		int num2;
-		int num3;
-		int num4;
-		if (num != -1)
+		int rotatorCount = reader.ReadInt32();
+		if (rotatorCount != -1)
 		{
-			for (int i = 0; i < num; i++)
+			for (int i = 0; i < rotatorCount; i++)
 			{
 				this.rotators[i] = CameraControls.readElement(reader);
 			}
 		}
-		num2 = reader.ReadInt32();
-		if (num2 != -1)
+		int capsuleCount = reader.ReadInt32();
+		if (capsuleCount != -1)
 		{
-			for (int j = 0; j < num2; j++)
+			for (int j = 0; j < capsuleCount; j++)
 			{
 				this.capsules[j] = CameraControls.readElement(reader);
 			}
 		}
-		num3 = reader.ReadInt32();
-		if (num3 != -1)
+		int heightCount = reader.ReadInt32();
+		if (heightCount != -1)
 		{
-			for (int k = 0; k < num3; k++)
+			for (int k = 0; k < heightCount; k++)
 			{
 				this.capsulesHeight[k] = reader.ReadInt32();
 			}
 		}
-		num4 = reader.ReadInt32();
-		if (num4 != -1)
+		int focusCountLength = reader.ReadInt32();
+		if (focusCountLength != -1)
 		{
-			for (int l = 0; l < num4; l++)
+			for (int l = 0; l < focusCountLength; l++)
 			{
 				this.focusCount[l] = reader.ReadInt32();
 			}
@@ -156,10 +153,10 @@ public class AimPuzzle
 			{
 				if (this.rotators[j].focused)
 				{
-					float num = LevelBase.dragRotate(type, this.rotators[j], false, 1.8f, 10f);
+					float turned = LevelBase.dragRotate(type, this.rotators[j], false, 1.8f, 10f);
 					// Half of the drag rotation is applied as a state offset; marking animating
 					// keeps the solve check off during the turn.
-					LevelBase.stateOffset(this.rotators[j], num * 0.5f, true);
+					LevelBase.stateOffset(this.rotators[j], turned * 0.5f, true);
 				}
 			}
 			this.animating = true;
@@ -173,28 +170,28 @@ public class AimPuzzle
 			this.allPointedAtTwos = true;
 			for (int l = 0; l < this.rotators.Length; l++)
 			{
-				bool flag = false;
+				bool hitsHeightTwo = false;
 				for (int m = 0; m < this.capsules.Length; m++)
 				{
-					Vector3 normalized = Vector3.ProjectOnPlane(this.capsules[m].gameObject.transform.position - this.rotators[l].gameObject.transform.position, this.rotators[l].gameObject.transform.forward).normalized;
+					Vector3 toCapsule = Vector3.ProjectOnPlane(this.capsules[m].gameObject.transform.position - this.rotators[l].gameObject.transform.position, this.rotators[l].gameObject.transform.forward).normalized;
 					// A rotator points along its local negative right axis; a dot above 0.987
 					// means the direction to the capsule is within about 9 degrees of that.
-					float num = Vector3.Dot(normalized, -this.rotators[l].gameObject.transform.right);
-					Debug.DrawRay(this.rotators[l].gameObject.transform.position, normalized * 1.5f, Color.blue);
+					float alignment = Vector3.Dot(toCapsule, -this.rotators[l].gameObject.transform.right);
+					Debug.DrawRay(this.rotators[l].gameObject.transform.position, toCapsule * 1.5f, Color.blue);
 					Debug.DrawRay(this.rotators[l].gameObject.transform.position, -this.rotators[l].gameObject.transform.right * 1.5f, Color.magenta);
-					if (num > 0.987f)
+					if (alignment > 0.987f)
 					{
 						this.focusCount[m]++;
 						if (this.capsulesHeight[m] == 2)
 						{
-							flag = (flag | true);
+							hitsHeightTwo = (hitsHeightTwo | true);
 						}
 					}
 				}
 				// Every rotator must hit at least one height-2 capsule for this to stay true.
-				this.allPointedAtTwos &= flag;
+				this.allPointedAtTwos &= hitsHeightTwo;
 			}
-			bool flag2 = false;
+			bool anyHeightTwo = false;
 			for (int n = 0; n < this.capsules.Length; n++)
 			{
 				// The capsule state target is hits over height, so a height-2 capsule with one hit
@@ -202,24 +199,24 @@ public class AimPuzzle
 				LevelBase.stateTowards(this.capsules[n], (float)this.focusCount[n] / (float)this.capsulesHeight[n], 1f, true, false);
 				if (this.capsulesHeight[n] == 2)
 				{
-					flag2 = true;
+					anyHeightTwo = true;
 				}
 			}
 			// With no height-2 capsules at all, the condition holds trivially.
-			this.allPointedAtTwos = (this.allPointedAtTwos || !flag2);
+			this.allPointedAtTwos = (this.allPointedAtTwos || !anyHeightTwo);
 			if (!this.animating)
 			{
-				bool flag3 = true;
-				for (int num2 = 0; num2 < this.capsules.Length; num2++)
+				bool allFilled = true;
+				for (int c = 0; c < this.capsules.Length; c++)
 				{
 					// Solved needs every capsule committed to at least 0.95, so all capsules must
 					// be fully aimed at.
-					if (this.capsules[num2].commited < 0.95f)
+					if (this.capsules[c].commited < 0.95f)
 					{
-						flag3 = false;
+						allFilled = false;
 					}
 				}
-				if (flag3 && !this.solved)
+				if (allFilled && !this.solved)
 				{
 					this.solved = true;
 				}
