@@ -31,9 +31,9 @@ public class GridInputPuzzle
 	public void load(BinaryReader reader)
 	{
 		usable = reader.ReadBoolean();
-		int num = reader.ReadInt32();
-		int num2 = reader.ReadInt32();
-		if (num != -1 && num2 != -1)
+		int buttonRows = reader.ReadInt32();
+		int buttonColumns = reader.ReadInt32();
+		if (buttonRows != -1 && buttonColumns != -1)
 		{
 			for (int i = 0; i < buttons.GetLength(0); i++)
 			{
@@ -46,9 +46,9 @@ public class GridInputPuzzle
 		width = reader.ReadInt32();
 		height = reader.ReadInt32();
     // A -1 pair marks an array that was null at save time, in which case no cells follow.
-    int num3 = reader.ReadInt32();
-    int num4 = reader.ReadInt32();
-		if (num3 != -1 && num4 != -1)
+    int pressedRows = reader.ReadInt32();
+    int pressedColumns = reader.ReadInt32();
+		if (pressedRows != -1 && pressedColumns != -1)
 		{
 			for (int k = 0; k < buttonPressed.GetLength(0); k++)
 			{
@@ -116,14 +116,13 @@ public class GridInputPuzzle
 		// Arrays are indexed [row, column], so width is dimension 1 and height is dimension 0.
 		width = buttons.GetLength(1);
 		height = buttons.GetLength(0);
-		Element[,] array = this.buttons;
-		int upperBound = array.GetUpperBound(0);
-		int upperBound2 = array.GetUpperBound(1);
-		for (int i = array.GetLowerBound(0); i <= upperBound; i++)
+		int lastRow = buttons.GetUpperBound(0);
+		int lastColumn = buttons.GetUpperBound(1);
+		for (int i = buttons.GetLowerBound(0); i <= lastRow; i++)
 		{
-			for (int j = array.GetLowerBound(1); j <= upperBound2; j++)
+			for (int j = buttons.GetLowerBound(1); j <= lastColumn; j++)
 			{
-				array[i, j].animateMaterialTo = 1f;
+				buttons[i, j].animateMaterialTo = 1f;
 			}
 		}
 		buttonPressed = new bool[height, width];
@@ -152,7 +151,7 @@ public class GridInputPuzzle
 		{
 			return;
 		}
-		bool flag = false;
+		bool toggled = false;
 		for (int i = 0; i < width; i++)
 		{
 			for (int j = 0; j < height; j++)
@@ -162,22 +161,22 @@ public class GridInputPuzzle
 					if (!buttonPressed[j, i])
 					{
 						// Positive speed animates toward pressed, negative back toward released.
-						LevelBase.stampNow(buttons[j, i], 5f, 0f, false);
+						LevelBase.stampNow(buttons[j, i], buttonAnimationSpeed, 0f, false);
 						buttonPressed[j, i] = true;
-						flag = true;
+						toggled = true;
 					}
 					else
 					{
-						LevelBase.stampNow(buttons[j, i], -5f, 0f, false);
+						LevelBase.stampNow(buttons[j, i], -buttonAnimationSpeed, 0f, false);
 						buttonPressed[j, i] = false;
-						flag = true;
+						toggled = true;
 					}
 				}
 			}
 		}
 		// The solved flag is recomputed only after a real toggle; once solved, the early return
 		// freezes the grid.
-		if (flag)
+		if (toggled)
 		{
 			updateSolved();
 		}
@@ -189,14 +188,13 @@ public class GridInputPuzzle
 	/// </summary>
 	public bool IsSolved()
 	{
-		Element[,] array = buttons;
-		int upperBound = array.GetUpperBound(0);
-		int upperBound2 = array.GetUpperBound(1);
-		for (int i = array.GetLowerBound(0); i <= upperBound; i++)
+		int lastRow = buttons.GetUpperBound(0);
+		int lastColumn = buttons.GetUpperBound(1);
+		for (int i = buttons.GetLowerBound(0); i <= lastRow; i++)
 		{
-			for (int j = array.GetLowerBound(1); j <= upperBound2; j++)
+			for (int j = buttons.GetLowerBound(1); j <= lastColumn; j++)
 			{
-				if (LevelBase.isAnimating(array[i, j]))
+				if (LevelBase.isAnimating(buttons[i, j]))
 				{
 					return false;
 				}
