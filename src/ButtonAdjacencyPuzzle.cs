@@ -20,19 +20,19 @@ public class ButtonAdjacencyPuzzle
 
 	public void load(BinaryReader reader)
 	{
-		int num = reader.ReadInt32();
-		if (num != -1)
+		int buttonCount = reader.ReadInt32();
+		if (buttonCount != -1)
 		{
 			// Writes into the existing buttons array, so the saved count must not exceed its
 			// length.
-			for (int i = 0; i < num; i++)
+			for (int i = 0; i < buttonCount; i++)
 			{
 				this.buttons[i] = CameraControls.readElement(reader);
 			}
 		}
 		this.resetBtn = CameraControls.readElement(reader);
-		int num2 = reader.ReadInt32();
-		if (num2 != -1)
+		int adjacentsCount = reader.ReadInt32();
+		if (adjacentsCount != -1)
 		{
 			// Reads back only the inner values; the jagged shape must already exist from
 			// registerSolution, and the count read above is not used to size it.
@@ -44,10 +44,10 @@ public class ButtonAdjacencyPuzzle
 				}
 			}
 		}
-		int num3 = reader.ReadInt32();
-		if (num3 != -1)
+		int selectionCount = reader.ReadInt32();
+		if (selectionCount != -1)
 		{
-			for (int l = 0; l < num3; l++)
+			for (int l = 0; l < selectionCount; l++)
 			{
 				this.selections[l] = reader.ReadBoolean();
 			}
