@@ -10,7 +10,7 @@ public class TetrisPuzzle
 {
   #region variables
 
-  private Hotspot[] hotspots5; //hotspots used for rotating shapes to fit in the puzzle 
+  private Hotspot[] rotationHotspots; //hotspots used for rotating shapes to fit in the puzzle 
 
   private Element[][] colliders; //the colliders for the bricks that do collision checks
 
@@ -242,7 +242,7 @@ public class TetrisPuzzle
     // Every brick starts at hotspot 0, matching the unrotated layout of its points.
     hotspotLast = new int[bricks.Length];
 
-    hotspots5 = LevelBase.regularHotspots(4);
+    rotationHotspots = LevelBase.regularHotspots(4);
 
     for (int i = 0; i < bricks.Length; ++i)
     {
@@ -294,18 +294,18 @@ public class TetrisPuzzle
             bool collision = false;
             for(int k = 0;k < colliders[i].Length;k++)
             {
-              BoxCollider g = colliders[i][k].gameObject.GetComponent<BoxCollider>();
-              Vector3 center = g.bounds.center;
-              Quaternion rot = g.transform.rotation;
+              BoxCollider box = colliders[i][k].gameObject.GetComponent<BoxCollider>();
+              Vector3 center = box.bounds.center;
+              Quaternion rot = box.transform.rotation;
               // The half extents are scaled by 50 so the box covers the collider's world size.
               // That result depends on the prefab scale.
-              var cols = Physics.OverlapBox(center, g.size * 50f, rot);
-              foreach (var col in cols)
+              var hits = Physics.OverlapBox(center, box.size * 50f, rot);
+              foreach (var hit in hits)
               {
-                foreach (var item in bricks)
+                foreach (var other in bricks)
                 {
                   // Any overlap counts as a hit, except an overlap with this brick's own object.
-                  if (item.gameObject != bricks[i].gameObject && col.gameObject == item.gameObject)
+                  if (other.gameObject != bricks[i].gameObject && hit.gameObject == other.gameObject)
                     collision = true;
                 }
               }
@@ -377,15 +377,15 @@ public class TetrisPuzzle
             if (nodeEmpty(iNeighbour, jNeighbour))
             {
               //get the local x or y of the element and the neighbour node
-              Vector3 test = bricks[i].gameObject.transform.localPosition;
-              Vector3 grid = this.grid[iNeighbour, jNeighbour].gameObject.transform.localPosition;
+              Vector3 brickLocal = bricks[i].gameObject.transform.localPosition;
+              Vector3 nodeLocal = this.grid[iNeighbour, jNeighbour].gameObject.transform.localPosition;
               float velocity = 0.0f;
 
               //calculate the horizontal or vertical x or y distance and then set the manhattan distance
-              float x = Mathf.Abs(grid.y - test.y);
+              float yOffset = Mathf.Abs(nodeLocal.y - brickLocal.y);
               // Local y and z are the puzzle plane axes. The larger offset picks which mouse axis
               // drives the move; the factor 6 scales mouse delta to distance.
-              if(Mathf.Abs(grid.z - test.z) > x)
+              if(Mathf.Abs(nodeLocal.z - brickLocal.z) > yOffset)
               {
                 velocity = -CameraControls.differenceFrame.y * 6;
               }
@@ -438,12 +438,12 @@ public class TetrisPuzzle
         if(!bricks[i].focused && points[i].Length > 1)
         {
           //get the index of the hotspot that is nearest to the current lerped rotation
-          int index = LevelBase.pickHotspotIndex(bricks[i], hotspots5);
+          int index = LevelBase.pickHotspotIndex(bricks[i], rotationHotspots);
           //if the hotspot is valid, not obstructed, and not already in process 
-          if(isHotspotIndexValid(i, index - hotspotLast[i], hotspots5))
+          if(isHotspotIndexValid(i, index - hotspotLast[i], rotationHotspots))
           {
             //when the ideal hotspot state is reached, shift the array of points to align with the new orientation
-            if(LevelBase.selectedHotspot(bricks[i],hotspots5) == index && hotspotLast[i] != index)
+            if(LevelBase.selectedHotspot(bricks[i],rotationHotspots) == index && hotspotLast[i] != index)
             {
               // The logical points rotate only once the brick has settled exactly on the new
               // hotspot. Until then the old layout is used for blocking and solving.
@@ -453,14 +453,14 @@ public class TetrisPuzzle
             }
 
             //the brick is moved towards the nearest hotspot state, and points array is updated when state is reached
-            LevelBase.moveTowardsHotspot(bricks[i], hotspots5[index], LevelTime.deltaTime);
+            LevelBase.moveTowardsHotspot(bricks[i], rotationHotspots[index], LevelTime.deltaTime);
           }
           //if the hotspot is not valid, set the state to reset to the last valid hotspot state
           else
           {
             // If the target orientation would leave the grid or overlap another brick, the brick
             // snaps back to its last accepted hotspot.
-            LevelBase.stateSet(bricks[i], hotspots5[hotspotLast[i]].position, true);
+            LevelBase.stateSet(bricks[i], rotationHotspots[hotspotLast[i]].position, true);
           }
         }
 
@@ -496,7 +496,7 @@ public class TetrisPuzzle
       //if all the animated elements reach their solved state, solve the puzzle and open the exit
       if(animating == false)
       {
-        int isSat = 0;
+        int coveredCount = 0;
         solved = false;
         // Counts distinct solution points that are covered by at least one brick point.
         for(int i = 0; i < solutions.Length;i++)
@@ -513,9 +513,9 @@ public class TetrisPuzzle
             }
           }
           if (covered)
-            isSat += 1;
+            coveredCount += 1;
         }
-        if (isSat == solutions.Length)
+        if (coveredCount == solutions.Length)
         {
           solved = true;
         }        
@@ -572,14 +572,14 @@ public class TetrisPuzzle
     //for each adjusted point in the hotspots
     for (int i = 0; i < adjustedPoints.Length; i++)
     {
-      bool b1 = LevelBase.closeEnough(adjustedPoints[i].x, start.x);
-      bool b2 = LevelBase.closeEnough(adjustedPoints[i].x, end.x);
-      bool b3 = LevelBase.closeEnough(adjustedPoints[i].y, start.y);
-      bool b4 = LevelBase.closeEnough(adjustedPoints[i].y, end.y);
+      bool onStartX = LevelBase.closeEnough(adjustedPoints[i].x, start.x);
+      bool onEndX = LevelBase.closeEnough(adjustedPoints[i].x, end.x);
+      bool onStartY = LevelBase.closeEnough(adjustedPoints[i].y, start.y);
+      bool onEndY = LevelBase.closeEnough(adjustedPoints[i].y, end.y);
       
       //verify that the adjusted points are inside the playing area
-      if ((adjustedPoints[i].x < start.x || adjustedPoints[i].x > end.x) && (!b1 && !b2) 
-          || (adjustedPoints[i].y < start.y || adjustedPoints[i].y > end.y) && (!b3 && !b4))
+      if ((adjustedPoints[i].x < start.x || adjustedPoints[i].x > end.x) && (!onStartX && !onEndX) 
+          || (adjustedPoints[i].y < start.y || adjustedPoints[i].y > end.y) && (!onStartY && !onEndY))
       {
         //it is no valid and return false
         return false;
@@ -760,13 +760,13 @@ public class TetrisPuzzle
   /// nearests the index of the node.
   /// </summary>
   /// <param name="p">P.</param>
-  /// <param name="k">The col.</param>
-  /// <param name="l">The index.</param>
-  private void nearestNodeIndex(Vector3 p, out int k, out int l)
+  /// <param name="row">The row.</param>
+  /// <param name="column">The column.</param>
+  private void nearestNodeIndex(Vector3 p, out int row, out int column)
   {    
     Vector3 direction;    
     float distance = float.MaxValue;
-    k = l = -1;
+    row = column = -1;
     //iterate through all the puzzle nodes
     for (int i = 0; i < grid.GetLength(0); i++)
     {
@@ -779,8 +779,8 @@ public class TetrisPuzzle
         if (direction.sqrMagnitude < distance)
         {
           //update the optimized node
-          k = i;
-          l = j;
+          row = i;
+          column = j;
           distance = direction.sqrMagnitude;
         }
       }
