@@ -7,24 +7,24 @@ public class ColorToggleExt : MonoBehaviour
 	public Color NormalColor;
 	private void Start()
 	{
-		UnityEngine.UI.Image component = transform.gameObject.GetComponent<UnityEngine.UI.Image>();
-		if (component != null)
+		UnityEngine.UI.Image image = transform.gameObject.GetComponent<UnityEngine.UI.Image>();
+		if (image != null)
 		{
-			component.color = NormalColor;
+			image.color = NormalColor;
 		}
 	}
 	private void Update()
 	{
-		UnityEngine.UI.Toggle component = transform.gameObject.GetComponent<UnityEngine.UI.Toggle>();
-		UnityEngine.UI.Image component2 = transform.gameObject.GetComponent<UnityEngine.UI.Image>();
-		if (component != null && component2 != null)
+		UnityEngine.UI.Toggle toggle = transform.gameObject.GetComponent<UnityEngine.UI.Toggle>();
+		UnityEngine.UI.Image image = transform.gameObject.GetComponent<UnityEngine.UI.Image>();
+		if (toggle != null && image != null)
 		{
-			if (component.isOn)
+			if (toggle.isOn)
 			{
-				component2.color = PressedColor;
+				image.color = PressedColor;
 				return;
 			}
-			component2.color = NormalColor;
+			image.color = NormalColor;
 		}
 	}
 }
@@ -229,54 +229,54 @@ public class GeometryDecal : MonoBehaviour
 {
 	private static bool InsideTriangleIgnoreY(Vector3 A, Vector3 B, Vector3 C, Vector3 P)
 	{
-		float num = C.x - B.x;
-		float num2 = C.z - B.z;
-		float num3 = A.x - C.x;
-		float num4 = A.z - C.z;
-		float num5 = B.x - A.x;
-		float num6 = B.z - A.z;
-		float num7 = P.x - A.x;
-		float num8 = P.z - A.z;
-		float num9 = P.x - B.x;
-		float num10 = P.z - B.z;
-		float num11 = P.x - C.x;
-		float num12 = P.z - C.z;
-		float num13 = num * num10 - num2 * num9;
-		float num14 = num5 * num8 - num6 * num7;
-		float num15 = num3 * num12 - num4 * num11;
-		return num13 >= 0f && num15 >= 0f && num14 >= 0f;
+		float bcX = C.x - B.x;
+		float bcZ = C.z - B.z;
+		float caX = A.x - C.x;
+		float caZ = A.z - C.z;
+		float abX = B.x - A.x;
+		float abZ = B.z - A.z;
+		float apX = P.x - A.x;
+		float apZ = P.z - A.z;
+		float bpX = P.x - B.x;
+		float bpZ = P.z - B.z;
+		float cpX = P.x - C.x;
+		float cpZ = P.z - C.z;
+		float crossBC = bcX * bpZ - bcZ * bpX;
+		float crossAB = abX * apZ - abZ * apX;
+		float crossCA = caX * cpZ - caZ * cpX;
+		return crossBC >= 0f && crossCA >= 0f && crossAB >= 0f;
 	}
 	private static float DotIgnoreY(Vector3 A, Vector3 B)
 	{
 		return A.x * B.x + A.z * B.z;
 	}
-	private static bool LineIntersectionIgnoreY(Vector3 p0, Vector3 p1, Vector3 p2, Vector3 p3, out Vector3 i)
+	private static bool LineIntersectionIgnoreY(Vector3 p0, Vector3 p1, Vector3 p2, Vector3 p3, out Vector3 intersection)
 	{
-		float num = p1.x - p0.x;
-		float num2 = p1.z - p0.z;
-		float num3 = p1.y - p0.y;
-		float num4 = p3.x - p2.x;
-		float num5 = p3.z - p2.z;
-		float num6 = (-num2 * (p0.x - p2.x) + num * (p0.z - p2.z)) / (-num4 * num2 + num * num5);
-		float num7 = (num4 * (p0.z - p2.z) - num5 * (p0.x - p2.x)) / (-num4 * num2 + num * num5);
-		if (num6 >= 0f && num6 <= 1f && num7 >= 0f && num7 <= 1f)
+		float seg1X = p1.x - p0.x;
+		float seg1Z = p1.z - p0.z;
+		float seg1Y = p1.y - p0.y;
+		float seg2X = p3.x - p2.x;
+		float seg2Z = p3.z - p2.z;
+		float s = (-seg1Z * (p0.x - p2.x) + seg1X * (p0.z - p2.z)) / (-seg2X * seg1Z + seg1X * seg2Z);
+		float t = (seg2X * (p0.z - p2.z) - seg2Z * (p0.x - p2.x)) / (-seg2X * seg1Z + seg1X * seg2Z);
+		if (s >= 0f && s <= 1f && t >= 0f && t <= 1f)
 		{
-			i = new Vector3(p0.x + num7 * num, p0.y + num7 * num3, p0.z + num7 * num2);
+			intersection = new Vector3(p0.x + t * seg1X, p0.y + t * seg1Y, p0.z + t * seg1Z);
 			return true;
 		}
-		i = Vector3.zero;
+		intersection = Vector3.zero;
 		return false;
 	}
 	private static Vector3 pointOnAPlaneWithSampledY(Vector3 point, Plane plane)
 	{
-		float num = -(plane.normal.z * point.z + plane.distance + plane.normal.x * point.x) / plane.normal.y;
-		return new Vector3(point.x, num, point.z);
+		float y = -(plane.normal.z * point.z + plane.distance + plane.normal.x * point.x) / plane.normal.y;
+		return new Vector3(point.x, y, point.z);
 	}
 	private static void constructDecal(GameObject decalContainer, GameObject[] objects)
 	{
 		Bounds bounds = new Bounds(Vector3.zero, Vector3.one);
-		int num = 0;
-		Vector3[] array = new Vector3[]
+		int vertexCount = 0;
+		Vector3[] squareCorners = new Vector3[]
 		{
 			new Vector3(-0.5f, -0.5f, -0.5f),
 			new Vector3(-0.5f, -0.5f, 0.5f),
@@ -291,148 +291,148 @@ public class GeometryDecal : MonoBehaviour
 				Vector3[] vertices = sharedMesh.vertices;
 				Vector3[] normals = sharedMesh.normals;
 				int[] triangles = sharedMesh.triangles;
-				Matrix4x4 matrix4x = decalContainer.transform.worldToLocalMatrix * gameObject.transform.localToWorldMatrix;
+				Matrix4x4 toDecalSpace = decalContainer.transform.worldToLocalMatrix * gameObject.transform.localToWorldMatrix;
 				for (int j = 0; j < triangles.Length; j += 3)
 				{
-					Vector3[] array2 = new Vector3[]
+					Vector3[] triangle = new Vector3[]
 					{
-						matrix4x.MultiplyPoint3x4(vertices[triangles[j]]),
-						matrix4x.MultiplyPoint3x4(vertices[triangles[j + 1]]),
-						matrix4x.MultiplyPoint3x4(vertices[triangles[j + 2]])
+						toDecalSpace.MultiplyPoint3x4(vertices[triangles[j]]),
+						toDecalSpace.MultiplyPoint3x4(vertices[triangles[j + 1]]),
+						toDecalSpace.MultiplyPoint3x4(vertices[triangles[j + 2]])
 					};
-					Vector3[] array3 = new Vector3[]
+					Vector3[] triangleNormals = new Vector3[]
 					{
-						matrix4x.MultiplyVector(normals[triangles[j]]),
-						matrix4x.MultiplyVector(normals[triangles[j + 1]]),
-						matrix4x.MultiplyVector(normals[triangles[j + 2]])
+						toDecalSpace.MultiplyVector(normals[triangles[j]]),
+						toDecalSpace.MultiplyVector(normals[triangles[j + 1]]),
+						toDecalSpace.MultiplyVector(normals[triangles[j + 2]])
 					};
-					if (bounds.Contains(array2[0]) && bounds.Contains(array2[1]) && bounds.Contains(array2[2]))
+					if (bounds.Contains(triangle[0]) && bounds.Contains(triangle[1]) && bounds.Contains(triangle[2]))
 					{
-						GeometryDecal.decalVertices[num] = array2[0] + array3[0] * 0f;
-						GeometryDecal.decalVertices[num + 1] = array2[1] + array3[1] * 0f;
-						GeometryDecal.decalVertices[num + 2] = array2[2] + array3[2] * 0f;
-						GeometryDecal.decalUvs[num].x = array2[0].x + 0.5f;
-						GeometryDecal.decalUvs[num].y = array2[0].z + 0.5f;
-						GeometryDecal.decalUvs[num + 1].x = array2[1].x + 0.5f;
-						GeometryDecal.decalUvs[num + 1].y = array2[1].z + 0.5f;
-						GeometryDecal.decalUvs[num + 2].x = array2[2].x + 0.5f;
-						GeometryDecal.decalUvs[num + 2].y = array2[2].z + 0.5f;
-						GeometryDecal.decalTriangles[num] = num;
-						GeometryDecal.decalTriangles[num + 1] = num + 1;
-						GeometryDecal.decalTriangles[num + 2] = num + 2;
-						num += 3;
+						GeometryDecal.decalVertices[vertexCount] = triangle[0] + triangleNormals[0] * 0f;
+						GeometryDecal.decalVertices[vertexCount + 1] = triangle[1] + triangleNormals[1] * 0f;
+						GeometryDecal.decalVertices[vertexCount + 2] = triangle[2] + triangleNormals[2] * 0f;
+						GeometryDecal.decalUvs[vertexCount].x = triangle[0].x + 0.5f;
+						GeometryDecal.decalUvs[vertexCount].y = triangle[0].z + 0.5f;
+						GeometryDecal.decalUvs[vertexCount + 1].x = triangle[1].x + 0.5f;
+						GeometryDecal.decalUvs[vertexCount + 1].y = triangle[1].z + 0.5f;
+						GeometryDecal.decalUvs[vertexCount + 2].x = triangle[2].x + 0.5f;
+						GeometryDecal.decalUvs[vertexCount + 2].y = triangle[2].z + 0.5f;
+						GeometryDecal.decalTriangles[vertexCount] = vertexCount;
+						GeometryDecal.decalTriangles[vertexCount + 1] = vertexCount + 1;
+						GeometryDecal.decalTriangles[vertexCount + 2] = vertexCount + 2;
+						vertexCount += 3;
 					}
-					else if (!(array2[0].y < -0.5f) && !(array2[1].y < -0.5f) && !(array2[2].y < -0.5f) && !(array2[0].y > 0.5f) && !(array2[1].y > 0.5f) && !(array2[2].y > 0.5f))
+					else if (!(triangle[0].y < -0.5f) && !(triangle[1].y < -0.5f) && !(triangle[2].y < -0.5f) && !(triangle[0].y > 0.5f) && !(triangle[1].y > 0.5f) && !(triangle[2].y > 0.5f))
 					{
-						int num2 = 0;
-						Plane plane = new Plane(array2[0], array2[1], array2[2]);
+						int croppedCount = 0;
+						Plane plane = new Plane(triangle[0], triangle[1], triangle[2]);
 						for (int k = 0; k < 4; k++)
 						{
-							if (GeometryDecal.InsideTriangleIgnoreY(array2[0], array2[2], array2[1], array[k]))
+							if (GeometryDecal.InsideTriangleIgnoreY(triangle[0], triangle[2], triangle[1], squareCorners[k]))
 							{
-								GeometryDecal.cropped[num2++] = GeometryDecal.pointOnAPlaneWithSampledY(array[k], plane);
+								GeometryDecal.cropped[croppedCount++] = GeometryDecal.pointOnAPlaneWithSampledY(squareCorners[k], plane);
 							}
 						}
-						if (num2 < 4)
+						if (croppedCount < 4)
 						{
 							for (int l = 0; l < 3; l++)
 							{
-								Vector3 vector = array2[l];
-								Vector3 vector2 = array2[(l + 1) % 3];
-								Vector3 lhs = vector2 - vector;
-								if (bounds.Contains(vector))
+								Vector3 edgeStart = triangle[l];
+								Vector3 edgeEnd = triangle[(l + 1) % 3];
+								Vector3 edge = edgeEnd - edgeStart;
+								if (bounds.Contains(edgeStart))
 								{
-									GeometryDecal.cropped[num2++] = vector;
+									GeometryDecal.cropped[croppedCount++] = edgeStart;
 								}
-								int num3 = 0;
-								Vector3 v = Vector3.zero;
+								int edgeHits = 0;
+								Vector3 hit = Vector3.zero;
 								for (int m = 0; m < 4; m++)
 								{
-									Vector3 vector3 = array[m];
-									Vector3 vector4 = array[(m + 1) % 4];
-									if (GeometryDecal.LineIntersectionIgnoreY(vector, vector2, vector3, vector4, out v))
+									Vector3 squareEdgeStart = squareCorners[m];
+									Vector3 squareEdgeEnd = squareCorners[(m + 1) % 4];
+									if (GeometryDecal.LineIntersectionIgnoreY(edgeStart, edgeEnd, squareEdgeStart, squareEdgeEnd, out hit))
 									{
-										if (num3 == 0)
+										if (edgeHits == 0)
 										{
-											GeometryDecal.cropped[num2++] = v;
-											num3++;
+											GeometryDecal.cropped[croppedCount++] = hit;
+											edgeHits++;
 										}
 										else
 										{
-											Vector3 lhs2 = GeometryDecal.cropped[num2 - 1] - vector;
-											Vector3 rhs = v - vector;
-											if (GeometryDecal.DotIgnoreY(lhs, lhs2) < GeometryDecal.DotIgnoreY(lhs, rhs))
+											Vector3 toLastCropped = GeometryDecal.cropped[croppedCount - 1] - edgeStart;
+											Vector3 toHit = hit - edgeStart;
+											if (GeometryDecal.DotIgnoreY(edge, toLastCropped) < GeometryDecal.DotIgnoreY(edge, toHit))
 											{
-												GeometryDecal.cropped[num2++] = v;
+												GeometryDecal.cropped[croppedCount++] = hit;
 											}
 											else
 											{
-												Vector3 vector5 = GeometryDecal.cropped[num2 - 1];
-												GeometryDecal.cropped[num2 - 1] = v;
-												GeometryDecal.cropped[num2++] = vector5;
+												Vector3 lastCropped = GeometryDecal.cropped[croppedCount - 1];
+												GeometryDecal.cropped[croppedCount - 1] = hit;
+												GeometryDecal.cropped[croppedCount++] = lastCropped;
 											}
-											num3++;
+											edgeHits++;
 										}
 									}
 								}
 							}
 						}
-						Vector3 b = Vector3.zero;
-						for (int n = 0; n < num2; n++)
+						Vector3 center = Vector3.zero;
+						for (int n = 0; n < croppedCount; n++)
 						{
-							b += GeometryDecal.cropped[n];
+							center += GeometryDecal.cropped[n];
 						}
-						b /= (float)num2;
-						for (int num4 = 0; num4 < num2; num4++)
+						center /= (float)croppedCount;
+						for (int n = 0; n < croppedCount; n++)
 						{
-							GeometryDecal.scores[num4] = Mathf.Atan2(GeometryDecal.cropped[num4].x - b.x, GeometryDecal.cropped[num4].z - b.z);
+							GeometryDecal.scores[n] = Mathf.Atan2(GeometryDecal.cropped[n].x - center.x, GeometryDecal.cropped[n].z - center.z);
 						}
-						for (int num5 = 1; num5 < num2; num5++)
+						for (int p = 1; p < croppedCount; p++)
 						{
-							for (int num6 = num5; num6 > 0 && GeometryDecal.scores[num6] < GeometryDecal.scores[num6 - 1]; num6--)
+							for (int q = p; q > 0 && GeometryDecal.scores[q] < GeometryDecal.scores[q - 1]; q--)
 							{
-								float num7 = GeometryDecal.scores[num6 - 1];
-								GeometryDecal.scores[num6 - 1] = GeometryDecal.scores[num6];
-								GeometryDecal.scores[num6] = num7;
-								Vector3 vector6 = GeometryDecal.cropped[num6 - 1];
-								GeometryDecal.cropped[num6 - 1] = GeometryDecal.cropped[num6];
-								GeometryDecal.cropped[num6] = vector6;
+								float swapScore = GeometryDecal.scores[q - 1];
+								GeometryDecal.scores[q - 1] = GeometryDecal.scores[q];
+								GeometryDecal.scores[q] = swapScore;
+								Vector3 swapPoint = GeometryDecal.cropped[q - 1];
+								GeometryDecal.cropped[q - 1] = GeometryDecal.cropped[q];
+								GeometryDecal.cropped[q] = swapPoint;
 							}
 						}
-						if (num2 >= 3)
+						if (croppedCount >= 3)
 						{
-							for (int num8 = 0; num8 < num2 - 2; num8++)
+							for (int f = 0; f < croppedCount - 2; f++)
 							{
-								GeometryDecal.decalVertices[num] = GeometryDecal.cropped[num8] + plane.normal * 0f;
-								GeometryDecal.decalVertices[num + 1] = GeometryDecal.cropped[num8 + 1] + plane.normal * 0f;
-								GeometryDecal.decalVertices[num + 2] = GeometryDecal.cropped[num2 - 1] + plane.normal * 0f;
-								GeometryDecal.decalUvs[num].x = GeometryDecal.decalVertices[num].x + 0.5f;
-								GeometryDecal.decalUvs[num].y = GeometryDecal.decalVertices[num].z + 0.5f;
-								GeometryDecal.decalUvs[num + 1].x = GeometryDecal.decalVertices[num + 1].x + 0.5f;
-								GeometryDecal.decalUvs[num + 1].y = GeometryDecal.decalVertices[num + 1].z + 0.5f;
-								GeometryDecal.decalUvs[num + 2].x = GeometryDecal.decalVertices[num + 2].x + 0.5f;
-								GeometryDecal.decalUvs[num + 2].y = GeometryDecal.decalVertices[num + 2].z + 0.5f;
-								GeometryDecal.decalTriangles[num] = num;
-								GeometryDecal.decalTriangles[num + 1] = num + 1;
-								GeometryDecal.decalTriangles[num + 2] = num + 2;
-								num += 3;
+								GeometryDecal.decalVertices[vertexCount] = GeometryDecal.cropped[f] + plane.normal * 0f;
+								GeometryDecal.decalVertices[vertexCount + 1] = GeometryDecal.cropped[f + 1] + plane.normal * 0f;
+								GeometryDecal.decalVertices[vertexCount + 2] = GeometryDecal.cropped[croppedCount - 1] + plane.normal * 0f;
+								GeometryDecal.decalUvs[vertexCount].x = GeometryDecal.decalVertices[vertexCount].x + 0.5f;
+								GeometryDecal.decalUvs[vertexCount].y = GeometryDecal.decalVertices[vertexCount].z + 0.5f;
+								GeometryDecal.decalUvs[vertexCount + 1].x = GeometryDecal.decalVertices[vertexCount + 1].x + 0.5f;
+								GeometryDecal.decalUvs[vertexCount + 1].y = GeometryDecal.decalVertices[vertexCount + 1].z + 0.5f;
+								GeometryDecal.decalUvs[vertexCount + 2].x = GeometryDecal.decalVertices[vertexCount + 2].x + 0.5f;
+								GeometryDecal.decalUvs[vertexCount + 2].y = GeometryDecal.decalVertices[vertexCount + 2].z + 0.5f;
+								GeometryDecal.decalTriangles[vertexCount] = vertexCount;
+								GeometryDecal.decalTriangles[vertexCount + 1] = vertexCount + 1;
+								GeometryDecal.decalTriangles[vertexCount + 2] = vertexCount + 2;
+								vertexCount += 3;
 							}
 						}
 					}
 				}
 			}
 		}
-		Vector3[] array4 = new Vector3[num];
-		Array.Copy(GeometryDecal.decalVertices, array4, num);
-		Vector2[] array5 = new Vector2[num];
-		Array.Copy(GeometryDecal.decalUvs, array5, num);
-		int[] array6 = new int[num];
-		Array.Copy(GeometryDecal.decalTriangles, array6, num);
+		Vector3[] meshVertices = new Vector3[vertexCount];
+		Array.Copy(GeometryDecal.decalVertices, meshVertices, vertexCount);
+		Vector2[] meshUvs = new Vector2[vertexCount];
+		Array.Copy(GeometryDecal.decalUvs, meshUvs, vertexCount);
+		int[] meshTriangles = new int[vertexCount];
+		Array.Copy(GeometryDecal.decalTriangles, meshTriangles, vertexCount);
 		Mesh mesh = decalContainer.GetComponent<MeshFilter>().mesh;
 		mesh.Clear();
-		mesh.vertices = array4;
-		mesh.uv = array5;
-		mesh.triangles = array6;
+		mesh.vertices = meshVertices;
+		mesh.uv = meshUvs;
+		mesh.triangles = meshTriangles;
 		mesh.RecalculateNormals();
 	}
 	private void Update()
@@ -441,24 +441,24 @@ public class GeometryDecal : MonoBehaviour
 		{
 			return;
 		}
-		GameObject[] array = GeometryDecal.collectObjects(base.transform.position, base.transform.lossyScale.magnitude * 0.5f);
-		GeometryDecal.constructDecal(base.gameObject, array);
+		GameObject[] targets = GeometryDecal.collectObjects(base.transform.position, base.transform.lossyScale.magnitude * 0.5f);
+		GeometryDecal.constructDecal(base.gameObject, targets);
 		this.lastPosition = base.transform.position;
 		this.lastRotation = base.transform.rotation;
 		this.lastLocalScale = base.transform.localScale;
 	}
 	private static GameObject[] collectObjects(Vector3 position, float radius)
 	{
-		Collider[] array = Physics.OverlapSphere(position, radius);
+		Collider[] colliders = Physics.OverlapSphere(position, radius);
 		GeometryDecal.collectionMarker += 1u;
 		List<GameObject> list = new List<GameObject>();
-		for (int i = 0; i < array.Length; i++)
+		for (int i = 0; i < colliders.Length; i++)
 		{
-			DecalTarget component = array[i].gameObject.GetComponent<DecalTarget>();
-			if (component != null && component.collectionAlgorithmMarker != GeometryDecal.collectionMarker)
+			DecalTarget target = colliders[i].gameObject.GetComponent<DecalTarget>();
+			if (target != null && target.collectionAlgorithmMarker != GeometryDecal.collectionMarker)
 			{
-				component.collectionAlgorithmMarker = GeometryDecal.collectionMarker;
-				list.Add(array[i].gameObject);
+				target.collectionAlgorithmMarker = GeometryDecal.collectionMarker;
+				list.Add(colliders[i].gameObject);
 			}
 		}
 		return list.ToArray();
@@ -471,8 +471,8 @@ public class GeometryDecal : MonoBehaviour
 		gameObject.transform.localScale = scale;
 		gameObject.AddComponent<MeshFilter>();
 		gameObject.AddComponent<MeshRenderer>().material = material;
-		GameObject[] array = GeometryDecal.collectObjects(position, scale.magnitude * 0.5f);
-		GeometryDecal.constructDecal(gameObject, array);
+		GameObject[] targets = GeometryDecal.collectObjects(position, scale.magnitude * 0.5f);
+		GeometryDecal.constructDecal(gameObject, targets);
 		gameObject.transform.parent = parent;
 		return gameObject;
 	}
@@ -492,11 +492,11 @@ public class HelpGlow : MonoBehaviour
 {
 	private void Update()
 	{
-		float num = Mathf.Clamp01((Time.time - CameraControls.hintHintTimestamp) * 2f - 60f);
-		float num2 = 1f - Mathf.Clamp01(Time.time - CameraControls.hintHintTimestamp - 90f + 1f);
-		float d = Mathf.Lerp(8f, 3f, (Time.time - CameraControls.hintHintTimestamp - 60f) * 0.05f);
-		this.counter += d * Time.deltaTime;
-		base.GetComponent<UnityEngine.UI.Image>().color = new Color(1f, 1f, 1f, ((Mathf.Sin(this.counter) * 0.5f + 0.5f) * num * num2 * 0.85f));
+		float fadeIn = Mathf.Clamp01((Time.time - CameraControls.hintHintTimestamp) * 2f - 60f);
+		float fadeOut = 1f - Mathf.Clamp01(Time.time - CameraControls.hintHintTimestamp - 90f + 1f);
+		float pulseSpeed = Mathf.Lerp(8f, 3f, (Time.time - CameraControls.hintHintTimestamp - 60f) * 0.05f);
+		this.counter += pulseSpeed * Time.deltaTime;
+		base.GetComponent<UnityEngine.UI.Image>().color = new Color(1f, 1f, 1f, ((Mathf.Sin(this.counter) * 0.5f + 0.5f) * fadeIn * fadeOut * 0.85f));
 	}
 	private float counter;
 }
