@@ -71,7 +71,7 @@ public class GameServices
 		GooglePlayGames.PlayGamesPlatform.DebugLogEnabled = true;
 		GooglePlayGames.PlayGamesPlatform.Activate();
 		Debug.Log("Current state of GPGS usage: " + (GameServicesState)PlayerSave.current.useGameServices);
-		if (PlayerSave.current.useGameServices == 0u || PlayerSave.current.useGameServices == 1u)
+		if (PlayerSave.current.useGameServices == (uint)GameServicesState.Undecided || PlayerSave.current.useGameServices == (uint)GameServicesState.SignedIn)
 		{
 			Debug.Log("Trying to autologin to GPGS.");
 			GameServices.LoginGooglePlay();
@@ -84,12 +84,12 @@ public class GameServices
 			if (success)
 			{
 				Debug.Log("Login successful!");
-				PlayerSave.current.useGameServices = 1u;
+				PlayerSave.current.useGameServices = (uint)GameServicesState.SignedIn;
 			}
 			else
 			{
 				Debug.LogWarning("Failed to sign in with Google Play Games.");
-				PlayerSave.current.useGameServices = 2u;
+				PlayerSave.current.useGameServices = (uint)GameServicesState.Declined;
 			}
 			PlayerSave.flush();
 		});
@@ -98,17 +98,17 @@ public class GameServices
 	{
 		GooglePlayGames.PlayGamesPlatform.Instance.SignOut();
 		Debug.LogWarning("Logged out of GPG");
-		PlayerSave.current.useGameServices = 2u;
+		PlayerSave.current.useGameServices = (uint)GameServicesState.Declined;
 		PlayerSave.flush();
 	}
 	public static void update()
 	{
-		if (PlayerSave.current.useGameServices == 1u)
+		if (PlayerSave.current.useGameServices == (uint)GameServicesState.SignedIn)
 		{
 			if (!Social.localUser.authenticated)
 			{
 				Debug.LogWarning("the logout has been triggered from another part of te code.");
-				PlayerSave.current.useGameServices = 2u;
+				PlayerSave.current.useGameServices = (uint)GameServicesState.Declined;
 				PlayerSave.flush();
 				return;
 			}
@@ -130,7 +130,7 @@ public class GameServices
 	public static void saveAchievement(string achievementId)
 	{
 		Debug.Log("Reporting achievement: " + achievementId);
-		if (PlayerSave.current.useGameServices == 1u)
+		if (PlayerSave.current.useGameServices == (uint)GameServicesState.SignedIn)
 		{
 			Debug.Log("Reporting achievement: " + achievementId);
 			Social.ReportProgress(achievementId, 100.0, null);
@@ -481,8 +481,8 @@ public class GeometryDecal : MonoBehaviour
 	private Quaternion lastRotation;
 	private Vector3 lastLocalScale;
 	private const int MAXIMUM_DECAL_BASE = 32000;
-	private static Vector3[] decalVertices = new Vector3[32000];
-	private static Vector2[] decalUvs = new Vector2[32000];
+	private static Vector3[] decalVertices = new Vector3[MAXIMUM_DECAL_BASE];
+	private static Vector2[] decalUvs = new Vector2[MAXIMUM_DECAL_BASE];
 	private static int[] decalTriangles = new int[96000];
 	private static Vector3[] cropped = new Vector3[32];
 	private static float[] scores = new float[32];
