@@ -302,16 +302,16 @@ public class Level23 : LevelBase23
 		Level23.contexts[snakeIndex].snakeTailsForwards = new Vector3[headList.Length][];
 		for(int K = 0; K < tailList.Length; K++)
 		{
-			Vector3[] array = new Vector3[tailList[K].Length];
-			Vector3[] array2 = new Vector3[tailList[K].Length];
+			Vector3[] forwards = new Vector3[tailList[K].Length];
+			Vector3[] localPositions = new Vector3[tailList[K].Length];
 			for(int L = 0; L < tailList[K].Length; L++)
 			{
-				array[L] = tailList[K][L].gameObject.transform.forward;
-				array2[L] = tailList[K][L].gameObject.transform.localPosition;
+				forwards[L] = tailList[K][L].gameObject.transform.forward;
+				localPositions[L] = tailList[K][L].gameObject.transform.localPosition;
 				tailList[K][L].visible = false;
 			}
-			Level23.contexts[snakeIndex].originalTailsPositions[K] = array2;
-			Level23.contexts[snakeIndex].snakeTailsForwards[K] = array;
+			Level23.contexts[snakeIndex].originalTailsPositions[K] = localPositions;
+			Level23.contexts[snakeIndex].snakeTailsForwards[K] = forwards;
 		}
 		Level23.contexts[snakeIndex].snakeAmountToTravel = new float[headList.Length];
 		for(int M = 0; M < headList.Length; M++)
@@ -628,9 +628,9 @@ public class Level23 : LevelBase23
 					Level23.contexts[contextIndex].snakeTailList[J][K].visible = false;
 				}
 			}
-			foreach(KeyValuePair<int, List<int>> current in Level23.contexts[contextIndex].snakeGridTails)
+			foreach(KeyValuePair<int, List<int>> tails in Level23.contexts[contextIndex].snakeGridTails)
 			{
-				current.Value.Clear();
+				tails.Value.Clear();
 			}
 		}
 	}
@@ -644,14 +644,14 @@ public class Level23 : LevelBase23
 			// direction only. The liana door opens on that turning once the liana is in place.
 			if(LevelBase23.leverWheel.focused && LevelBase23.knifePlaced.visible)
 			{
-				float num = LevelBase.dragRotate(type, LevelBase23.leverWheel, false, 1f, 20f);
-				if(num < 0f)
+				float turned = LevelBase.dragRotate(type, LevelBase23.leverWheel, false, 1f, 20f);
+				if(turned < 0f)
 				{
-					LevelBase.stateSet(LevelBase23.leverWheel, LevelBase23.leverWheel.current + num, end);
-					LevelBase.stateOffset(LevelBase23.ivyWheelLeft, num, true);
+					LevelBase.stateSet(LevelBase23.leverWheel, LevelBase23.leverWheel.current + turned, end);
+					LevelBase.stateOffset(LevelBase23.ivyWheelLeft, turned, true);
 					if(LevelBase23.item_lianaPlaced.visible)
 					{
-						LevelBase.stateOffset(LevelBase23.wheelLiana, num, true);
+						LevelBase.stateOffset(LevelBase23.wheelLiana, turned, true);
 						if(LevelBase23.lianaDoor.current < 0.6f)
 						{
 							LevelBase.stateOffset(LevelBase23.lianaDoor, LevelTime.deltaTime * 0.4f, true);
@@ -695,19 +695,19 @@ public class Level23 : LevelBase23
 				LevelBase.stateOffset(LevelBase23.handleBridgeRight, CameraControls.difference.y, end);
 				// Maps the handle's 0..1 to -1..1. Outside the ±0.2 dead zone the column slides
 				// opposite to the handle, at up to 0.4 per second.
-				float num2 = 2f * LevelBase23.handleBridgeRight.current - 1f;
-				if(Mathf.Abs(num2) > 0.2f)
+				float rightHandleTilt = 2f * LevelBase23.handleBridgeRight.current - 1f;
+				if(Mathf.Abs(rightHandleTilt) > 0.2f)
 				{
-					LevelBase.stateOffset(LevelBase23.columnMove1, num2 * -0.4f * LevelTime.deltaTime, true);
+					LevelBase.stateOffset(LevelBase23.columnMove1, rightHandleTilt * -0.4f * LevelTime.deltaTime, true);
 				}
 			}
 			if(LevelBase23.handleLeftPlaced.focused)
 			{
 				LevelBase.stateOffset(LevelBase23.handleBridgeLeftBottom, CameraControls.difference.y, end);
-				float num3 = 2f * LevelBase23.handleBridgeLeftBottom.current - 1f;
-				if(Mathf.Abs(num3) > 0.2f)
+				float leftHandleTilt = 2f * LevelBase23.handleBridgeLeftBottom.current - 1f;
+				if(Mathf.Abs(leftHandleTilt) > 0.2f)
 				{
-					LevelBase.stateOffset(LevelBase23.columnMove2, num3 * -0.4f * LevelTime.deltaTime, true);
+					LevelBase.stateOffset(LevelBase23.columnMove2, leftHandleTilt * -0.4f * LevelTime.deltaTime, true);
 				}
 			}
 			// Rotators take input only while the last snake is retracted, below 0.05. Drags add
@@ -845,85 +845,85 @@ public class Level23 : LevelBase23
 					LevelBase.stampNow(Level23.lastSnake[j], 0.1f, 0f, false);
 				}
 			}
-			int num4 = -1;
-			Element element = null;
+			int startedContext = -1;
+			Element startButton = null;
 			if(LevelBase23.BtnStart1.focused && (LevelBase23.BtnStart1.current > 0.9f || LevelBase23.BtnStart1.current < 0.1f))
 			{
 				if(!Level23.contexts[0].isFinished)
 				{
-					num4 = 0;
-					element = LevelBase23.BtnStart1;
+					startedContext = 0;
+					startButton = LevelBase23.BtnStart1;
 				}
 			}
 			if(LevelBase23.BtnStart2.focused && (LevelBase23.BtnStart2.current > 0.9f || LevelBase23.BtnStart2.current < 0.1f))
 			{
 				if(!Level23.contexts[1].isFinished)
 				{
-					num4 = 1;
-					element = LevelBase23.BtnStart2;
+					startedContext = 1;
+					startButton = LevelBase23.BtnStart2;
 				}
 			}
 			if(LevelBase23.BtnStart4.focused && (LevelBase23.BtnStart4.current > 0.9f || LevelBase23.BtnStart4.current < 0.1f))
 			{
 				if(!Level23.contexts[2].isFinished)
 				{
-					num4 = 2;
-					element = LevelBase23.BtnStart4;
+					startedContext = 2;
+					startButton = LevelBase23.BtnStart4;
 				}
 			}
 			if(LevelBase23.BtnStart5.focused && (LevelBase23.BtnStart5.current > 0.9f || LevelBase23.BtnStart5.current < 0.1f))
 			{
 				if(!Level23.contexts[3].isFinished)
 				{
-					num4 = 3;
-					element = LevelBase23.BtnStart5;
+					startedContext = 3;
+					startButton = LevelBase23.BtnStart5;
 				}
 			}
 			// A launch starts only when the first snake of the context is idle. All snakes share
 			// one start, so index 0 stands for the whole context.
-			if(num4 != -1 && Level23.contexts[num4].snakeAmountToTravel[0] <= 0f)
+			if(startedContext != -1 && Level23.contexts[startedContext].snakeAmountToTravel[0] <= 0f)
 			{
-				LevelBase.stampNow(element, (double)element.current > 0.5 ? -2 : 2, 0f, false);
-				List<int> list = new List<int>();
-				for(int k = 0; k < Level23.contexts[num4].snakeHeadList.Length; k++)
+				LevelBase.stampNow(startButton, (double)startButton.current > 0.5 ? -2 : 2, 0f, false);
+				List<int> grownSnakes = new List<int>();
+				for(int k = 0; k < Level23.contexts[startedContext].snakeHeadList.Length; k++)
 				{
-					if(Level23.contexts[num4].snakeHeadList[k].usable)
+					if(Level23.contexts[startedContext].snakeHeadList[k].usable)
 					{
-						Level23.contexts[num4].snakeAmountToTravel[k] = 2.75f;
+						Level23.contexts[startedContext].snakeAmountToTravel[k] = 2.75f;
 						// Finds the first hidden tail segment. A snake shows one more segment each
 						// move until its list is used up. -1 means the snake has no tail segments.
-						int num5 = (Level23.contexts[num4].snakeTailList[k].Length == 0) ? -1 : 0;
-						for(int l = 0; l < Level23.contexts[num4].snakeTailList[k].Length; l++)
+						int nextTail = (Level23.contexts[startedContext].snakeTailList[k].Length == 0) ? -1 : 0;
+						for(int l = 0; l < Level23.contexts[startedContext].snakeTailList[k].Length; l++)
 						{
-							if(Level23.contexts[num4].snakeTailList[k][l].visible && Level23.contexts[num4].snakeTailList[k].Length > l + 1)
+							if(Level23.contexts[startedContext].snakeTailList[k][l].visible && Level23.contexts[startedContext].snakeTailList[k].Length > l + 1)
 							{
-								num5 = l + 1;
+								nextTail = l + 1;
 							}
 							if(l > 0)
 							{
 								// Each segment's travel direction points at the segment ahead of
 								// it, taken before any movement. The tail then follows the path of
 								// the body instead of the head's heading.
-								Level23.contexts[num4].snakeTailsForwards[k][l] = (Level23.contexts[num4].snakeTailList[k][l - 1].gameObject.transform.position - Level23.contexts[num4].snakeTailList[k][l].gameObject.transform.position).normalized;
+								Level23.contexts[startedContext].snakeTailsForwards[k][l] = (Level23.contexts[startedContext].snakeTailList[k][l - 1].gameObject.transform.position - Level23.contexts[startedContext].snakeTailList[k][l].gameObject.transform.position).normalized;
 							}
 						}
-						Level23.contexts[num4].snakeTailsForwards[k][0] = (Level23.contexts[num4].snakeHeadList[k].gameObject.transform.position - Level23.contexts[num4].snakeTailList[k][0].gameObject.transform.position).normalized;
+						Level23.contexts[startedContext].snakeTailsForwards[k][0] = (Level23.contexts[startedContext].snakeHeadList[k].gameObject.transform.position - Level23.contexts[startedContext].snakeTailList[k][0].gameObject.transform.position).normalized;
 						// When the chosen index is already visible (every segment is shown), the
 						// snake no longer grows.
-						if(Level23.contexts[num4].snakeTailList[k][num5].visible)
+						if(Level23.contexts[startedContext].snakeTailList[k][nextTail].visible)
 						{
-							num5 = -1;
+							nextTail = -1;
 						}
-						if(num5 != -1)
+						if(nextTail != -1)
 						{
-							Level23.contexts[num4].snakeTailList[k][num5].visible = true;
-							list.Add(k + 1);
+							Level23.contexts[startedContext].snakeTailList[k][nextTail].visible = true;
+							grownSnakes.Add(k + 1);
 						}
 					}
 				}
 				// Grid bookkeeping runs at launch time, before the pieces move. A failed move is
 				// therefore known at once and triggers the reset timer.
-				Level23.updateGrid(list.ToArray());
+				Level23.updateGrid(grownSnakes.ToArray());
 			}
 			// Head rotation is only allowed while nothing is sliding, and only one queued turn per
 			// head at a time.
@@ -1009,19 +1009,19 @@ public class Level23 : LevelBase23
 			}
 			// Either gear item can go in either socket. The socket that is tapped decides where it
 			// is placed.
-			int num6 = -1;
+			int gearItem = -1;
 			if(LevelBase.usingItem(4))
 			{
-				num6 = 4;
+				gearItem = 4;
 			}
 			else
 			{
 				if(LevelBase.usingItem(5))
 				{
-					num6 = 5;
+					gearItem = 5;
 				}
 			}
-			if(num6 != -1)
+			if(gearItem != -1)
 			{
 				if(LevelBase23.rotator2Area.focused)
 				{
@@ -1255,36 +1255,36 @@ public class Level23 : LevelBase23
 			// of a turn. The difference is wrapped into ±1/16, and the correction speed is capped
 			// at 0.2 per second. For example, a large phase of 0.12 and a small phase of 0.01 give
 			// 0.11, which wraps to -0.015.
-			float num = 0.2f;
-			float num2 = 5f;
-			float num7 = Mathf.Repeat(LevelBase23.smallWheelRot.current, 0.125f);
-			float num8 = Mathf.Repeat(LevelBase23.mediumWheelRot.current, 0.125f);
-			float num9 = Mathf.Repeat(LevelBase23.largeWheelRot.current, 0.125f);
-			float num10 = num9 - num7;
-			if(num10 > 0.0625f)
+			float maxPull = 0.2f;
+			float pullGain = 5f;
+			float smallPhase = Mathf.Repeat(LevelBase23.smallWheelRot.current, 0.125f);
+			float mediumPhase = Mathf.Repeat(LevelBase23.mediumWheelRot.current, 0.125f);
+			float largePhase = Mathf.Repeat(LevelBase23.largeWheelRot.current, 0.125f);
+			float smallOffset = largePhase - smallPhase;
+			if(smallOffset > 0.0625f)
 			{
-				num10 -= 0.125f;
+				smallOffset -= 0.125f;
 			}
-			if(num10 < -0.0625f)
+			if(smallOffset < -0.0625f)
 			{
-				num10 += 0.125f;
+				smallOffset += 0.125f;
 			}
-			float num11 = num9 - num8;
-			if(num11 > 0.0625f)
+			float mediumOffset = largePhase - mediumPhase;
+			if(mediumOffset > 0.0625f)
 			{
-				num11 -= 0.125f;
+				mediumOffset -= 0.125f;
 			}
-			if(num11 < -0.0625f)
+			if(mediumOffset < -0.0625f)
 			{
-				num11 += 0.125f;
+				mediumOffset += 0.125f;
 			}
-			float value2 = LevelTime.deltaTime * Mathf.Clamp(num2 * num10, -num, num);
-			float value3 = LevelTime.deltaTime * Mathf.Clamp(num2 * num11, -num, num);
+			float smallPull = LevelTime.deltaTime * Mathf.Clamp(pullGain * smallOffset, -maxPull, maxPull);
+			float mediumPull = LevelTime.deltaTime * Mathf.Clamp(pullGain * mediumOffset, -maxPull, maxPull);
 			if(!LevelBase23.smallWheelRot.focused && !Level23.isPoolRotationDone)
 			{
 				if(!LevelBase23.largeWheelRot.focused)
 				{
-					LevelBase.stateOffset(LevelBase23.smallWheelRot, value2, true);
+					LevelBase.stateOffset(LevelBase23.smallWheelRot, smallPull, true);
 				}
 				LevelBase.stateOffset(LevelBase23.smallWheelRot, LevelTime.deltaTime * 0.1f, true);
 			}
@@ -1292,7 +1292,7 @@ public class Level23 : LevelBase23
 			{
 				if(!LevelBase23.largeWheelRot.focused)
 				{
-					LevelBase.stateOffset(LevelBase23.mediumWheelRot, value3, true);
+					LevelBase.stateOffset(LevelBase23.mediumWheelRot, mediumPull, true);
 				}
 				LevelBase.stateOffset(LevelBase23.mediumWheelRot, LevelTime.deltaTime * 0.1f, true);
 			}
@@ -1313,23 +1313,23 @@ public class Level23 : LevelBase23
 			// and the portal key becomes usable.
 			if(Level23.isPoolRotationDone)
 			{
-				bool flag = true;
+				bool wheelsAtZero = true;
 				if(LevelBase23.smallWheelRot.current > 0.01f)
 				{
 					LevelBase.stateTowards(LevelBase23.smallWheelRot, 0f, 0.5f, true, false);
-					flag = false;
+					wheelsAtZero = false;
 				}
 				if(LevelBase23.mediumWheelRot.current > 0.01f)
 				{
 					LevelBase.stateTowards(LevelBase23.mediumWheelRot, 0f, 0.5f, true, false);
-					flag = false;
+					wheelsAtZero = false;
 				}
 				if(LevelBase23.largeWheelRot.current > 0.01f)
 				{
 					LevelBase.stateTowards(LevelBase23.largeWheelRot, 0f, 0.5f, true, false);
-					flag = false;
+					wheelsAtZero = false;
 				}
-				if(flag)
+				if(wheelsAtZero)
 				{
 					LevelBase.stampNow(LevelBase23.empLargeRotSecondAnim, 0.5f, 0f, false);
 					LevelBase.stampNow(LevelBase23.empMiddleRotSecondAnim, 0.5f, 0f, false);
@@ -1438,114 +1438,114 @@ public class Level23 : LevelBase23
 	{
 		// Head positions are gathered first, keyed by cell index, so writing new head cells below
 		// cannot make a snake be found and moved twice in one pass.
-		Dictionary<int, int> dictionary = new Dictionary<int, int>();
-		int[] array = new int[Level23.contexts[Level23.currentContextIndex].snakeHeadList.Length];
+		Dictionary<int, int> headCells = new Dictionary<int, int>();
+		int[] headIds = new int[Level23.contexts[Level23.currentContextIndex].snakeHeadList.Length];
 		for(int i = 0; i < Level23.contexts[Level23.currentContextIndex].snakeHeadList.Length; i++)
 		{
-			array[i] = (i + 1) * 10;
+			headIds[i] = (i + 1) * 10;
 		}
 		for(int i = 0; i < Level23.contexts[Level23.currentContextIndex].grid.Length; i++)
 		{
-			bool flag = false;
-			for(int j = 0; j < array.Length; j++)
+			bool isHead = false;
+			for(int j = 0; j < headIds.Length; j++)
 			{
-				if(Level23.contexts[Level23.currentContextIndex].grid[i] == array[j])
+				if(Level23.contexts[Level23.currentContextIndex].grid[i] == headIds[j])
 				{
-					flag = true;
+					isHead = true;
 				}
 			}
-			if(flag)
+			if(isHead)
 			{
-				dictionary.Add(i, Level23.contexts[Level23.currentContextIndex].grid[i]);
+				headCells.Add(i, Level23.contexts[Level23.currentContextIndex].grid[i]);
 			}
 		}
-		foreach(KeyValuePair<int, int> current in dictionary)
+		foreach(KeyValuePair<int, int> head in headCells)
 		{
 			// Tail marker for this snake, e.g. head 20 gives 20 + 2 = 22.
-			int num = current.Value + current.Value / 10;
+			int tailMarker = head.Value + head.Value / 10;
 			// Zero-based snake index taken from the head id, e.g. 30 gives 2.
-			int num2 = current.Value / 10 - 1;
-			Level23.Direction forwardDirection = Level23.getForwardDirection(current.Value);
-			if(Level23.contexts[Level23.currentContextIndex].snakeHeadList[num2].usable)
+			int snakeIndex = head.Value / 10 - 1;
+			Level23.Direction forwardDirection = Level23.getForwardDirection(head.Value);
+			if(Level23.contexts[Level23.currentContextIndex].snakeHeadList[snakeIndex].usable)
 			{
-				bool flag2 = false;
+				bool grew = false;
 				for(int k = 0; k < newSnakeTails.Length; k++)
 				{
 					// Integer division: 20 / 2 == 10, so this matches only the snake whose number
 					// is in newSnakeTails. A grown snake keeps its oldest tail cell and adds one
 					// active part.
-					if(current.Value / newSnakeTails[k] == 10)
+					if(head.Value / newSnakeTails[k] == 10)
 					{
-						flag2 = true;
+						grew = true;
 						Level23.contexts[Level23.currentContextIndex].numOfActiveParts++;
 					}
 				}
 				// A snake that did not grow frees its oldest tail cell so its length stays the
 				// same. snakeGridTails keeps cells oldest first.
-				if(!flag2 && Level23.contexts[Level23.currentContextIndex].snakeGridTails[current.Value].Count > 0)
+				if(!grew && Level23.contexts[Level23.currentContextIndex].snakeGridTails[head.Value].Count > 0)
 				{
-					int index = Level23.contexts[Level23.currentContextIndex].snakeGridTails[current.Value][0];
+					int oldestTailCell = Level23.contexts[Level23.currentContextIndex].snakeGridTails[head.Value][0];
 					// The cell is cleared only when it still holds a tail marker (not a multiple
 					// of 10). It may already hold another snake's head, and that head must
 					// survive.
-					if(Level23.contexts[Level23.currentContextIndex].grid[index] % 10 != 0)
+					if(Level23.contexts[Level23.currentContextIndex].grid[oldestTailCell] % 10 != 0)
 					{
-						Level23.contexts[Level23.currentContextIndex].grid[index] = 0;
+						Level23.contexts[Level23.currentContextIndex].grid[oldestTailCell] = 0;
 					}
-					Level23.contexts[Level23.currentContextIndex].snakeGridTails[current.Value].RemoveAt(0);
+					Level23.contexts[Level23.currentContextIndex].snakeGridTails[head.Value].RemoveAt(0);
 				}
 				// The cell the head leaves becomes a tail cell.
-				Level23.contexts[Level23.currentContextIndex].grid[current.Key] = num;
-				Level23.contexts[Level23.currentContextIndex].snakeGridTails[current.Value].Add(current.Key);
-				int num3 = -1;
+				Level23.contexts[Level23.currentContextIndex].grid[head.Key] = tailMarker;
+				Level23.contexts[Level23.currentContextIndex].snakeGridTails[head.Value].Add(head.Key);
+				int targetCell = -1;
 				// Row step is ±7 and column step is ±1. The walls of 1 around the border give a
 				// moving head a cell to land on, but the target is never checked before it is
 				// overwritten.
 				if(forwardDirection == Level23.Direction.Down)
 				{
-					num3 = current.Key + 7;
+					targetCell = head.Key + 7;
 				}
 				else
 				{
 					if(forwardDirection == Level23.Direction.Left)
 					{
-						num3 = current.Key - 1;
+						targetCell = head.Key - 1;
 					}
 					else
 					{
 						if(forwardDirection == Level23.Direction.Up)
 						{
-							num3 = current.Key - 7;
+							targetCell = head.Key - 7;
 						}
 						else
 						{
 							if(forwardDirection == Level23.Direction.Right)
 							{
-								num3 = current.Key + 1;
+								targetCell = head.Key + 1;
 							}
 						}
 					}
 				}
 				// Whatever was in the target cell is read before the head overwrites it. This is
 				// how collisions and goal arrivals are detected below.
-				int num4 = Level23.contexts[Level23.currentContextIndex].grid[num3];
-				Level23.contexts[Level23.currentContextIndex].grid[num3] = current.Value;
-				if(num4 > 100)
+				int targetBefore = Level23.contexts[Level23.currentContextIndex].grid[targetCell];
+				Level23.contexts[Level23.currentContextIndex].grid[targetCell] = head.Value;
+				if(targetBefore > 100)
 				{
 					// A head that reaches its own goal (e.g. 20 on 120) stops being usable. The
 					// puzzle is finished once no goal cells (>100) are left uncovered.
-					if(num4 - 100 == current.Value)
+					if(targetBefore - 100 == head.Value)
 					{
-						Level23.contexts[Level23.currentContextIndex].snakeHeadList[num2].usable = false;
-						int num5 = 0;
+						Level23.contexts[Level23.currentContextIndex].snakeHeadList[snakeIndex].usable = false;
+						int uncoveredGoals = 0;
 						for(int l = 0; l < Level23.contexts[Level23.currentContextIndex].grid.Length; l++)
 						{
 							if(Level23.contexts[Level23.currentContextIndex].grid[l] > 100)
 							{
-								num5++;
+								uncoveredGoals++;
 							}
 						}
-						if(num5 == 0)
+						if(uncoveredGoals == 0)
 						{
 							Level23.contexts[Level23.currentContextIndex].isFinished = true;
 						}
@@ -1563,29 +1563,29 @@ public class Level23 : LevelBase23
 		// and so do goals. A head that moved onto a wall, a tail or another head removes a counted
 		// cell, so the total no longer equals numOfActiveParts. For example, the first grid starts
 		// with 31: 28 wall cells, 2 heads and 1 extra.
-		int num6 = 0;
+		int countedCells = 0;
 		for(int l = 0; l < Level23.contexts[Level23.currentContextIndex].grid.Length; l++)
 		{
-			bool flag3 = Level23.contexts[Level23.currentContextIndex].grid[l] % 10 != 0;
-			if(!flag3)
+			bool isCounted = Level23.contexts[Level23.currentContextIndex].grid[l] % 10 != 0;
+			if(!isCounted)
 			{
-				for(int m = 0; m < array.Length; m++)
+				for(int m = 0; m < headIds.Length; m++)
 				{
-					if(Level23.contexts[Level23.currentContextIndex].grid[l] == array[m])
+					if(Level23.contexts[Level23.currentContextIndex].grid[l] == headIds[m])
 					{
-						flag3 = true;
+						isCounted = true;
 						break;
 					}
 				}
 			}
-			if(flag3)
+			if(isCounted)
 			{
-				num6++;
+				countedCells++;
 			}
 		}
 		// On a mismatch the remaining slide is halved, so the pieces stop short visibly, and a
 		// reset is scheduled through dReset. The reset runs after 0.5 s from Update.
-		if(num6 != Level23.contexts[Level23.currentContextIndex].numOfActiveParts)
+		if(countedCells != Level23.contexts[Level23.currentContextIndex].numOfActiveParts)
 		{
 			for(int n = 0; n < Level23.contexts[Level23.currentContextIndex].snakeAmountToTravel.Length; n++)
 			{
@@ -1603,14 +1603,14 @@ public class Level23 : LevelBase23
 	/// </summary>
 	private static Level23.Direction getForwardDirection(int snakeId)
 	{
-		int num = snakeId / 10 - 1;
-		int num2 = (int)Level23.contexts[Level23.currentContextIndex].directionOffset[num];
-		num2 += LevelBase.pickHotspotIndex(Level23.contexts[Level23.currentContextIndex].snakeHeadList[num], Level23.hotspot4);
-		if(num2 > 3)
+		int snakeIndex = snakeId / 10 - 1;
+		int direction = (int)Level23.contexts[Level23.currentContextIndex].directionOffset[snakeIndex];
+		direction += LevelBase.pickHotspotIndex(Level23.contexts[Level23.currentContextIndex].snakeHeadList[snakeIndex], Level23.hotspot4);
+		if(direction > 3)
 		{
-			num2 -= 4;
+			direction -= 4;
 		}
-		return (Level23.Direction)num2;
+		return (Level23.Direction)direction;
 	}
 
 	/// <summary>
@@ -1755,18 +1755,18 @@ public class Level23 : LevelBase23
 			{
 				snakeContext.grid[i] = reader.ReadInt32();
 			}
-			int num = reader.ReadInt32();
+			int entryCount = reader.ReadInt32();
 			snakeContext.snakeGridTails = new Dictionary<int, List<int>>();
-			for(int i = 0; i < num; i++)
+			for(int i = 0; i < entryCount; i++)
 			{
 				int key = reader.ReadInt32();
-				List<int> list = new List<int>();
-				int num2 = reader.ReadInt32();
-				for(int j = 0; j < num2; j++)
+				List<int> cells = new List<int>();
+				int cellCount = reader.ReadInt32();
+				for(int j = 0; j < cellCount; j++)
 				{
-					list.Add(reader.ReadInt32());
+					cells.Add(reader.ReadInt32());
 				}
-				snakeContext.snakeGridTails.Add(key, list);
+				snakeContext.snakeGridTails.Add(key, cells);
 			}
 			snakeContext.snakeHeadList = new Element[reader.ReadInt32()];
 			for(int i = 0; i < snakeContext.snakeHeadList.Length; i++)
@@ -1813,13 +1813,13 @@ public class Level23 : LevelBase23
 				writer.Write(ctx.grid[i]);
 			}
 			writer.Write(ctx.snakeGridTails.Count);
-			foreach(KeyValuePair<int, List<int>> current in ctx.snakeGridTails)
+			foreach(KeyValuePair<int, List<int>> tails in ctx.snakeGridTails)
 			{
-				writer.Write(current.Key);
-				writer.Write(current.Value.Count);
-				for(int j = 0; j < current.Value.Count; j++)
+				writer.Write(tails.Key);
+				writer.Write(tails.Value.Count);
+				for(int j = 0; j < tails.Value.Count; j++)
 				{
-					writer.Write(current.Value[j]);
+					writer.Write(tails.Value[j]);
 				}
 			}
 			writer.Write(ctx.snakeHeadList.Length);
