@@ -889,7 +889,7 @@ public class Level23 : LevelBase23
 				{
 					if(Level23.contexts[startedContext].snakeHeadList[k].usable)
 					{
-						Level23.contexts[startedContext].snakeAmountToTravel[k] = 2.75f;
+						Level23.contexts[startedContext].snakeAmountToTravel[k] = Level23.SNAKE_TO_TRAVEL;
 						// Finds the first hidden tail segment. A snake shows one more segment each
 						// move until its list is used up. -1 means the snake has no tail segments.
 						int nextTail = (Level23.contexts[startedContext].snakeTailList[k].Length == 0) ? -1 : 0;
@@ -936,7 +936,7 @@ public class Level23 : LevelBase23
 			}
 			if(LevelBase23.knife.focused)
 			{
-				CameraControls.takeItem(LevelBase23.knife, 0, true, true);
+				CameraControls.takeItem(LevelBase23.knife, (int)Level23.Items.Knife, true, true);
 				LevelBase.solveQuest("GetKnife");
 			}
 			if(LevelBase23.noteRock.focused)
@@ -946,30 +946,30 @@ public class Level23 : LevelBase23
 			}
 			if(LevelBase23.lianaUp.focused)
 			{
-				CameraControls.takeItem(LevelBase23.lianaUp, 1, true, true);
+				CameraControls.takeItem(LevelBase23.lianaUp, (int)Level23.Items.Liana, true, true);
 				LevelBase.solveQuest("GetLiana");
 			}
 			if(LevelBase23.handleBridgeLeft.focused)
 			{
-				CameraControls.takeItem(LevelBase23.handleBridgeLeft, 2, true, true);
+				CameraControls.takeItem(LevelBase23.handleBridgeLeft, (int)Level23.Items.Handle, true, true);
 				LevelBase.solveQuest("GetHandle");
 			}
 			if(LevelBase23.item_portalKey.focused)
 			{
-				CameraControls.takeItem(LevelBase23.item_portalKey, 3, true, true);
+				CameraControls.takeItem(LevelBase23.item_portalKey, (int)Level23.Items.Key, true, true);
 				LevelBase.solveQuest("GetPortalKey");
 			}
 			if(LevelBase23.rotator2.focused)
 			{
-				CameraControls.takeItem(LevelBase23.rotator2, 4, true, true);
+				CameraControls.takeItem(LevelBase23.rotator2, (int)Level23.Items.rotator2, true, true);
 				LevelBase.solveQuest("GetGear2");
 			}
 			if(LevelBase23.rotator3.focused)
 			{
-				CameraControls.takeItem(LevelBase23.rotator3, 5, true, true);
+				CameraControls.takeItem(LevelBase23.rotator3, (int)Level23.Items.rotator3, true, true);
 				LevelBase.solveQuest("GetGear1");
 			}
-			if(LevelBase23.portalKeyHit.hit && LevelBase.usingItem(3))
+			if(LevelBase23.portalKeyHit.hit && LevelBase.usingItem((int)Level23.Items.Key))
 			{
 				LevelBase23.portalKeyHit.visible = false;
 				LevelBase23.item_portalKeyPlaced.visible = true;
@@ -986,23 +986,23 @@ public class Level23 : LevelBase23
 				LevelBase.stampTimer(ref Level23.dEnd);
 				CameraControls.limitCameraStackFromHere();
 			}
-			if(LevelBase23.knifeLianaArea.hit && LevelBase.usingItem(0))
+			if(LevelBase23.knifeLianaArea.hit && LevelBase.usingItem((int)Level23.Items.Knife))
 			{
 				LevelBase.stampNow(LevelBase23.handleBridgeLeft, 1f, 0f, false);
 				LevelBase23.knifeLianaArea.visible = false;
 			}
-			if(LevelBase23.lianaPlace.hit && LevelBase.usingItem(1))
+			if(LevelBase23.lianaPlace.hit && LevelBase.usingItem((int)Level23.Items.Liana))
 			{
 				LevelBase23.item_lianaPlaced.visible = true;
 				CameraControls.removeUsedItem();
 			}
-			if(LevelBase23.leverWheel.hit && LevelBase.usingItem(0))
+			if(LevelBase23.leverWheel.hit && LevelBase.usingItem((int)Level23.Items.Knife))
 			{
 				CameraControls.removeUsedItem();
 				LevelBase23.knifePlaced.visible = true;
 				LevelBase23.knifePlaced.usable = false;
 			}
-			if(LevelBase23.handleBridgeLeftBottom.hit && LevelBase.usingItem(2))
+			if(LevelBase23.handleBridgeLeftBottom.hit && LevelBase.usingItem((int)Level23.Items.Handle))
 			{
 				CameraControls.removeUsedItem();
 				LevelBase23.handleLeftPlaced.visible = true;
@@ -1010,15 +1010,15 @@ public class Level23 : LevelBase23
 			// Either gear item can go in either socket. The socket that is tapped decides where it
 			// is placed.
 			int gearItem = -1;
-			if(LevelBase.usingItem(4))
+			if(LevelBase.usingItem((int)Level23.Items.rotator2))
 			{
-				gearItem = 4;
+				gearItem = (int)Level23.Items.rotator2;
 			}
 			else
 			{
-				if(LevelBase.usingItem(5))
+				if(LevelBase.usingItem((int)Level23.Items.rotator3))
 				{
-					gearItem = 5;
+					gearItem = (int)Level23.Items.rotator3;
 				}
 			}
 			if(gearItem != -1)
@@ -1179,14 +1179,14 @@ public class Level23 : LevelBase23
 				{
 					Transform headTransform = Level23.contexts[Level23.currentContextIndex].snakeHeadList[l].gameObject.transform;
 					Vector3 position = headTransform.position;
-					position += headTransform.forward * LevelTime.deltaTime * 6f;
+					position += headTransform.forward * LevelTime.deltaTime * Level23.SNAKE_SPEED;
 					headTransform.position = position;
-					Level23.contexts[Level23.currentContextIndex].snakeAmountToTravel[l] -= LevelTime.deltaTime * 6f;
+					Level23.contexts[Level23.currentContextIndex].snakeAmountToTravel[l] -= LevelTime.deltaTime * Level23.SNAKE_SPEED;
 					for(int m = 0; m < Level23.contexts[Level23.currentContextIndex].snakeTailList[l].Length; m++)
 					{
 						Transform tailTransform = Level23.contexts[Level23.currentContextIndex].snakeTailList[l][m].gameObject.transform;
 						position = tailTransform.position;
-						position += Level23.contexts[Level23.currentContextIndex].snakeTailsForwards[l][m] * LevelTime.deltaTime * 6f;
+						position += Level23.contexts[Level23.currentContextIndex].snakeTailsForwards[l][m] * LevelTime.deltaTime * Level23.SNAKE_SPEED;
 						tailTransform.position = position;
 					}
 				}
