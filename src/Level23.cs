@@ -825,7 +825,7 @@ public class Level23 : LevelBase23
 			// Update).
 			if(LevelBase23.BtnStart6.focused && LevelBase23.SnakeLastHead.current < 0.05f)
 			{
-				LevelBase.stampNow(LevelBase23.BtnStart6, (double)LevelBase23.BtnStart6.current > 0.5 ? -1 : 1, 0f, false);
+				LevelBase.stampNow(LevelBase23.BtnStart6, LevelBase23.BtnStart6.current > 0.5 ? -1 : 1, 0f, false);
 				Level23.lastSnakeMax = 0.05f;
 				if(Level23.rotatorDirections[0] < 0f)
 				{
@@ -883,7 +883,7 @@ public class Level23 : LevelBase23
 			// one start, so index 0 stands for the whole context.
 			if(startedContext != -1 && Level23.contexts[startedContext].snakeAmountToTravel[0] <= 0f)
 			{
-				LevelBase.stampNow(startButton, (double)startButton.current > 0.5 ? -2 : 2, 0f, false);
+				LevelBase.stampNow(startButton, startButton.current > 0.5 ? -2 : 2, 0f, false);
 				List<int> grownSnakes = new List<int>();
 				for(int k = 0; k < Level23.contexts[startedContext].snakeHeadList.Length; k++)
 				{
@@ -1072,12 +1072,10 @@ public class Level23 : LevelBase23
 				{
 					Level23.currentContextIndex = 3;
 				}
-				Element[] array = Level23.lastSnake;
 				bool paused = Level23.lastFrameCamera != LevelBase23.camTopPuzzleRight;
-				for(int i = 0; i < array.Length; i++)
+				for(int i = 0; i < Level23.lastSnake.Length; i++)
 				{
-					Element item = array[i];
-					item.paused = paused;
+					Level23.lastSnake[i].paused = paused;
 				}
 			}
 			if(Level23.contexts[0].isFinished)
