@@ -495,10 +495,10 @@ public class HelpGlow : MonoBehaviour
 		float fadeIn = Mathf.Clamp01((Time.time - CameraControls.hintHintTimestamp) * 2f - 60f);
 		float fadeOut = 1f - Mathf.Clamp01(Time.time - CameraControls.hintHintTimestamp - 90f + 1f);
 		float pulseSpeed = Mathf.Lerp(8f, 3f, (Time.time - CameraControls.hintHintTimestamp - 60f) * 0.05f);
-		this.counter += pulseSpeed * Time.deltaTime;
-		base.GetComponent<UnityEngine.UI.Image>().color = new Color(1f, 1f, 1f, ((Mathf.Sin(this.counter) * 0.5f + 0.5f) * fadeIn * fadeOut * 0.85f));
+		this.pulsePhase += pulseSpeed * Time.deltaTime;
+		base.GetComponent<UnityEngine.UI.Image>().color = new Color(1f, 1f, 1f, ((Mathf.Sin(this.pulsePhase) * 0.5f + 0.5f) * fadeIn * fadeOut * 0.85f));
 	}
-	private float counter;
+	private float pulsePhase;
 }
 public class ElementReference : MonoBehaviour
 {
