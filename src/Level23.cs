@@ -674,8 +674,8 @@ public class Level23 : LevelBase23
 			{
 				if(LevelBase23.handleList[i].focused)
 				{
-					float value = CameraControls.difference.x * -0.6f;
-					LevelBase.stateOffset(LevelBase23.handleList[i], value, end);
+					float handleOffset = CameraControls.difference.x * -0.6f;
+					LevelBase.stateOffset(LevelBase23.handleList[i], handleOffset, end);
 				}
 			}
 			if(LevelBase23.largeWheelRot.focused)
