@@ -64,7 +64,7 @@ public class AudioPlayer
 			sources2D = new AudioSource[10];
 			for (int i = 0; i < sources2D.Length; i++) {
 
-				sources2D [i] = container.AddComponent<AudioSource> () as AudioSource;
+				sources2D [i] = container.AddComponent<AudioSource> ();
 				sources2D [i].playOnAwake = false;
 				sources2D [i].spatialBlend = 0f;
 				assignSourceToGroup (sources2D [i], AudioPlayer.GROUP_SFX);
@@ -76,12 +76,12 @@ public class AudioPlayer
 				new Soundtrack (AudioLib.menuSoundtrack1, 1.0f)
 			};
 
-			activeSoundtrackSource = container.AddComponent<AudioSource> () as AudioSource;
+			activeSoundtrackSource = container.AddComponent<AudioSource> ();
 			activeSoundtrackSource.playOnAwake = false;
 			activeSoundtrackSource.spatialBlend = 0f;
 			assignSourceToGroup (activeSoundtrackSource, AudioPlayer.GROUP_MUSIC);
 
-			nextSoundtrackSource = container.AddComponent<AudioSource> () as AudioSource;
+			nextSoundtrackSource = container.AddComponent<AudioSource> ();
 			nextSoundtrackSource.playOnAwake = false;
 			nextSoundtrackSource.spatialBlend = 0f;
 			assignSourceToGroup (nextSoundtrackSource,AudioPlayer.GROUP_MUSIC);
@@ -304,7 +304,7 @@ public class AudioPlayer
 	/// </summary>
 	public static void create3DSource(Sound sound, GameObject go){
 
-		AudioSource source = go.AddComponent<AudioSource> () as AudioSource;
+		AudioSource source = go.AddComponent<AudioSource> ();
 		source.playOnAwake = false;
 		source.minDistance = sound.minDistance;
 		source.maxDistance = sound.maxDistance;
