@@ -222,7 +222,7 @@ public class ButtonConnectPuzzle
                     if (this.currentButton == null)             // no previous element is selected to connect
                     {
                         element.unstamp();
-                        element.stampNow(5f, 0f, false);
+                        element.stampNow(buttonAnimationSpeed, 0f, false);
                         if (element.soundCustom != null) AudioPlayer.play(element.soundCustom);
                         this.currentButton = element;
                         /* unstamp() - removes stamp that produce material change (unstamps the element -> gets the material back to original)
@@ -232,7 +232,7 @@ public class ButtonConnectPuzzle
                     else if (element == this.currentButton)     //element is already selected
                     {
                         element.unstamp();
-                        element.stampNow(-5f, 0f, false);
+                        element.stampNow(-buttonAnimationSpeed, 0f, false);
                         this.currentButton = null;
 
                     }
@@ -256,7 +256,7 @@ public class ButtonConnectPuzzle
                             this.buttonLinks.Add(new ButtonLink(element, this.currentButton, buttonLinkMaterial, this));
                         }
                         element.unstamp();
-                        element.stampNow(5f, 0f, false);
+                        element.stampNow(buttonAnimationSpeed, 0f, false);
                         this.currentButton = null;
                         if (element.soundCustom != null) AudioPlayer.play(element.soundCustom);
                     }
@@ -287,7 +287,7 @@ public class ButtonConnectPuzzle
                 foreach (Element element in this.buttons)
                 {
                     element.unstamp();
-                    element.stampNow(-5f, 0f, false);
+                    element.stampNow(-buttonAnimationSpeed, 0f, false);
                 }
             }
         }
