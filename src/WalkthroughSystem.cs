@@ -131,9 +131,9 @@ public class WalkthroughSystem {
 		if (inventory.Length > 10) {
 			Debug.LogError("We don't support walkthroughs for more than 10 items currently!");
 		}
-		for (int itemId = 0; itemId < inventory.Length; itemId++) {
-			if (inventory[itemId] != null)
-				packed |= (ulong)(inventory[itemId].itemId + 1) << (8 * (itemId));
+		for (int slot = 0; slot < inventory.Length; slot++) {
+			if (inventory[slot] != null)
+				packed |= (ulong)(inventory[slot].itemId + 1) << (8 * (slot));
 		}
 		return packed;
 	}
@@ -143,14 +143,14 @@ public class WalkthroughSystem {
 	/// </summary>
 	private static int[] ulongToItemArray(ulong packed) {
 		int[] unpacked = new int[6];
-		for (int itemId = 0; itemId < unpacked.Length; itemId++) {
-			unpacked[itemId] = (int)((packed >> (8 * (itemId))) & 0xFF) - 1;
+		for (int slot = 0; slot < unpacked.Length; slot++) {
+			unpacked[slot] = (int)((packed >> (8 * (slot))) & 0xFF) - 1;
 		}
 		return unpacked;
 	}
 
 	private static RecordingCompressed recordingCompressed;
-	private static float preview = 0f;
+	private static float playStartTime = 0f;
 	private static LevelContainer levelContainer;
 	private static GameObject hiddenClone;
 	private static LevelObjectId[] playbackObjects;
@@ -171,12 +171,12 @@ public class WalkthroughSystem {
 		Vector3 fingerWorld,
 		bool guiConsumesEvents
 	) {
-		// preview holds the start time while playing. It is 0 before the first play and -1 after
+		// playStartTime holds the start time while playing. It is 0 before the first play and -1 after
 		// stop.
-		if (preview > 0 && recordingCompressed != null) {
+		if (playStartTime > 0 && recordingCompressed != null) {
 			// Loops playback over the recording: with duration 10 and 23 s elapsed at speed 1,
 			// timestamp is 3.
-			float timestamp = Mathf.Repeat((Time.time - preview) * replaySpeed, recordingCompressed.duration);
+			float timestamp = Mathf.Repeat((Time.time - playStartTime) * replaySpeed, recordingCompressed.duration);
 			for (int index = 0; index < playbackObjects.Length; index++) {
 				// Positions
 				ObjectDataCompressed frame = recordingCompressed.data[index];
@@ -346,17 +346,17 @@ public class WalkthroughSystem {
 		// The real level is hidden while the clone plays. stop restores both.
 		levelContainer.gameObject.SetActive(false);
 		hiddenClone.SetActive(true);
-		preview = Time.time;
+		playStartTime = Time.time;
 	}
 
 	public static void stop() {
-		preview = -1;
+		playStartTime = -1;
 		levelContainer.gameObject.SetActive(true);
 		hiddenClone.SetActive(false);
 	}
 
 	public static bool isPlaying() {
-		return preview > 0;
+		return playStartTime > 0;
 	}
 
 	public static void gui() {
