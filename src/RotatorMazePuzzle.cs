@@ -72,15 +72,15 @@ public class RotatorMazePuzzle {
         moverStartPos = UnityUtils.readVector2(reader);
         moverEndPos = UnityUtils.readVector2(reader);
 
-        int c1 = reader.ReadInt32();
-        if (c1 != -1) {
-            for (int i = 0; i < c1; i++) {
+        int angleCount = reader.ReadInt32();
+        if (angleCount != -1) {
+            for (int i = 0; i < angleCount; i++) {
                 rotatorCurrent[i] = reader.ReadSingle();
             }
         }
-        c1 = reader.ReadInt32();
-        if (c1 != -1) {
-            for (int i = 0; i < c1; i++) {
+        angleCount = reader.ReadInt32();
+        if (angleCount != -1) {
+            for (int i = 0; i < angleCount; i++) {
                 rotatorTarget[i] = reader.ReadSingle();
             }
         }
@@ -89,9 +89,9 @@ public class RotatorMazePuzzle {
         startEmpty = CameraControls.readElement(reader);
         endEmpty = CameraControls.readElement(reader);
 
-        int c2 = reader.ReadInt32();
-        int c3 = reader.ReadInt32();
-        if (c2 != -1 && c3 != -1) {
+        int emptyRows = reader.ReadInt32();
+        int emptyColumns = reader.ReadInt32();
+        if (emptyRows != -1 && emptyColumns != -1) {
             for (int y = 0; y < empties.GetLength(0); y++) {
                 for (int x = 0; x < empties.GetLength(1); x++) {
                     empties[y, x] = CameraControls.readElement(reader);
@@ -99,9 +99,9 @@ public class RotatorMazePuzzle {
             }
         }
 
-        int c4 = reader.ReadInt32();
-        int c5 = reader.ReadInt32();
-        if (c4 != -1 && c5 != -1) {
+        int rotatorRows = reader.ReadInt32();
+        int rotatorColumns = reader.ReadInt32();
+        if (rotatorRows != -1 && rotatorColumns != -1) {
             for (int y = 0; y < rotators.GetLength(0); y++) {
                 for (int x = 0; x < rotators.GetLength(1); x++) {
                     rotators[y, x] = CameraControls.readElement(reader);
@@ -109,9 +109,9 @@ public class RotatorMazePuzzle {
             }
         }
 
-        int c6 = reader.ReadInt32();
-        if (c6 != -1) {
-            for (int i = 0; i < c6; i++) {
+        int buttonCount = reader.ReadInt32();
+        if (buttonCount != -1) {
+            for (int i = 0; i < buttonCount; i++) {
                 buttons[i] = CameraControls.readElement(reader);
             }
         }
@@ -121,9 +121,9 @@ public class RotatorMazePuzzle {
         panelLifter = CameraControls.readElement(reader);
         panelRotator = CameraControls.readElement(reader);
 
-        int c7 = reader.ReadInt32();
-        if (c7 != -1) {
-            for (int i = 0; i < c7; i++) {
+        int outerPathCount = reader.ReadInt32();
+        if (outerPathCount != -1) {
+            for (int i = 0; i < outerPathCount; i++) {
                 panelOuterPaths[i] = reader.ReadBoolean();
             }
         }
@@ -137,12 +137,12 @@ public class RotatorMazePuzzle {
         panelState = (PanelState)reader.ReadInt32();
 
         // Each connection is read as its length followed by x,y float pairs.
-        int c8 = reader.ReadInt32();
-        if (c8 == -1) {
+        int connectionCount = reader.ReadInt32();
+        if (connectionCount == -1) {
             path = null;
         } else {
             path = new List<Vector2[]>();
-            for (int i = 0; i < c8; i++) {
+            for (int i = 0; i < connectionCount; i++) {
                 int length = reader.ReadInt32();
                 path.Add(new Vector2[length]);
                 for (int j = 0; j < length; j++) {
@@ -321,13 +321,13 @@ public class RotatorMazePuzzle {
                     break;
             }
 
-            int c = 0;
+            int rotatorIndex = 0;
             foreach (Element rotator in rotators) {
                 // Rotator angles ease toward their targets at one unit (a full turn) per second.
                 // The targets only grow by 0.25 per click and are never wrapped.
-                rotatorCurrent[c] = Mathf.MoveTowards(rotatorCurrent[c], rotatorTarget[c], Time.deltaTime);
-                LevelBase.stateSet(rotator, rotatorCurrent[c], true);
-                c++;
+                rotatorCurrent[rotatorIndex] = Mathf.MoveTowards(rotatorCurrent[rotatorIndex], rotatorTarget[rotatorIndex], Time.deltaTime);
+                LevelBase.stateSet(rotator, rotatorCurrent[rotatorIndex], true);
+                rotatorIndex++;
             }
 
             mover.gameObject.transform.position = Vector3.MoveTowards(
@@ -348,14 +348,14 @@ public class RotatorMazePuzzle {
 
         if (type == InteractionEventType.Up) {
             // Turn each focused rotator a quarter turn
-            int c1 = 0;
+            int rotatorIndex = 0;
             // Rotators turn on click even when solved or animating, because this loop sits outside
             // that guard.
             foreach (Element rotator in rotators) {
                 if (rotator.focused) {
-                    rotatorTarget[c1] += 0.25f;
+                    rotatorTarget[rotatorIndex] += 0.25f;
                 }
-                c1++;
+                rotatorIndex++;
             }
 
             if (!solved && !animating) {
@@ -497,21 +497,21 @@ public class RotatorMazePuzzle {
         }
         // All four edges are removed before any are re-added. Otherwise an edge just moved into
         // place could be removed again by a later step in the same turn.
-        bool c0 = removeConnectionFromPath(panelPosition + new Vector2(0, 0), panelPosition + new Vector2(1, 0)) != 0;
-        bool c1 = removeConnectionFromPath(panelPosition + new Vector2(1, 0), panelPosition + new Vector2(1, 1)) != 0;
-        bool c2 = removeConnectionFromPath(panelPosition + new Vector2(0, 1), panelPosition + new Vector2(1, 1)) != 0;
-        bool c3 = removeConnectionFromPath(panelPosition + new Vector2(0, 0), panelPosition + new Vector2(0, 1)) != 0;
+        bool hadTop = removeConnectionFromPath(panelPosition + new Vector2(0, 0), panelPosition + new Vector2(1, 0)) != 0;
+        bool hadRight = removeConnectionFromPath(panelPosition + new Vector2(1, 0), panelPosition + new Vector2(1, 1)) != 0;
+        bool hadBottom = removeConnectionFromPath(panelPosition + new Vector2(0, 1), panelPosition + new Vector2(1, 1)) != 0;
+        bool hadLeft = removeConnectionFromPath(panelPosition + new Vector2(0, 0), panelPosition + new Vector2(0, 1)) != 0;
 
-        if (c0) {
+        if (hadTop) {
             addConnectionToPath(panelPosition + new Vector2(1, 0), panelPosition + new Vector2(1, 1));
         }
-        if (c1) {
+        if (hadRight) {
             addConnectionToPath(panelPosition + new Vector2(0, 1), panelPosition + new Vector2(1, 1));
         }
-        if (c2) {
+        if (hadBottom) {
             addConnectionToPath(panelPosition + new Vector2(0, 0), panelPosition + new Vector2(0, 1));
         }
-        if (c3) {
+        if (hadLeft) {
             addConnectionToPath(panelPosition + new Vector2(0, 0), panelPosition + new Vector2(1, 0));
         }
     }
@@ -525,13 +525,13 @@ public class RotatorMazePuzzle {
             return true;
         }
 
-        bool r = true;
+        bool allowed = true;
 
         // The panelOuterPaths index steps down by 2 per quarter turn: 7, 5, 3, 1 for this edge.
         // For example, at target 0.495 it reads index 3.
         if ((from == panelPosition + new Vector2(-1, 0) && to == panelPosition) ||
             (to == panelPosition + new Vector2(-1, 0) && from == panelPosition)) {
-            r = LevelBase.closeEnough(panelTargetRotation, 0.0000f, 0.01f) && panelOuterPaths[7] ||
+            allowed = LevelBase.closeEnough(panelTargetRotation, 0.0000f, 0.01f) && panelOuterPaths[7] ||
                 LevelBase.closeEnough(panelTargetRotation, 0.2475f, 0.01f) && panelOuterPaths[5] ||
                 LevelBase.closeEnough(panelTargetRotation, 0.4950f, 0.01f) && panelOuterPaths[3] ||
                 LevelBase.closeEnough(panelTargetRotation, 0.7425f, 0.01f) && panelOuterPaths[1];
@@ -539,12 +539,12 @@ public class RotatorMazePuzzle {
         // The lower edge uses the odd-minus-one sequence 6, 4, 2, 0 in the same way.
         if ((from == panelPosition + new Vector2(-1, 1) && to == panelPosition + new Vector2(0, 1)) ||
             (to == panelPosition + new Vector2(-1, 1) && from == panelPosition + new Vector2(0, 1))) {
-            r = LevelBase.closeEnough(panelTargetRotation, 0.0000f, 0.01f) && panelOuterPaths[6] ||
+            allowed = LevelBase.closeEnough(panelTargetRotation, 0.0000f, 0.01f) && panelOuterPaths[6] ||
                 LevelBase.closeEnough(panelTargetRotation, 0.2475f, 0.01f) && panelOuterPaths[4] ||
                 LevelBase.closeEnough(panelTargetRotation, 0.4950f, 0.01f) && panelOuterPaths[2] ||
                 LevelBase.closeEnough(panelTargetRotation, 0.7425f, 0.01f) && panelOuterPaths[0];
         }
 
-        return r;
+        return allowed;
     }
 };
