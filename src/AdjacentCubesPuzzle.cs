@@ -32,27 +32,27 @@ public class AdjacentCubesPuzzle
             }
         }
 
-        int l = reader.ReadInt32();
-        if( l != -1 )
+        int buttonCount = reader.ReadInt32();
+        if( buttonCount != -1 )
         {
-            for( int i = 0; i < l; i++ )
+            for( int i = 0; i < buttonCount; i++ )
             {
                 buttons[i] = CameraControls.readElement(reader);
             }
         }
 
-        int r = reader.ReadInt32();
-        if( r != -1 )
+        int rotatorCount = reader.ReadInt32();
+        if( rotatorCount != -1 )
         {
-            for( int i = 0; i < r; i++ )
+            for( int i = 0; i < rotatorCount; i++ )
             {
                 rotators[i] = CameraControls.readElement(reader);
             }
         }
 
-        int si = reader.ReadInt32();
-        int sj = reader.ReadInt32();
-        if( si != -1 && sj != -1 )
+        int selectRows = reader.ReadInt32();
+        int selectColumns = reader.ReadInt32();
+        if( selectRows != -1 && selectColumns != -1 )
         {
             for( int i = 0; i < selects.GetLength(0); i++ )
             {
@@ -63,18 +63,18 @@ public class AdjacentCubesPuzzle
             }
         }
 
-        int c = reader.ReadInt32();
-        if( c != -1 )
+        int countsLength = reader.ReadInt32();
+        if( countsLength != -1 )
         {
-            for( int i = 0; i < c; i++ )
+            for( int i = 0; i < countsLength; i++ )
             {
                 counts[i] = reader.ReadInt32();
             }
         }
 
-        int layi = reader.ReadInt32();
-        int layj = reader.ReadInt32();
-        if( layi != -1 && layj != -1 )
+        int layoutRows = reader.ReadInt32();
+        int layoutColumns = reader.ReadInt32();
+        if( layoutRows != -1 && layoutColumns != -1 )
         {
             for( int i = 0; i < layout.GetLength(0); i++ )
             {
@@ -85,10 +85,10 @@ public class AdjacentCubesPuzzle
             }
         }
 
-        int s = reader.ReadInt32();
-        if( s != -1 )
+        int solutionCount = reader.ReadInt32();
+        if( solutionCount != -1 )
         {
-            for( int i = 0; i < s; i++ )
+            for( int i = 0; i < solutionCount; i++ )
             {
                 solutions[i] = reader.ReadInt32();
             }
@@ -107,15 +107,15 @@ public class AdjacentCubesPuzzle
 
         // Each adjacency list is stored as its length followed by that many button indices. The
         // outer array is rebuilt here with the saved length.
-        int lni = reader.ReadInt32();
-        Debug.Log("L " + lni);
-        adjacents = new List<int>[lni];
-        for( int i = 0; i < lni; i++ )
+        int listCount = reader.ReadInt32();
+        Debug.Log("L " + listCount);
+        adjacents = new List<int>[listCount];
+        for( int i = 0; i < listCount; i++ )
         {
-            int lnj = reader.ReadInt32();
-            Debug.Log("L2 " + lnj);
+            int neighbourCount = reader.ReadInt32();
+            Debug.Log("L2 " + neighbourCount);
             adjacents[i] = new List<int>();
-            for( int j = 0; j < lnj; j++ )
+            for( int j = 0; j < neighbourCount; j++ )
             {
                 adjacents[i].Add(reader.ReadInt32());
             }
@@ -505,7 +505,7 @@ public class AdjacentCubesPuzzle
             // The grid spacing is taken from the first two cells of row 0, so the grid needs at
             // least two columns. Two cubes count as neighbours when their squared distance is
             // within 1.0 of the squared spacing.
-            Vector3 minDistance = grid[0, 0].gameObject.transform.position - grid[0, 1].gameObject.transform.position;
+            Vector3 gridSpacing = grid[0, 0].gameObject.transform.position - grid[0, 1].gameObject.transform.position;
             for( int i = 0; i < buttons.Length; i++ )
             {
                 // Adjacency and counts are rebuilt from the cube positions on every update, so
@@ -519,7 +519,7 @@ public class AdjacentCubesPuzzle
                 {
                     if( i != j )
                     {
-                        if( LevelBase.closeEnough((buttons[i].gameObject.transform.position - buttons[j].gameObject.transform.position).sqrMagnitude, minDistance.sqrMagnitude, 1.0f) )
+                        if( LevelBase.closeEnough((buttons[i].gameObject.transform.position - buttons[j].gameObject.transform.position).sqrMagnitude, gridSpacing.sqrMagnitude, 1.0f) )
                         {
                             adjacents[i].Add(j);
                         }
@@ -538,8 +538,8 @@ public class AdjacentCubesPuzzle
             // The check runs only when nothing is moving and no swap is in progress.
             if( !animating && iSource == -1 && jSource == -1 && iTarget == -1 && jTarget == -1 )
             {
-                bool[] check2 = new bool[buttons.Length];
-                bool[] check1 = new bool[solutions.Length];
+                bool[] buttonMatched = new bool[buttons.Length];
+                bool[] solutionMatched = new bool[solutions.Length];
 
                 for( int i = 0; i < buttons.Length; i++ )
                 {
@@ -549,8 +549,8 @@ public class AdjacentCubesPuzzle
                         // (count 2) matches a solution value of 3.
                         if( solutions[j] == counts[i] + 1 )
                         {
-                            check1[j] = true;
-                            check2[i] = true;
+                            solutionMatched[j] = true;
+                            buttonMatched[i] = true;
                         }
                     }
                 }
@@ -558,17 +558,17 @@ public class AdjacentCubesPuzzle
                 // and every solution value must match at least one cube. Duplicate solution values
                 // can be met by the same group, so they do not demand separate groups.
                 solved = true;
-                for( int i = 0; i < check2.Length; i++ )
+                for( int i = 0; i < buttonMatched.Length; i++ )
                 {
-                    if( !check2[i] )
+                    if( !buttonMatched[i] )
                     {
                         solved = false;
                     }
                 }
 
-                for( int i = 0; i < check1.Length; i++ )
+                for( int i = 0; i < solutionMatched.Length; i++ )
                 {
-                    if( !check1[i] )
+                    if( !solutionMatched[i] )
                     {
                         solved = false;
                     }
