@@ -32,9 +32,9 @@ public class ShapesPuzzle
   /// </summary>
   public void load(BinaryReader reader)
   {
-    int w = reader.ReadInt32();
-    int h = reader.ReadInt32();
-    if (w != -1 && h != -1)
+    int gridRows = reader.ReadInt32();
+    int gridColumns = reader.ReadInt32();
+    if (gridRows != -1 && gridColumns != -1)
     {
       for (int i = 0; i < grid.GetLength(0); ++i)
       {
@@ -44,32 +44,32 @@ public class ShapesPuzzle
     }
 
     // A -1 here means the clue array was null when saved, and nothing follows it in the stream.
-    int n1 = reader.ReadInt32();
-    if (n1 != -1)
+    int topLength = reader.ReadInt32();
+    if (topLength != -1)
       for (int i = 0; i < neededTop.Length; ++i)
       {
         for (int j = 0; j < neededTop[i].Length; ++j)
           neededTop[i][j] = CameraControls.readElement(reader);
       }
 
-     int n2 = reader.ReadInt32();
-    if (n2 != -1)
+     int botLength = reader.ReadInt32();
+    if (botLength != -1)
       for (int i = 0; i < neededBot.Length; ++i)
       {
         for (int j = 0; j < neededBot[i].Length; ++j)
           neededBot[i][j] = CameraControls.readElement(reader);
       }
 
-    int n3 = reader.ReadInt32();
-    if (n3 != -1)
+    int leftLength = reader.ReadInt32();
+    if (leftLength != -1)
       for (int i = 0; i < neededLeft.Length; ++i)
       {
         for (int j = 0; j < neededLeft[i].Length; ++j)
           neededLeft[i][j] = CameraControls.readElement(reader);
       }
 
-    int n4 = reader.ReadInt32();
-    if (n4 != -1)
+    int rightLength = reader.ReadInt32();
+    if (rightLength != -1)
       for (int i = 0; i < neededRight.Length; ++i)
       {
         for (int j = 0; j < neededRight[i].Length; ++j)
@@ -79,17 +79,17 @@ public class ShapesPuzzle
     solved = reader.ReadBoolean();
 
     // Uses the saved count as the loop bound, so a count larger than columnSums.Length throws.
-    int c = reader.ReadInt32();
-    if (c != -1)
+    int columnSumCount = reader.ReadInt32();
+    if (columnSumCount != -1)
     {
-      for (int i = 0; i < c; ++i)
+      for (int i = 0; i < columnSumCount; ++i)
         columnSums[i] = reader.ReadInt32();
     }
 
-    int r = reader.ReadInt32();
-    if (r != -1)
+    int rowSumCount = reader.ReadInt32();
+    if (rowSumCount != -1)
     {
-      for (int i = 0; i < r; ++i)
+      for (int i = 0; i < rowSumCount; ++i)
         rowSums[i] = reader.ReadInt32();
     }
   }
@@ -194,10 +194,10 @@ public class ShapesPuzzle
   public ShapesPuzzle(Element[,] grid)
   {
     this.grid = grid;
-    foreach (Element obj in grid)
+    foreach (Element cell in grid)
     {
       // The value -1 is written to every cell's animateMaterialTo before play starts.
-      obj.animateMaterialTo = -1;
+      cell.animateMaterialTo = -1;
     }
     columnSums = new int[grid.GetLength(1)];
     rowSums = new int[grid.GetLength(0)];
