@@ -207,8 +207,8 @@ public class DragMovePuzzle
 				// cells.
 				if (Mathf.Abs(this.slider.gameObject.transform.localPosition.y - this.positions[this.sliderX][this.sliderY].y) < 0.015f)
 				{
-					Vector3 last5DifferenceSum = this.getLast5DifferenceSum();
-					if (Mathf.Abs(last5DifferenceSum.x) < Mathf.Abs(last5DifferenceSum.y) && this.hasVerticalSibling(this.sliderX, this.sliderY))
+					Vector3 recentDifferenceSum = this.getRecentDifferenceSum();
+					if (Mathf.Abs(recentDifferenceSum.x) < Mathf.Abs(recentDifferenceSum.y) && this.hasVerticalSibling(this.sliderX, this.sliderY))
 					{
 						this.state = DragMovePuzzle.SliderState.Vertical;
 					}
@@ -269,19 +269,19 @@ public class DragMovePuzzle
 				}
 				if (Mathf.Abs(this.slider.gameObject.transform.localPosition.z - this.positions[this.sliderX][this.sliderY].z) < 0.01f)
 				{
-					Vector3 last5DifferenceSum = this.getLast5DifferenceSum();
-					if (Mathf.Abs(last5DifferenceSum.x) > Mathf.Abs(last5DifferenceSum.y) && this.hasHorizontalSibling(this.sliderX, this.sliderY))
+					Vector3 recentDifferenceSum = this.getRecentDifferenceSum();
+					if (Mathf.Abs(recentDifferenceSum.x) > Mathf.Abs(recentDifferenceSum.y) && this.hasHorizontalSibling(this.sliderX, this.sliderY))
 					{
 						this.state = DragMovePuzzle.SliderState.Horizontal;
 					}
 				}
-				Vector3 localPosition2 = this.slider.gameObject.transform.localPosition;
+				Vector3 localPosition = this.slider.gameObject.transform.localPosition;
 				// The sign is negative, so a positive drag y lowers z, which goes toward higher x.
 				// This fits the negative-y branch stepping to x - 1.
-				localPosition2.z += CameraControls.differenceFrame.y * -0.09f * this.dragSpeed;
-				localPosition2.z = Mathf.Clamp(localPosition2.z, this.getMostDown(this.sliderX, this.sliderY), this.getMostUp(this.sliderX, this.sliderY));
-				localPosition2.y = this.positions[this.sliderX][this.sliderY].y;
-				this.slider.gameObject.transform.localPosition = localPosition2;
+				localPosition.z += CameraControls.differenceFrame.y * -0.09f * this.dragSpeed;
+				localPosition.z = Mathf.Clamp(localPosition.z, this.getMostDown(this.sliderX, this.sliderY), this.getMostUp(this.sliderX, this.sliderY));
+				localPosition.y = this.positions[this.sliderX][this.sliderY].y;
+				this.slider.gameObject.transform.localPosition = localPosition;
 			}
 		}
 		if (type == InteractionEventType.Update)
@@ -309,10 +309,10 @@ public class DragMovePuzzle
 			this.sliderLastFramePos = this.slider.gameObject.transform.position;
 			if (!this.slider.focused)
 			{
-				Vector3 localPosition3 = this.slider.gameObject.transform.localPosition;
+				Vector3 localPosition = this.slider.gameObject.transform.localPosition;
 				// On release the slider eases back to its logical cell at 0.05 units per second.
-				localPosition3 = Vector3.MoveTowards(localPosition3, this.positions[this.sliderX][this.sliderY], LevelTime.deltaTime * 0.05f);
-				this.slider.gameObject.transform.localPosition = localPosition3;
+				localPosition = Vector3.MoveTowards(localPosition, this.positions[this.sliderX][this.sliderY], LevelTime.deltaTime * 0.05f);
+				this.slider.gameObject.transform.localPosition = localPosition;
 			}
 			for (int i = 0; i < this.activations.Length; i++)
 			{
@@ -408,9 +408,9 @@ public class DragMovePuzzle
 
 	private void initLastDifferences()
 	{
-		// The buffer holds 10 entries despite the field name, and the sum is divided by 5. Only
+		// The buffer holds 10 entries, and the sum is divided by 5. Only
 		// the ratio of x to y is used, so the scale does not change the comparison.
-		this.last5FrameDifference = new Vector3[10];
+		this.recentDifferences = new Vector3[10];
 		this.resetDifferences();
 	}
 
@@ -418,25 +418,25 @@ public class DragMovePuzzle
 	{
 		// The index keeps growing and wraps through the modulo. It would overflow into a negative
 		// index after about 2^31 drag frames.
-		this.last5FrameDifference[this.nextDifferenceIndex++ % this.last5FrameDifference.Length] = difference;
+		this.recentDifferences[this.nextDifferenceIndex++ % this.recentDifferences.Length] = difference;
 	}
 
-	private Vector3 getLast5DifferenceSum()
+	private Vector3 getRecentDifferenceSum()
 	{
-		Vector3 vector = Vector3.zero;
-		for (int i = 0; i < this.last5FrameDifference.Length; i++)
+		Vector3 sum = Vector3.zero;
+		for (int i = 0; i < this.recentDifferences.Length; i++)
 		{
-			vector += this.last5FrameDifference[i];
+			sum += this.recentDifferences[i];
 		}
-		vector /= 5f;
-		return vector;
+		sum /= 5f;
+		return sum;
 	}
 
 	private void resetDifferences()
 	{
-		for (int i = 0; i < this.last5FrameDifference.Length; i++)
+		for (int i = 0; i < this.recentDifferences.Length; i++)
 		{
-			this.last5FrameDifference[i] = Vector3.zero;
+			this.recentDifferences[i] = Vector3.zero;
 		}
 		this.nextDifferenceIndex = 0;
 	}
@@ -491,7 +491,7 @@ public class DragMovePuzzle
 
 	private float sliderStandingStillFor;
 
-	private Vector3[] last5FrameDifference;
+	private Vector3[] recentDifferences;
 
 	private int nextDifferenceIndex;
 
