@@ -411,9 +411,9 @@ public class LaserReflectionPuzzle
         if (timeToSwap <= 0)
         {
           timeToSwap = 0;
-          var tempObj = objects[swapX][swapY];
+          var swapTarget = objects[swapX][swapY];
           objects[swapX][swapY] = objects[currentX][currentY];
-          objects[currentX][currentY] = tempObj;
+          objects[currentX][currentY] = swapTarget;
 
           // currentY and swapY keep stale values, but every use is guarded by the X value being
           // -1.
@@ -429,14 +429,14 @@ public class LaserReflectionPuzzle
         {
           if (objects[i][j] != null)
           {
-            var tempVector = gridPositions[i][j];
+            var targetPosition = gridPositions[i][j];
             // Selected pieces sink 0.02 units and the swap target 0.03 units along their local
             // down axis, easing there at 0.2 units per second.
             if (currentX != -1 && objects[i][j] == objects[currentX][currentY])
-              tempVector += objects[i][j].element.gameObject.transform.localRotation * Vector3.up * -0.02f;
+              targetPosition += objects[i][j].element.gameObject.transform.localRotation * Vector3.up * -0.02f;
             if (swapX != -1 && objects[i][j] == objects[swapX][swapY])
-              tempVector += objects[i][j].element.gameObject.transform.localRotation * Vector3.up * -0.03f;
-            objects[i][j].element.gameObject.transform.localPosition = Vector3.MoveTowards(objects[i][j].element.gameObject.transform.localPosition, tempVector, LevelTime.deltaTime * 0.2f);
+              targetPosition += objects[i][j].element.gameObject.transform.localRotation * Vector3.up * -0.03f;
+            objects[i][j].element.gameObject.transform.localPosition = Vector3.MoveTowards(objects[i][j].element.gameObject.transform.localPosition, targetPosition, LevelTime.deltaTime * 0.2f);
           }
         }
       }
@@ -596,10 +596,10 @@ public class LaserReflectionPuzzle
   {
     for (int i = 0; i < objects.Length; i++)
     {
-      string t = "";
+      string row = "";
       for (int j = 0; j < objects[i].Length; j++)
-        t += ((objects[i][j] != null) ? objects[i][j].element.name : "_") + "||";
-      Debug.Log(t);
+        row += ((objects[i][j] != null) ? objects[i][j].element.name : "_") + "||";
+      Debug.Log(row);
     }
     Debug.Log("---------------");
   }
@@ -671,8 +671,8 @@ public class LaserReflectionPuzzle
   {
     // The name joins the two numbers without a separator, so the names of different cells can
     // coincide; they are for display only.
-    var obj = new GameObject("LaserLink " + startX + startY, typeof(LineRenderer));
-    var line = obj.GetComponent<LineRenderer>();
+    var lineObject = new GameObject("LaserLink " + startX + startY, typeof(LineRenderer));
+    var line = lineObject.GetComponent<LineRenderer>();
 
     line.positionCount = 2;
     // Grid positions are local to the pieces' parent, while LineRenderer uses world space by
@@ -683,7 +683,7 @@ public class LaserReflectionPuzzle
     line.endWidth = 0.5f;
     line.material = lineMaterial;
 
-    lines.Add(new ElementLine(startX, startY, endX, endY, obj));
+    lines.Add(new ElementLine(startX, startY, endX, endY, lineObject));
   }
 
   private Direction getOppositeDirection(Direction dir)
