@@ -386,10 +386,10 @@ public class MazePuzzle
 			// turns, and x and y are not updated until the facing matches.
 			if (Vector3.Dot(targetTransform.forward, shape.transform.forward) < .99)
 			{
-				Vector3 target = shape.basePosition - targetTransform.position;
+				Vector3 offset = shape.basePosition - targetTransform.position;
 				// Removes the part of the offset along the target's normal, which leaves the
 				// current position flattened onto the target cell's plane.
-				Vector3 projection = targetTransform.position + target - Vector3.Project(target, targetTransform.forward);
+				Vector3 projection = targetTransform.position + offset - Vector3.Project(offset, targetTransform.forward);
 				shape.basePosition = Vector3.MoveTowards(shape.basePosition, projection, deltaTime * shapeMoveSpeed);
 				if (Vector3.Distance(shape.basePosition, projection) < .01f)
 				{
@@ -457,15 +457,15 @@ public class MazePuzzle
 	}
 
 	/// <summary>
-	/// Wraps an index into [0, two) for negative values as well, so Repeat(-1, 5) gives 4 while
+	/// Wraps an index into [0, length) for negative values as well, so Repeat(-1, 5) gives 4 while
 	/// Repeat(7, 5) gives 2.
 	/// </summary>
-	private int Repeat(int one, int two)
+	private int Repeat(int value, int length)
 	{
-		if (one >= 0)
-			return one % two;
+		if (value >= 0)
+			return value % length;
 		else
-			return two + one % two;
+			return length + value % length;
 	}
 
 	/// <summary>
