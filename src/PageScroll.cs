@@ -63,17 +63,17 @@ public class PageScroll : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDr
     public void OnEndDrag(PointerEventData eventData) {
         dragging = false;
         unitPosition = scrollRect.horizontalNormalizedPosition;
-        int startPage = oldPage;
+        int targetPage = oldPage;
 
         if (velocity > 0.01f) {
-            startPage = oldPage - 1;
+            targetPage = oldPage - 1;
         } else if (velocity < -0.01f) {
-            startPage = oldPage + 1;
+            targetPage = oldPage + 1;
         }
-        startPage = Mathf.Clamp(startPage, 0, (int)pagesAvailable - 1);
+        targetPage = Mathf.Clamp(targetPage, 0, (int)pagesAvailable - 1);
 
         velocity = Mathf.Abs(velocity);
-        endPosition = startPage / (pageCount - 1);
+        endPosition = targetPage / (pageCount - 1);
     }
 
     public void MoveBackPage() {
