@@ -65,13 +65,13 @@ public class LevelScreenVerticalLayout : MonoBehaviour
             {
 				if (rect.gameObject.activeSelf)
 				{
-                    Vector2 from = new Vector2(0.0f, -currentSum);
+                    Vector2 target = new Vector2(0.0f, -currentSum);
                     // Moves at most 2000 units per second. dirty stays set until every child
                     // arrives.
-                    Vector2 to = Vector2.MoveTowards(rect.anchoredPosition, from, Time.deltaTime * 2000.0f);
-                    rect.anchoredPosition = forceUpdate ? from : to;
+                    Vector2 stepped = Vector2.MoveTowards(rect.anchoredPosition, target, Time.deltaTime * 2000.0f);
+                    rect.anchoredPosition = forceUpdate ? target : stepped;
 
-                    if (rect.anchoredPosition != from)
+                    if (rect.anchoredPosition != target)
                     {
                         dirty = true;
                     }
