@@ -253,13 +253,13 @@ public class JoinedRotationPuzzle
                         int y = rotButtons[i].elementsY[j];
                         // Parity combines button direction with a piece's Inverse mode. An Inverse
                         // piece on a clockwise button counts 2 and steps backwards.
-                        int isCloclwise = 0;
+                        int parity = 0;
                         if (rotButtons[i].cloclwise)
-                            isCloclwise++;
+                            parity++;
                         if (grid[x][y] == RotationGrid.Inverse)
-                            isCloclwise++;
+                            parity++;
 
-                        int targetHotspot = isCloclwise % 2 == 1 ? targetHotspots[x][y] + 1 : targetHotspots[x][y] - 1;
+                        int targetHotspot = parity % 2 == 1 ? targetHotspots[x][y] + 1 : targetHotspots[x][y] - 1;
                         // Wraps the index into [0, hotspot4.Length - 1). For example, with a
                         // length of 5, stepping back from 0 gives -1, which becomes 3.
                         targetHotspots[x][y] = (int)Mathf.Repeat(targetHotspot, hotspot4.Length - 1);
