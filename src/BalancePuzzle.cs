@@ -180,7 +180,7 @@ public class BalancePuzzle
         // tracked.
         if (!usable) return;
 
-        bool movedBallHorizontally = false;
+        bool movedSlider = false;
 
         // Horizontal and vertical travel exclude each other: once the slider leaves the origin on
         // one axis, the other axis is ignored until it returns within 0.01 of the current
@@ -197,12 +197,12 @@ public class BalancePuzzle
                     // second and 2 degrees gives 0.02.
                     moveTowardsElement(crossings[currentCrossing].left, tiltHorizontal * 0.01f);
                     changeCurrentCrossingIfClose(crossings[currentCrossing].left);
-                    movedBallHorizontally = true;
+                    movedSlider = true;
                 }
                 else if (crossings[currentCrossing].right != null)
                 {
                     moveTowardsElement(crossings[currentCrossing].origin, tiltHorizontal * 0.01f);
-                    movedBallHorizontally = true;
+                    movedSlider = true;
                 }
             }
             if(tiltHorizontal < -1)
@@ -211,19 +211,19 @@ public class BalancePuzzle
                 {
                     moveTowardsElement(crossings[currentCrossing].right, tiltHorizontal * -0.01f);
                     changeCurrentCrossingIfClose(crossings[currentCrossing].right);
-                    movedBallHorizontally = true;
+                    movedSlider = true;
                 }
                 else if (crossings[currentCrossing].left != null)
                 {
                     moveTowardsElement(crossings[currentCrossing].origin, tiltHorizontal * -0.01f);
-                    movedBallHorizontally = true;
+                    movedSlider = true;
                 }
             }
             if (Vector3.Distance(slider.gameObject.transform.localPosition, crossings[currentCrossing].origin.gameObject.transform.localPosition) > 0.01)
             {
                 // The state changes only when this axis actually moved the slider, so standing off
                 // origin with no movement keeps the previous state.
-                if (movedBallHorizontally)
+                if (movedSlider)
                 {
                     state = SliderState.Horizontal;
                 }
@@ -244,12 +244,12 @@ public class BalancePuzzle
                     changeCurrentCrossingIfClose(crossings[currentCrossing].down);
                     // The flag is shared with the horizontal pass; here it marks that this axis
                     // moved the slider.
-                    movedBallHorizontally = true;
+                    movedSlider = true;
                 }
                 else if (crossings[currentCrossing].up != null)
                 {
                     moveTowardsElement(crossings[currentCrossing].origin, tiltVertical * 0.01f);
-                    movedBallHorizontally = true;
+                    movedSlider = true;
                 }
             }
             if (tiltVertical < -1)
@@ -258,17 +258,17 @@ public class BalancePuzzle
                 {
                     moveTowardsElement(crossings[currentCrossing].up, tiltVertical * -0.01f);
                     changeCurrentCrossingIfClose(crossings[currentCrossing].up);
-                    movedBallHorizontally = true;
+                    movedSlider = true;
                 }
                 else if (crossings[currentCrossing].down != null)
                 {
                     moveTowardsElement(crossings[currentCrossing].origin, tiltVertical * -0.01f);
-                    movedBallHorizontally = true;
+                    movedSlider = true;
                 }
             }
             if (Vector3.Distance(slider.gameObject.transform.localPosition, crossings[currentCrossing].origin.gameObject.transform.localPosition) > 0.01)
             {
-                if (movedBallHorizontally)
+                if (movedSlider)
                 {
                     state = SliderState.Vertical;
                 }
