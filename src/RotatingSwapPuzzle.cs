@@ -306,10 +306,10 @@ public class RotatingSwapPuzzle {
         return state == State.Solved;
     }
 
-    void SetLiftPos(int x, int y, float height) {
+    void SetLiftPos(int x, int y, float liftFraction) {
         // Offset is along local left, scaled by the 0..1 fraction; at fraction 1 the panel sits
         // liftHeight (0.01) from its initial position.
-        panels[y, x].gameObject.transform.localPosition = initialPositions[y, x] + Vector3.left * height * liftHeight;
+        panels[y, x].gameObject.transform.localPosition = initialPositions[y, x] + Vector3.left * liftFraction * liftHeight;
     }
     void SetRotation(int x, int y, float rotation, Transform centerOfRotation) {
         // Height is fixed at the full lift here, so rotation only looks right once Lifting has
