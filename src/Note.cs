@@ -20,8 +20,8 @@ public class Note : MonoBehaviour
         clickedIconId = iconId;
     }
     public static string pollIconClicked() {
-        string temp = clickedIconId;
+        string clicked = clickedIconId;
         clickedIconId = "";
-        return temp;
+        return clicked;
     }
 }
