@@ -463,13 +463,13 @@ public class Level2 : LevelBase2
 			}
 			
 			// Counts filled slots among 0 to 4 and 9, giving 0 to 6.
-			int totalAdjusted = (blockSlots[0] == -1 ? 0 : 1) + (blockSlots[1] == -1 ? 0 : 1) + (blockSlots[2] == -1 ? 0 : 1) + (blockSlots[3] == -1 ? 0 : 1) + (blockSlots[4] == -1 ? 0 : 1) + (blockSlots[9] == -1 ? 0 : 1);
+			int filledKeyDoorSlots = (blockSlots[0] == -1 ? 0 : 1) + (blockSlots[1] == -1 ? 0 : 1) + (blockSlots[2] == -1 ? 0 : 1) + (blockSlots[3] == -1 ? 0 : 1) + (blockSlots[4] == -1 ? 0 : 1) + (blockSlots[9] == -1 ? 0 : 1);
 			
 			// Index by the count; for 3 weights the door goes to 0.8 * 0.2 = 0.16, and all 6 open
 			// it fully.
-			float[] adjustions = new float[] { 0f, 0.4f, 0.7f, 0.8f, 0.9f, 1f };
+			float[] keyDoorOpenings = new float[] { 0f, 0.4f, 0.7f, 0.8f, 0.9f, 1f };
 
-			if (totalAdjusted == 6)
+			if (filledKeyDoorSlots == 6)
 			{
 				itemKey.usable = true;
 
@@ -477,7 +477,7 @@ public class Level2 : LevelBase2
 			}
 			else
 			{
-				stateTowards(keyDoor, adjustions[totalAdjusted] * 0.2f, 1f);
+				stateTowards(keyDoor, keyDoorOpenings[filledKeyDoorSlots] * 0.2f, 1f);
 
 				itemKey.usable = false;
 			}
@@ -514,14 +514,14 @@ public class Level2 : LevelBase2
 
 			// Slots 7 and 8 drive the main door: none closed, one to 0.3, both fully open and
 			// enterable.
-			int TotalAdjusted = (blockSlots[7] == -1 ? 0 : 1) + (blockSlots[8] == -1 ? 0 : 1);
+			int filledDoorSlots = (blockSlots[7] == -1 ? 0 : 1) + (blockSlots[8] == -1 ? 0 : 1);
 
-			if (TotalAdjusted == 0)
+			if (filledDoorSlots == 0)
 			{
 				stateTowards(door1, 0f, 1f);
 				goInside.usable = false;
 			}
-			else if (TotalAdjusted == 1)
+			else if (filledDoorSlots == 1)
 			{
 				stateTowards(door1, 0.3f, 1f);
 				goInside.usable = false;
