@@ -770,41 +770,41 @@ public class Level8 : LevelBase8
                 // below.
                 if (rightHit == leftHit && rightHit != ((int) LaserHit.None))
                 {
-                    bool action = true;
+                    bool frontLaserOff = true;
 
                     switch ((LaserHit) rightHit)
                     {
                         case LaserHit.First:
                             if (laserFirst.visible)
                             {
-                                action = false;
+                                frontLaserOff = false;
                             }
 
                             break;
                         case LaserHit.Second:
                             if (laserSecond.visible)
                             {
-                                action = false;
+                                frontLaserOff = false;
                             }
 
                             break;
                         case LaserHit.Third:
                             if (laserThird.visible)
                             {
-                                action = false;
+                                frontLaserOff = false;
                             }
 
                             break;
                         case LaserHit.Fourth:
                             if (laserFourth.visible)
                             {
-                                action = false;
+                                frontLaserOff = false;
                             }
 
                             break;
                     }
 
-                    if (action)
+                    if (frontLaserOff)
                     {
                         LevelBase.stampTimer(ref dFrontLasers);
                         CameraControls.showActionCamera(camFinalRing);
@@ -815,7 +815,7 @@ public class Level8 : LevelBase8
                 // checked for a solution.
                 if (r1l1.visible)
                 {
-                    bool check = true;
+                    bool solved = true;
 
                     for (int i = 0; i < firstRot.Length; i++)
                     {
@@ -849,13 +849,13 @@ public class Level8 : LevelBase8
                         // matters.
                         if (firstRot[i].current != 0f)
                         {
-                            check = false;
+                            solved = false;
                         }
                     }
 
                     // The -1 check makes the solve run once. After that, dFirstGate holds a
                     // timestamp, and one second later the first gate's lasers turn off.
-                    if (check && dFirstGate == -1f)
+                    if (solved && dFirstGate == -1f)
                     {
                         LevelBase.stampTimer(ref dFirstGate);
                         CameraControls.showActionCamera(camActionFirstRing);
@@ -872,7 +872,7 @@ public class Level8 : LevelBase8
         // own lasers are still on.
         if (!r1l1.visible && r2l1.visible)
         {
-            bool check = true;
+            bool solved = true;
 
             for (int i = 0; i < secondRot.Length; i++)
             {
@@ -897,13 +897,13 @@ public class Level8 : LevelBase8
                 }
 
                 // Once an element fails, later elements are still animated but no longer checked.
-                if (check)
+                if (solved)
                 {
-                    check = checkIfSecondRotElementInGoodPlace(secondRot[i]);
+                    solved = checkIfSecondRotElementInGoodPlace(secondRot[i]);
                 }
             }
 
-            if (check && dSecondGate == -1f)
+            if (solved && dSecondGate == -1f)
             {
                 LevelBase.stampTimer(ref dSecondGate);
                 CameraControls.showActionCamera(camActionSecondRing);
@@ -1115,18 +1115,18 @@ public class Level8 : LevelBase8
     /// <summary>
     /// Moves the element to the next of the six regular hotspots. At the last index the target
     /// becomes 1 instead, and the Update loop wraps that to 0. With 6 hotspots, if pickHotspotIndex
-    /// returns 4, then i is 5, which is at least Length minus 1, so the target is 1.
+    /// returns 4, then next is 5, which is at least Length minus 1, so the target is 1.
     /// </summary>
     private static void setNextHotspot6(Element element)
     {
-        int i = pickHotspotIndex(element, hotspots6) + 1;
-        if (i >= hotspots6.Length - 1)
+        int next = pickHotspotIndex(element, hotspots6) + 1;
+        if (next >= hotspots6.Length - 1)
         {
             element.target = 1f;
             return;
         }
 
-        element.target = hotspots6[i].position;
+        element.target = hotspots6[next].position;
     }
 
     #endregion
