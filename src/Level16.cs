@@ -85,7 +85,7 @@ public class Level16 : LevelBase16 {
         for (int i = 0; i < p9ElementsToValidate.Length; i++)
             p9ElementsToValidate[i] = CameraControls.readElement(reader);
 
-        numOfPlacedRod2Items = reader.ReadInt32();
+        numOfPlacedRod3Items = reader.ReadInt32();
 
         // Pending delayed presses and automatic returns are saved with their remaining time, so a
         // timer in progress resumes where it stopped.
@@ -188,7 +188,7 @@ public class Level16 : LevelBase16 {
         for (int i = 0; i < p9ElementsToValidate.Length; i++)
             CameraControls.writeElement(writer, p9ElementsToValidate[i]);
 
-        writer.Write(numOfPlacedRod2Items);
+        writer.Write(numOfPlacedRod3Items);
 
         writer.Write(delayElements.Count);
         foreach (EffectElement e in delayElements) {
@@ -280,7 +280,7 @@ public class Level16 : LevelBase16 {
     private static Vector3[] p9OrigianlPositions;
     private static Element[] p9ElementsToValidate;
 
-    private static int numOfPlacedRod2Items;
+    private static int numOfPlacedRod3Items;
 
     /// <summary>
     /// A timed effect: when remainingDelay reaches 0, reference is moved relative to
@@ -371,13 +371,13 @@ public class Level16 : LevelBase16 {
             // Every button whose suffix has no "n" starts at a random one of the four rotations.
             // This scrambles the puzzle each time a new level starts, while "n" buttons keep their
             // authored angle.
-            string[] lastPart = p1[i].name.Split('.');
-            string o = lastPart[1];
+            string[] nameParts = p1[i].name.Split('.');
+            string flags = nameParts[1];
             // The axis must be set before the rotation state is written, so the random value is
             // applied around z.
             CameraControls.setElementAxis(p1[i], Vector3.forward, RepeatMode.Repeat, float.NaN, float.NaN);
             p1OrigianlPositions[i] = p1[i].gameObject.transform.localPosition;
-            if (!o.Contains("n")) p1[i].current = p1[i].target = p1[i].commited = hotspot4[Random.Range(0, hotspot4.Length)].position;
+            if (!flags.Contains("n")) p1[i].current = p1[i].target = p1[i].commited = hotspot4[Random.Range(0, hotspot4.Length)].position;
         }
 
         p2 = new Element[]{
@@ -426,11 +426,11 @@ public class Level16 : LevelBase16 {
         };
         p2OrigianlPositions = new Vector3[p2.Length];
         for (int i = 0; i < p2.Length; i++) {
-            string[] lastPart = p2[i].name.Split('.');
-            string o = lastPart[1];
+            string[] nameParts = p2[i].name.Split('.');
+            string flags = nameParts[1];
             CameraControls.setElementAxis(p2[i], Vector3.forward, RepeatMode.Repeat, float.NaN, float.NaN);
             p2OrigianlPositions[i] = p2[i].gameObject.transform.localPosition;
-            if (!o.Contains("n")) p2[i].current = p2[i].target = p2[i].commited = hotspot4[Random.Range(0, hotspot4.Length)].position;
+            if (!flags.Contains("n")) p2[i].current = p2[i].target = p2[i].commited = hotspot4[Random.Range(0, hotspot4.Length)].position;
         }
 
         p4 = new Element[]{
@@ -479,11 +479,11 @@ public class Level16 : LevelBase16 {
         };
         p4OrigianlPositions = new Vector3[p4.Length];
         for (int i = 0; i < p4.Length; i++) {
-            string[] lastPart = p4[i].name.Split('.');
-            string o = lastPart[1];
+            string[] nameParts = p4[i].name.Split('.');
+            string flags = nameParts[1];
             CameraControls.setElementAxis(p4[i], Vector3.forward, RepeatMode.Repeat, float.NaN, float.NaN);
             p4OrigianlPositions[i] = p4[i].gameObject.transform.localPosition;
-            if (!o.Contains("n")) p4[i].current = p4[i].target = p4[i].commited = hotspot4[Random.Range(0, hotspot4.Length)].position;
+            if (!flags.Contains("n")) p4[i].current = p4[i].target = p4[i].commited = hotspot4[Random.Range(0, hotspot4.Length)].position;
         }
 
         p5 = new Element[]{
@@ -509,11 +509,11 @@ public class Level16 : LevelBase16 {
         };
         p5OrigianlPositions = new Vector3[p5.Length];
         for (int i = 0; i < p5.Length; i++) {
-            string[] lastPart = p5[i].name.Split('.');
-            string o = lastPart[1];
+            string[] nameParts = p5[i].name.Split('.');
+            string flags = nameParts[1];
             CameraControls.setElementAxis(p5[i], Vector3.forward, RepeatMode.Repeat, float.NaN, float.NaN);
             p5OrigianlPositions[i] = p5[i].gameObject.transform.localPosition;
-            if (!o.Contains("n")) p5[i].current = p5[i].target = p5[i].commited = hotspot4[Random.Range(0, hotspot4.Length)].position;
+            if (!flags.Contains("n")) p5[i].current = p5[i].target = p5[i].commited = hotspot4[Random.Range(0, hotspot4.Length)].position;
         }
 
         p7 = new Element[]{
@@ -563,11 +563,11 @@ public class Level16 : LevelBase16 {
         };
         p7OrigianlPositions = new Vector3[p7.Length];
         for (int i = 0; i < p7.Length; i++) {
-            string[] lastPart = p7[i].name.Split('.');
-            string o = lastPart[1];
+            string[] nameParts = p7[i].name.Split('.');
+            string flags = nameParts[1];
             CameraControls.setElementAxis(p7[i], Vector3.forward, RepeatMode.Repeat, float.NaN, float.NaN);
             p7OrigianlPositions[i] = p7[i].gameObject.transform.localPosition;
-            if (!o.Contains("n")) p7[i].current = p7[i].target = p7[i].commited = hotspot4[Random.Range(0, hotspot4.Length)].position;
+            if (!flags.Contains("n")) p7[i].current = p7[i].target = p7[i].commited = hotspot4[Random.Range(0, hotspot4.Length)].position;
         }
 
         p8 = new Element[]{
@@ -611,11 +611,11 @@ public class Level16 : LevelBase16 {
         };
         p8OrigianlPositions = new Vector3[p8.Length];
         for (int i = 0; i < p8.Length; i++) {
-            string[] lastPart = p8[i].name.Split('.');
-            string o = lastPart[1];
+            string[] nameParts = p8[i].name.Split('.');
+            string flags = nameParts[1];
             CameraControls.setElementAxis(p8[i], Vector3.forward, RepeatMode.Repeat, float.NaN, float.NaN);
             p8OrigianlPositions[i] = p8[i].gameObject.transform.localPosition;
-            if (!o.Contains("n")) p8[i].current = p8[i].target = p8[i].commited = hotspot4[Random.Range(0, hotspot4.Length)].position;
+            if (!flags.Contains("n")) p8[i].current = p8[i].target = p8[i].commited = hotspot4[Random.Range(0, hotspot4.Length)].position;
         }
 
         p9 = new Element[]{
@@ -654,7 +654,7 @@ public class Level16 : LevelBase16 {
         stickPlaced.visible = ballPlacementPlaced.visible = ballPlaced.visible = false;
 
         puzzle1Zoom.usable = right1Zoom.usable = puzzle8Zoom.usable = leftForwardZoom.usable = leftLeftZoom.usable = false;
-        numOfPlacedRod2Items = 0;
+        numOfPlacedRod3Items = 0;
         note3.usable = false;
 
         Debug.Log(Resources.Load("PortalParticles"));
@@ -1085,7 +1085,7 @@ public class Level16 : LevelBase16 {
                 // Once all three items are placed on rod3, tapping any rod zooms into the
                 // close-up.
                 if (rod1.focused || rod2.focused || rod3.focused || rod4.focused)
-                    if (numOfPlacedRod2Items == 3) {
+                    if (numOfPlacedRod3Items == 3) {
                         CameraControls.pushCamera(camCloseUp, null, 1f);
                     }
 
@@ -1093,19 +1093,19 @@ public class Level16 : LevelBase16 {
                 // ball placement, then ball, and the next item only fits once the previous one is
                 // placed.
                 if (rod3.hit) { // A bit more generous
-                    if (usingItem((int)Items.Stick) && numOfPlacedRod2Items == 0) {
+                    if (usingItem((int)Items.Stick) && numOfPlacedRod3Items == 0) {
                         CameraControls.removeUsedItem();
-                        numOfPlacedRod2Items++;
+                        numOfPlacedRod3Items++;
                         stickPlaced.visible = true;
                     }
-                    if (usingItem((int)Items.BallPlacement) && numOfPlacedRod2Items == 1) {
+                    if (usingItem((int)Items.BallPlacement) && numOfPlacedRod3Items == 1) {
                         CameraControls.removeUsedItem();
-                        numOfPlacedRod2Items++;
+                        numOfPlacedRod3Items++;
                         ballPlacementPlaced.visible = true;
                     }
-                    if (usingItem((int)Items.Ball) && numOfPlacedRod2Items == 2) {
+                    if (usingItem((int)Items.Ball) && numOfPlacedRod3Items == 2) {
                         CameraControls.removeUsedItem();
-                        numOfPlacedRod2Items++;
+                        numOfPlacedRod3Items++;
                         ballPlaced.visible = true;
                         CameraControls.pushCamera(camCloseUp, null, 1f);
                     }
@@ -1172,13 +1172,13 @@ public class Level16 : LevelBase16 {
         bool isAllDone = true;
         for (int i = 0; i < buttons.Length; i++) {
             // The name must contain a '.', because the text after the first dot is the flag set
-            // this method reads. A name with no dot makes lastPart[1] throw.
-            string[] lastPart = buttons[i].name.Split('.');
-            string o = lastPart[1];
+            // this method reads. A name with no dot makes nameParts[1] throw.
+            string[] nameParts = buttons[i].name.Split('.');
+            string flags = nameParts[1];
 
             // The check here is StartsWith("n"), but init and handleButtonInput use Contains("n").
             // The suffix must put "n" first for all three to agree.
-            if (!o.StartsWith("n")) {
+            if (!flags.StartsWith("n")) {
                 // Properly move the hotspots if you didn't click
                 if (buttons[i].gameObject.transform.localPosition == originalPositions[i])
                     stateOffset(buttons[i], Time.deltaTime * 0.2f, true);
@@ -1194,7 +1194,7 @@ public class Level16 : LevelBase16 {
 
                         // Buttons with an "s" in the suffix count as correct at either 0 or 0.5,
                         // which is half a turn.
-                        if (o.Contains("s")) valid = buttons[i].current == 0 || buttons[i].current == 0.5f;
+                        if (flags.Contains("s")) valid = buttons[i].current == 0 || buttons[i].current == 0.5f;
                         else valid = buttons[i].current == 0;
 
                         // If it's valid and you are rotating it, don't break the puzzle
@@ -1220,17 +1220,17 @@ public class Level16 : LevelBase16 {
     /// </summary>
     private static void handleButtonInput(Element[] buttons, Vector3[] originalPositions, bool changeY = false) {
         for (int i = 0; i < buttons.Length; i++) {
-            string[] lastPart = buttons[i].name.Split('.');
-            string o = lastPart[1];
+            string[] nameParts = buttons[i].name.Split('.');
+            string flags = nameParts[1];
 
-            if (buttons[i].focused && !o.Contains("n")) {
+            if (buttons[i].focused && !flags.Contains("n")) {
                 if (buttons[i].gameObject.transform.localPosition == originalPositions[i]) {
                     AudioPlayer.play(buttons[i].soundCustom);
 
                     // Delayed buttons are only queued here; the Update loop moves them 1 second
                     // later. The isQueued scan stops a second tap from adding a duplicate entry
                     // during that wait.
-                    if (o.Contains("d")) {
+                    if (flags.Contains("d")) {
                         bool isQueued = false;
                         for (int j = 0; j < delayElements.Count; j++)
                             if (delayElements[j].reference == buttons[i])
@@ -1247,7 +1247,7 @@ public class Level16 : LevelBase16 {
 
                         // Pressed buttons with an "r" flag snap back by themselves 2 seconds
                         // later.
-                        if (o.Contains("r"))
+                        if (flags.Contains("r"))
                             returnElements.Add(new EffectElement { reference = buttons[i], remainingDelay = 2f, originalPosition = originalPositions[i] });
                     }
                 } else {
@@ -1255,7 +1255,7 @@ public class Level16 : LevelBase16 {
                     // return entry is removed so the Update loop does not reset it a second time.
                     buttons[i].gameObject.transform.localPosition = originalPositions[i];
 
-                    if (o.Contains("r")) {
+                    if (flags.Contains("r")) {
                         for (int j = 0; j < returnElements.Count; j++) {
                             if (returnElements[j].reference == buttons[i]) {
                                 returnElements.Remove(returnElements[j]);
