@@ -156,8 +156,8 @@ public class Level21 : LevelBase21
 			if (handle.focused)
 			{
 				// Negative factor: dragging left raises the lever.
-				float ang = CameraControls.difference.x * -0.95f;
-				stateOffset(handle, ang, ended);
+				float leverOffset = CameraControls.difference.x * -0.95f;
+				stateOffset(handle, leverOffset, ended);
 			}
 		}
 
@@ -196,7 +196,7 @@ public class Level21 : LevelBase21
 			}
 
 			// use key
-			if (usingItem(0) && portalKeyHit.hit)
+			if (usingItem((int)Items.PortalKey) && portalKeyHit.hit)
 			{
 				item_portalKeyPlaced.visible = true;
 				prednji.visible = true;
@@ -225,24 +225,24 @@ public class Level21 : LevelBase21
 			// Drag hint fades as the door opens and is gone at 1/1.4, about 0.71 of the way.
 			animateTutorialObject(InGameUI.tutorialDragDown, Level21.door.gameObject.transform.position + new Vector3(3.5f, 3.5f, 0f), new Vector2(0f, -4f), inTopCamera ? 0f : Mathf.Clamp01(1f - door.current * 1.4f));
 			animateTutorialObject(InGameUI.tutorialDragRight, Level21.handle.gameObject.transform.position + new Vector3(2f, 6.35f, 0f), new Vector2(-4f, 0f), stayLeverTutorialAlpha);
-			animateTutorialObjectScale(InGameUI.tutorialPlaceKey, Level21.portalKeyHit.gameObject.transform.position + new Vector3(0f, 0.35f, 0f), (inTopCamera && usingItem(0)) ? Mathf.Clamp01((LevelTime.time - itemSelectedTime) * 5f) : 0f);
+			animateTutorialObjectScale(InGameUI.tutorialPlaceKey, Level21.portalKeyHit.gameObject.transform.position + new Vector3(0f, 0.35f, 0f), (inTopCamera && usingItem((int)Items.PortalKey)) ? Mathf.Clamp01((LevelTime.time - itemSelectedTime) * 5f) : 0f);
 			// These timestamps keep following the clock until the item is held or selected.
 			// Afterwards they mark the moment that happened, so the fades below start from it.
 			if (CameraControls.inventory[0] == null)
 				itemInInventoryTime = LevelTime.time;
-			if (!usingItem(0))
+			if (!usingItem((int)Items.PortalKey))
 				itemSelectedTime = LevelTime.time;
-			if (CameraControls.inventory[0] == null  || usingItem(0))
+			if (CameraControls.inventory[0] == null  || usingItem((int)Items.PortalKey))
 			{
 				InGameUI.tutorialItem.color = new Color(1f, 1f, 1f, 0f);
 			}
 			else
 			{
 				//in out
-				float a = 0.5f + 0.5f * Mathf.Sin(LevelTime.time * 6f);
+				float alpha = 0.5f + 0.5f * Mathf.Sin(LevelTime.time * 6f);
 				//transition
-				a = Mathf.Lerp(0f, a, (LevelTime.time - itemInInventoryTime) * 1f);
-				InGameUI.tutorialItem.color = new Color(1f, 1f, 1f, a);
+				alpha = Mathf.Lerp(0f, alpha, (LevelTime.time - itemInInventoryTime) * 1f);
+				InGameUI.tutorialItem.color = new Color(1f, 1f, 1f, alpha);
 			}
 
 				// door opened
