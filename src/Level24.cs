@@ -851,39 +851,39 @@ public class Level24 : LevelBase24 {
 		if (usedCubeIndex == -1) {
 			for (var i = 0; i < item_cubeList.Length; i++)
 				if (item_cubeList[i].focused) {
-					bool doIt = false;
+					bool onGrid = false;
 					int k = 0, m = 0, n = 0;
 					for (k = 0; k < cubes.Length; k++) {
 						for (m = 0; m < cubes[k].Length; m++) {
 							for (n = 0; n < cubes[k][m].Length; n++) {
 								if (cubes[k][m][n] == item_cubeList[i]) {
-									doIt = true;
+									onGrid = true;
 									break;
 								}
 							}
 
-							if (doIt) break;
+							if (onGrid) break;
 						}
 
-						if (doIt) break;
+						if (onGrid) break;
 					}
 
-					var noCubeBelow = false;
+					var noCubeAbove = false;
 
 					// Layer k+1 is one step up (UP adds 1 to the first index). A grid cube can
 					// only be taken when the spot directly above it is empty, and a cube in the
 					// top layer (k == 2) can always be taken.
-					if (doIt && k != 2 && cubes[k + 1][m][n] != null) noCubeBelow = false;
-					else noCubeBelow = true;
+					if (onGrid && k != 2 && cubes[k + 1][m][n] != null) noCubeAbove = false;
+					else noCubeAbove = true;
 
-					if (noCubeBelow)
-						if (CameraControls.takeItem<Items>((Items)(0 + i))) {
+					if (noCubeAbove)
+						if (CameraControls.takeItem<Items>((Items)i)) {
 							if (item_cubeList[i] == item_cube5) rightCenterZoom.usable = false;
 							if (item_cubeList[i] == item_cube4) leftCenterZoom.usable = false;
 							// A cube taken from the grid frees its cell. A cube not on the grid
 							// came either from an extra spot or from its first pickup in the
 							// world.
-							if (doIt) {
+							if (onGrid) {
 								cubes[k][m][n] = null;
 							} else {
 								var extra = Array.FindIndex(elementsOnExtra, o => o == item_cubeList[i]);
@@ -900,7 +900,7 @@ public class Level24 : LevelBase24 {
 									else if (i == 3) solveQuest("GetWeirdPuzzleCube");
 								}
 							}
-						} else if (doIt)
+						} else if (onGrid)
 							for (var j = 0; j < elementsOnExtra.Length; j++)
 								if (elementsOnExtra[j] == null) {
 									// The 2 unit lift puts the cube on top of its spot marker
@@ -921,13 +921,13 @@ public class Level24 : LevelBase24 {
 
 		if (usedCubeIndex != -1) {
 			for (var j = 0; j < item_cubeList.Length; j++) {
-				var check = false;
+				var onExtraSpot = false;
 				// Cubes resting on extra spots are not part of the grid, so they cannot be clicked
 				// as build targets.
 				for (var l = 0; l < elementsOnExtra.Length; l++)
 					if (item_cubeList[j] == elementsOnExtra[l])
-						check = true;
-				if (item_cubeList[j].focused && usingItem(usedCubeIndex) && !check && Physics.Raycast(
+						onExtraSpot = true;
+				if (item_cubeList[j].focused && usingItem(usedCubeIndex) && !onExtraSpot && Physics.Raycast(
 						camera.GetComponent<Camera>().ScreenPointToRay(Input.mousePosition),
 						out var hit,
 						Mathf.Infinity,
@@ -937,15 +937,15 @@ public class Level24 : LevelBase24 {
 					var element = item_cubeList[usedCubeIndex];
 					// Rounding the hit normal gives an axis step such as (0,1,0). getDirection
 					// turns a slanted face into ERROR, and nothing is placed.
-					var vector = getZeroOneVector(hit.normal);
+					var axisStep = getZeroOneVector(hit.normal);
 					var targetedCube = getCubeForGameObject(hit.transform.gameObject);
 					// The item is consumed and shown only when the grid accepts the cell. A
 					// blocked or out-of-grid cell leaves it in the inventory.
-					if (targetedCube != null && updateGridElement(targetedCube, element, getDirection(vector))) {
+					if (targetedCube != null && updateGridElement(targetedCube, element, getDirection(axisStep))) {
 						element.gameObject.transform.rotation = hit.transform.rotation;
 						// The new cube sits 5 units along the face normal from the cube it was
 						// placed against. This step must match the grid cube spacing.
-						element.gameObject.transform.position = hit.transform.position + vector * 5;
+						element.gameObject.transform.position = hit.transform.position + axisStep * 5;
 						element.visible = true;
 						CameraControls.removeUsedItem();
 						checkIfCubesCorrect();
@@ -1076,7 +1076,7 @@ public class Level24 : LevelBase24 {
 		var meshArray = new[] {
 			true, true, true, true
 		};
-		var endArray = true;
+		var endMatches = true;
 		var secretChestArray = new[] {
 			true, true, true, true
 		};
@@ -1105,9 +1105,9 @@ public class Level24 : LevelBase24 {
 
 					if (!wasStamped(portalDoor)) {
 						if (cubes[i][j][k] != null && !correctEnd[i][j][k])
-							endArray = false;
+							endMatches = false;
 						if (cubes[i][j][k] == null && correctEnd[i][j][k])
-							endArray = false;
+							endMatches = false;
 					}
 
 					if (!wasStamped(note3Lid)) {
@@ -1138,7 +1138,7 @@ public class Level24 : LevelBase24 {
 		}
 
 		// correctEnd has a single layout, with no rotated variants.
-		if (endArray && !wasStamped(portalDoor)) {
+		if (endMatches && !wasStamped(portalDoor)) {
 			stampNow(portalDoor, 1, 0.75f);
 			portalDoorZoom.usable = true;
 			CameraControls.showActionCamera(camPortalDoorAction, 1.5f, 0.25f, 0.5f);
