@@ -523,7 +523,7 @@ public class Level27 : LevelBase27 {
             }
 
             // Item index 1 is the PortalKey entry in the Items enum.
-            if (usingItem(1) && PortalKeyHitZoom.hit) {
+            if (usingItem((int)Items.PortalKey) && PortalKeyHitZoom.hit) {
                 item_portalKeyPlaced.visible = true;
                 Gate.usable = true;
                 prednji.visible = true;
@@ -535,7 +535,7 @@ public class Level27 : LevelBase27 {
             // Quest names are 1-based, as in GetKey1.
             for (int i = 0; i < item_keyPieceList.Length; ++i) {
                 if (item_keyPieceList[i].focused) {
-                    CameraControls.takeItem(item_keyPieceList[i], 0, true, true);
+                    CameraControls.takeItem(item_keyPieceList[i], (int)Items.BlockKey, true, true);
                     solveQuest("GetKey" + (i + 1));
                     // Picking up the third key piece empties slot 6 of blockSlotsUp2, which was
                     // pre-filled in init.
@@ -586,9 +586,9 @@ public class Level27 : LevelBase27 {
             // Casts 15 units along the arrow's local up axis to test whether it hits the target.
             Vector3 forward = crossbowArrow.gameObject.transform.TransformDirection(Vector3.up * 15f);
             Debug.DrawRay(crossbowArrow.gameObject.transform.position, forward, Color.blue);
-            RaycastHit data;
-            if (Physics.Raycast(crossbowArrow.gameObject.transform.position, forward, out data, 15f) &&
-                data.collider.gameObject == Target.gameObject) {
+            RaycastHit hit;
+            if (Physics.Raycast(crossbowArrow.gameObject.transform.position, forward, out hit, 15f) &&
+                hit.collider.gameObject == Target.gameObject) {
                 // Guarded by the stamp, so the quest, door and walkway are triggered once even
                 // though the ray keeps hitting the target.
                 if (stampNow(Target, 1f)) {
@@ -753,7 +753,7 @@ public class Level27 : LevelBase27 {
             if (waitForTimer(ref dTakeItems, 2.5f)) {
                 dTakeItems = -1f;
                 for (int i = 0; i < itemsToTake.Length; ++i) {
-                    CameraControls.takeItem(itemsToTake[i], 0, true, true);
+                    CameraControls.takeItem(itemsToTake[i], (int)Items.BlockKey, true, true);
                 }
             }
             
@@ -982,7 +982,7 @@ public class Level27 : LevelBase27 {
     /// </summary>
     private static void TakeItemFromSlot(Element[] blocksInSlot, int[] blockSlot) {
         for (int i = 0; i < blocksInSlot.Length; i++) {
-            if (blocksInSlot[i].focused && CameraControls.takeItem(blocksInSlot[i], 0, true, true)) {
+            if (blocksInSlot[i].focused && CameraControls.takeItem(blocksInSlot[i], (int)Items.BlockKey, true, true)) {
                 blockSlot[i] = -1;
             }
         }
