@@ -511,7 +511,7 @@ public class Level28 : LevelBase28 {
         Portal.usable = false;
         currentStandardWPIndex = 0;
         currentOffWPIndex = 0;
-        currentRoute = 0;
+        currentRoute = (int)Route.Standard;
         boatSpeed = MIN_BOAT_SPEED;
         // Order defines sailing order. Route code rejoins this list at fixed indexes 4, 10, 13, 15
         // and 16, so inserting an entry shifts those targets.
@@ -1370,21 +1370,21 @@ public class Level28 : LevelBase28 {
     /// </summary>
     private static void handleCurrentRotPuzzle() {
         for (int i = 0; i < contexts[currentContextIndex].elements.Length; i++) {
-            bool zero = false;
+            bool decay = false;
 
             for (int j = 0; j < contexts[currentContextIndex].slowDownIndexes.Length; j++) {
                 // The check sits inside the slow-down loop, so with an empty slowDownIndexes the
                 // 0.3 threshold never applies. Only the 0.1 check below does.
                 if (i == contexts[currentContextIndex].slowDownIndexes[j] || Mathf.Abs(contexts[currentContextIndex].directions[i]) < 0.3f)
-                    zero = true;
+                    decay = true;
             }
 
-            if (!zero && Mathf.Abs(contexts[currentContextIndex].directions[i]) < 0.1f)
-                zero = true;
+            if (!decay && Mathf.Abs(contexts[currentContextIndex].directions[i]) < 0.1f)
+                decay = true;
 
             // Decay is 0.2 per second toward zero. For example, a spin of 0.25 takes 1.25 s to
             // stop.
-            if (zero && contexts[currentContextIndex].directions[i] != 0)
+            if (decay && contexts[currentContextIndex].directions[i] != 0)
                 contexts[currentContextIndex].directions[i] = Mathf.MoveTowards(contexts[currentContextIndex].directions[i], 0, LevelTime.deltaTime * 0.2f * 1);
 
             // The element's state advances by minus its direction per second, so a direction of 1
@@ -1398,56 +1398,56 @@ public class Level28 : LevelBase28 {
         // hint goes dark before a door stamp consumes it.
         bool finished = true;
         for (int i = 0; i < contexts[currentContextIndex].pairs.Length; i++) {
-            var pairs = contexts[currentContextIndex].pairs[i];
+            var pair = contexts[currentContextIndex].pairs[i];
 
             for (int k = 0; k < contexts[currentContextIndex].rotateLeftIndexes.Length; k++) {
-                if (pairs.first == contexts[currentContextIndex].rotateLeftIndexes[k]) {
-                    if (contexts[currentContextIndex].directions[pairs.first] <= 0)
+                if (pair.first == contexts[currentContextIndex].rotateLeftIndexes[k]) {
+                    if (contexts[currentContextIndex].directions[pair.first] <= 0)
                         finished = false;
                 }
-                else if (pairs.second == contexts[currentContextIndex].rotateLeftIndexes[k]) {
-                    if (contexts[currentContextIndex].directions[pairs.second] <= 0)
+                else if (pair.second == contexts[currentContextIndex].rotateLeftIndexes[k]) {
+                    if (contexts[currentContextIndex].directions[pair.second] <= 0)
                         finished = false;
                 }
             }
 
-            if (pairs.required) {
+            if (pair.required) {
                 // Hints are driven by stampNow in the loop below, so a required hint must stay
                 // active long enough to animate past 0.9.
-                if (pairs.hint.current < 0.9f)
+                if (pair.hint.current < 0.9f)
                     finished = false;
             }
             else {
-                if (pairs.hint.current > 0.01f)
+                if (pair.hint.current > 0.01f)
                     finished = false;
             }
         }
         contexts[currentContextIndex].isFinished = finished;
 
         for (int i = 0; i < contexts[currentContextIndex].pairs.Length; i++) {
-            bool isLeft = false;
-            bool isRight = false;
+            bool firstRotatesLeft = false;
+            bool secondRotatesLeft = false;
             for (int k = 0; k < contexts[currentContextIndex].rotateLeftIndexes.Length; k++) {
                 if (contexts[currentContextIndex].pairs[i].first == contexts[currentContextIndex].rotateLeftIndexes[k])
-                    isLeft = true;
+                    firstRotatesLeft = true;
                 if (contexts[currentContextIndex].pairs[i].second == contexts[currentContextIndex].rotateLeftIndexes[k])
-                    isRight = true;
+                    secondRotatesLeft = true;
             }
-            float diri = contexts[currentContextIndex].directions[contexts[currentContextIndex].pairs[i].first];
-            float dirj = contexts[currentContextIndex].directions[contexts[currentContextIndex].pairs[i].second];
+            float firstDir = contexts[currentContextIndex].directions[contexts[currentContextIndex].pairs[i].first];
+            float secondDir = contexts[currentContextIndex].directions[contexts[currentContextIndex].pairs[i].second];
 
             bool active = true;
-            if (isLeft && diri < 0)
+            if (firstRotatesLeft && firstDir < 0)
                 active = false;
-            if (isRight && dirj < 0)
+            if (secondRotatesLeft && secondDir < 0)
                 active = false;
             // A pair lights only when its two elements spin in opposite directions, like meshing
             // gears. If either one is stopped at exactly zero, the pair stays dark.
-            if (!(diri > 0 && dirj < 0) && !(diri < 0 && dirj > 0))
+            if (!(firstDir > 0 && secondDir < 0) && !(firstDir < 0 && secondDir > 0))
                 active = false;
-            if (diri == 0)
+            if (firstDir == 0)
                 active = false;
-            if (dirj == 0)
+            if (secondDir == 0)
                 active = false;
 
             // The hint is driven to 1 when the pair is active and to -1 otherwise. The visible
