@@ -597,13 +597,13 @@ public class Level32 : LevelBase32 {
                     }
                 }
                 if (LevelBase32.right_C2.focused) {
-                    // The drag is projected onto the diagonal, so angle * mag equals dx + dy. For
-                    // example, dx = 3 and dy = 4 give mag 5, angle 1.4, and 0.5 * 7 = 3.5, which
+                    // The drag is projected onto the diagonal, so unitSum * mag equals dx + dy. For
+                    // example, dx = 3 and dy = 4 give mag 5, unitSum 1.4, and 0.5 * 7 = 3.5, which
                     // is then clamped to 2.
                     float mag = Mathf.Pow(Mathf.Pow(CameraControls.difference.x, 2) + Mathf.Pow(CameraControls.difference.y, 2), 0.5f);
                     // The zero check avoids dividing by zero on a drag with no movement.
-                    float angle = (mag != 0) ? CameraControls.difference.y / mag + CameraControls.difference.x / mag : 0;
-                    rotateTruckle(LevelBase32.right_C2, scale * angle * mag, commit, ref truckleRotSpeeds[1], ref truckleRotDirections[1], RotDir.DownLeft, RotDir.UpRight);
+                    float unitSum = (mag != 0) ? CameraControls.difference.y / mag + CameraControls.difference.x / mag : 0;
+                    rotateTruckle(LevelBase32.right_C2, scale * unitSum * mag, commit, ref truckleRotSpeeds[1], ref truckleRotDirections[1], RotDir.DownLeft, RotDir.UpRight);
                     if (commit) {
                         rotationSpeedChanged = true;
                     }
@@ -774,7 +774,7 @@ public class Level32 : LevelBase32 {
             }
             // Item 0 is the pickaxe. Each zone counts once because it is disabled after a hit. The
             // three front zones enable the window lever on the third hit.
-            if (LevelBase32.rocksHitZone2.focused && LevelBase.usingItem(0)) {
+            if (LevelBase32.rocksHitZone2.focused && LevelBase.usingItem((int)Items.Pickaxe)) {
                 plankHits++;
                 LevelBase.stampNow(LevelBase32.wood4, 1f, 0f);
                 LevelBase.stampNow(LevelBase32.wood5, 1f, 0f);
@@ -782,14 +782,14 @@ public class Level32 : LevelBase32 {
                 if (plankHits == 3) { LevelBase32.windowLever.usable = true; }
                 AudioPlayer.play2D(new Sound(AudioLib.axeChop, false, 50f, 70f, 1f));
             }
-            if (LevelBase32.rocksHitZone1.focused && LevelBase.usingItem(0)) {
+            if (LevelBase32.rocksHitZone1.focused && LevelBase.usingItem((int)Items.Pickaxe)) {
                 plankHits++;
                 LevelBase.stampNow(LevelBase32.wood3, 1f, 0f);
                 LevelBase32.rocksHitZone1.usable = false;
                 if (plankHits == 3) { LevelBase32.windowLever.usable = true; }
                 AudioPlayer.play2D(new Sound(AudioLib.axeChop, false, 50f, 70f, 1f));
             }
-            if (LevelBase32.rocksHitZone3.focused && LevelBase.usingItem(0)) {
+            if (LevelBase32.rocksHitZone3.focused && LevelBase.usingItem((int)Items.Pickaxe)) {
                 plankHits++;
                 LevelBase.stampNow(LevelBase32.wood1, 1f, 0f);
                 LevelBase.stampNow(LevelBase32.wood2, 1f, 0f);
@@ -800,7 +800,7 @@ public class Level32 : LevelBase32 {
             }
             // The back zones keep a separate count. The third hit makes the second brick puzzle's
             // bricks usable, which init disabled.
-            if (LevelBase32.rocksHitZone4.focused && LevelBase.usingItem(0)) {
+            if (LevelBase32.rocksHitZone4.focused && LevelBase.usingItem((int)Items.Pickaxe)) {
                 plankHitsBack++;
                 LevelBase.stampNow(LevelBase32.wood6, 1f, 0f);
                 LevelBase.stampNow(LevelBase32.wood7, 1f, 0f);
@@ -808,14 +808,14 @@ public class Level32 : LevelBase32 {
                 if (plankHitsBack == 3) { foreach (Element element in LevelBase32.left_BList) { element.usable = true; } }
                 AudioPlayer.play2D(new Sound(AudioLib.axeChop, false, 50f, 70f, 1f));
             }
-            if (LevelBase32.rocksHitZone5.focused && LevelBase.usingItem(0)) {
+            if (LevelBase32.rocksHitZone5.focused && LevelBase.usingItem((int)Items.Pickaxe)) {
                 plankHitsBack++;
                 LevelBase.stampNow(LevelBase32.wood10, 1f, 0f);
                 LevelBase32.rocksHitZone5.usable = false;
                 if (plankHitsBack == 3) { foreach (Element element in LevelBase32.left_BList) { element.usable = true; } }
                 AudioPlayer.play2D(new Sound(AudioLib.axeChop, false, 50f, 70f, 1f));
             }
-            if (LevelBase32.rocksHitZone6.focused && LevelBase.usingItem(0)) {
+            if (LevelBase32.rocksHitZone6.focused && LevelBase.usingItem((int)Items.Pickaxe)) {
                 plankHitsBack++;
                 LevelBase.stampNow(LevelBase32.wood8, 1f, 0f);
                 LevelBase.stampNow(LevelBase32.wood9, 1f, 0f);
@@ -829,7 +829,7 @@ public class Level32 : LevelBase32 {
                 LevelBase.solveQuest("GetHandleForRotator");
             }
             // Item 1 is the lever handle. Placing it is what enables winding the wheel.
-            if (LevelBase32.wheelLever.hit && LevelBase.usingItem(1)) {
+            if (LevelBase32.wheelLever.hit && LevelBase.usingItem((int)Items.Lever)) {
                 CameraControls.removeUsedItem();
                 LevelBase32.item_leverPlace.visible = true;
             }
@@ -840,7 +840,7 @@ public class Level32 : LevelBase32 {
             }
             // Item 2 is the portal key. Placing it shows the portal parts and enables the secret
             // rotators.
-            if (LevelBase.usingItem(2) && LevelBase32.portalKeyHit.hit) {
+            if (LevelBase.usingItem((int)Items.PortalKey) && LevelBase32.portalKeyHit.hit) {
                 CameraControls.removeUsedItem();
                 LevelBase32.item_portalKeyPlaced.visible = true;
                 LevelBase32.prednji.visible = true;
@@ -980,18 +980,18 @@ public class Level32 : LevelBase32 {
     /// truckle0Pillars {1, 4, 7} is raised.
     /// </summary>
     private static void UpdatePillarPositions() {
-        List<float> indexes = truckleRotSpeeds.Select(x => Mathf.Abs(x)).ToList();
-        int firstSpeed = indexes.IndexOf(indexes.Max());
+        List<float> absSpeeds = truckleRotSpeeds.Select(x => Mathf.Abs(x)).ToList();
+        int fastestIndex = absSpeeds.IndexOf(absSpeeds.Max());
         // If all speeds are equal, IndexOf returns the first index for both max and min, so that
         // wheel takes rank 2.
-        int lastSpeed = indexes.IndexOf(indexes.Min());
+        int slowestIndex = absSpeeds.IndexOf(absSpeeds.Min());
         for (int i = 0; i < truckleRotSpeeds.Length; i++) {
             if (truckleRotSpeeds[i] == 0) {
                 truckleRotSpeedOrders[i] = -1;
                 break;
-            } else if (i == firstSpeed) {
+            } else if (i == fastestIndex) {
                 truckleRotSpeedOrders[i] = 2;
-            } else if (i == lastSpeed) {
+            } else if (i == slowestIndex) {
                 truckleRotSpeedOrders[i] = 0;
             } else {
                 truckleRotSpeedOrders[i] = 1;
