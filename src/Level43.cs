@@ -205,8 +205,8 @@ public class Level43 : LevelBase43
         CameraControls.pushCamera(camStart);
 
         note3Hider.soundSlide = new Sound(AudioLib.rockSlide_04_F3);
-        foreach(Element obj in snowHList) {
-            obj.soundActivate = new Sound(AudioLib.clearSnow, 0.2f);
+        foreach(Element snow in snowHList) {
+            snow.soundActivate = new Sound(AudioLib.clearSnow, 0.2f);
         }
         triangleDoor.soundActivate = new Sound(AudioLib.useBig_01_F3);
         triangleDoor.soundSlide = new Sound(AudioLib.rockSlide_04_F3);
@@ -218,32 +218,32 @@ public class Level43 : LevelBase43
         doorT1Right.soundActivate = new Sound(AudioLib.doorLarge_01_F3);
         doorT1left.soundSlide = new Sound(AudioLib.rockSlide_05_F3);
         handle2door2.soundSlide = new Sound(AudioLib.rockSlide_04_F3);
-        foreach(Element obj in p1bTopList) {
-            obj.soundActivate = new Sound(AudioLib.rockDragShort);
+        foreach(Element button in p1bTopList) {
+            button.soundActivate = new Sound(AudioLib.rockDragShort);
         }
-        foreach(Element obj in p1bRightList) {
-            obj.soundActivate = new Sound(AudioLib.rockDragShort);
+        foreach(Element button in p1bRightList) {
+            button.soundActivate = new Sound(AudioLib.rockDragShort);
         }
-        foreach(Element obj in p1bLeftList) {
-            obj.soundActivate = new Sound(AudioLib.rockDragShort);
+        foreach(Element button in p1bLeftList) {
+            button.soundActivate = new Sound(AudioLib.rockDragShort);
         }
-        foreach(Element obj in p1bBotList) {
-            obj.soundActivate = new Sound(AudioLib.rockDragShort);
+        foreach(Element button in p1bBotList) {
+            button.soundActivate = new Sound(AudioLib.rockDragShort);
         }
-        foreach(Element obj in p2bTopList) {
-            obj.soundActivate = new Sound(AudioLib.rockDragShort);
+        foreach(Element button in p2bTopList) {
+            button.soundActivate = new Sound(AudioLib.rockDragShort);
         }
-        foreach(Element obj in p2bRightList) {
-            obj.soundActivate = new Sound(AudioLib.rockDragShort);
+        foreach(Element button in p2bRightList) {
+            button.soundActivate = new Sound(AudioLib.rockDragShort);
         }
-        foreach(Element obj in p2bLeftList) {
-            obj.soundActivate = new Sound(AudioLib.rockDragShort);
+        foreach(Element button in p2bLeftList) {
+            button.soundActivate = new Sound(AudioLib.rockDragShort);
         }
-        foreach(Element obj in p2bBotList) {
-            obj.soundActivate = new Sound(AudioLib.rockDragShort);
+        foreach(Element button in p2bBotList) {
+            button.soundActivate = new Sound(AudioLib.rockDragShort);
         }
-        foreach(Element obj in crackList) {
-            obj.soundActivate = new Sound(AudioLib.iceCracks);
+        foreach(Element crack in crackList) {
+            crack.soundActivate = new Sound(AudioLib.iceCracks);
         }
         iceFall5.soundActivate = new Sound(AudioLib.iceFall);
         squareDoor.soundActivate = new Sound(AudioLib.useBig_01_F3);
@@ -256,29 +256,29 @@ public class Level43 : LevelBase43
         doorT2Right.soundActivate = new Sound(AudioLib.doorLarge_01_F3);
         doorT2left.soundSlide = new Sound(AudioLib.rockSlide_05_F3);
         handle3door2.soundSlide = new Sound(AudioLib.rockSlide_04_F3);
-        foreach(Element obj in p3bTopList) {
-            obj.soundActivate = new Sound(AudioLib.rockDragShort);
+        foreach(Element button in p3bTopList) {
+            button.soundActivate = new Sound(AudioLib.rockDragShort);
         }
-        foreach(Element obj in p3bRightList) {
-            obj.soundActivate = new Sound(AudioLib.rockDragShort);
+        foreach(Element button in p3bRightList) {
+            button.soundActivate = new Sound(AudioLib.rockDragShort);
         }
-        foreach(Element obj in p3bLeftList) {
-            obj.soundActivate = new Sound(AudioLib.rockDragShort);
+        foreach(Element button in p3bLeftList) {
+            button.soundActivate = new Sound(AudioLib.rockDragShort);
         }
-        foreach(Element obj in p3bBotList) {
-            obj.soundActivate = new Sound(AudioLib.rockDragShort);
+        foreach(Element button in p3bBotList) {
+            button.soundActivate = new Sound(AudioLib.rockDragShort);
         }
-        foreach(Element obj in p4bTopList) {
-            obj.soundActivate = new Sound(AudioLib.rockDragShort);
+        foreach(Element button in p4bTopList) {
+            button.soundActivate = new Sound(AudioLib.rockDragShort);
         }
-        foreach(Element obj in p4bRightList) {
-            obj.soundActivate = new Sound(AudioLib.rockDragShort);
+        foreach(Element button in p4bRightList) {
+            button.soundActivate = new Sound(AudioLib.rockDragShort);
         }
-        foreach(Element obj in p4bLeftList) {
-            obj.soundActivate = new Sound(AudioLib.rockDragShort);
+        foreach(Element button in p4bLeftList) {
+            button.soundActivate = new Sound(AudioLib.rockDragShort);
         }
-        foreach(Element obj in p4bBotList) {
-            obj.soundActivate = new Sound(AudioLib.rockDragShort);
+        foreach(Element button in p4bBotList) {
+            button.soundActivate = new Sound(AudioLib.rockDragShort);
         }
         pentaDoor.soundActivate = new Sound(AudioLib.useBig_01_F3);
         pentaDoor.soundSlide = new Sound(AudioLib.rockSlide_04_F3);
@@ -536,7 +536,7 @@ public class Level43 : LevelBase43
         /// refused because isSolved compares each shape's target with a grid cell, and those marks
         /// would make every plain or walled cell count as a goal.
         /// </summary>
-        public void registerShape(Element shapeTransform, GridMark shapeTargetMark, int x, int y) {
+        public void registerShape(Element shapeElement, GridMark shapeTargetMark, int x, int y) {
             if (shapeTargetMark == GridMark.Empty || shapeTargetMark == GridMark.Wall) {
                 Debug.LogError("Can't place shape with target mark == Empty or Wall");
                 return;
@@ -547,7 +547,7 @@ public class Level43 : LevelBase43
             if(shapes == null) {
                 shapes = new List<Shape>();
             }
-            shapes.Add(new Shape(shapeTransform, shapeTargetMark, x, y));
+            shapes.Add(new Shape(shapeElement, shapeTargetMark, x, y));
         }
 
         public void process(InteractionEventType type) {
@@ -970,7 +970,7 @@ public class Level43 : LevelBase43
 
             if (triangleHit.focused) {
                 // 0 is Items.Triangle. The item is used up only when it is the one being applied.
-                if (usingItem(0)) {
+                if (usingItem((int)Items.Triangle)) {
                     CameraControls.removeUsedItem();
                     trianglePlaced.visible = true;
                     leverTriangle.usable = true;
@@ -979,7 +979,7 @@ public class Level43 : LevelBase43
                 }
             }
             if (pentaHit.focused) {
-                if (usingItem(2)) {
+                if (usingItem((int)Items.Penta)) {
                     CameraControls.removeUsedItem();
                     pentaPlaced.visible = true;
                     leverPenta.usable = true;
@@ -988,7 +988,7 @@ public class Level43 : LevelBase43
                 }
             }
             if (squareHit.focused) {
-                if (usingItem(1)) {
+                if (usingItem((int)Items.Square)) {
                     CameraControls.removeUsedItem();
                     squarePlaced.visible = true;
                     leverSquare.usable = true;
@@ -1000,7 +1000,7 @@ public class Level43 : LevelBase43
             if (lever2Gate3Area.focused) {
                 // 3 is Items.Key2. It installs the second gate-3 lever and disables this spot, so
                 // this can happen only once.
-                if (usingItem(3)) {
+                if (usingItem((int)Items.Key2)) {
                     CameraControls.removeUsedItem();
                     lever2Gate3.visible = true;
                     lever2Gate3.usable = true;
@@ -1013,7 +1013,7 @@ public class Level43 : LevelBase43
             if (portalKeyPlace.focused) {
                 // 4 is Items.PortalKey. The portal gate below finishes the level only after this
                 // has made portalKeyPlaced visible.
-                if (usingItem(4)) {
+                if (usingItem((int)Items.PortalKey)) {
                     CameraControls.removeUsedItem();
                     portalKeyPlaced.visible = true;
                     portalEffect.SetActive(true);
