@@ -237,9 +237,9 @@ public class Level44 : LevelBase44
                 }
             }
             writer.Write(positions.Length);
-            foreach (var _pos in positions) {
-                writer.Write(_pos.Length);
-                foreach (var pos in _pos) {
+            foreach (var row in positions) {
+                writer.Write(row.Length);
+                foreach (var pos in row) {
                     UnityUtils.writeVector3(writer, pos);
                 }
             }
@@ -283,10 +283,10 @@ public class Level44 : LevelBase44
             writer.Write(resetTimer);
             writer.Write(isSolved);
             writer.Write(pushedElements.Length);
-            foreach (var _pe in pushedElements) {
-                writer.Write(_pe.Length);
-                foreach (var pe in _pe) {
-                    CameraControls.writeElement(writer, pe);
+            foreach (var row in pushedElements) {
+                writer.Write(row.Length);
+                foreach (var element in row) {
+                    CameraControls.writeElement(writer, element);
                 }
             }
             writer.Write(canPress);
@@ -305,15 +305,15 @@ public class Level44 : LevelBase44
             this.grid = grid;
             positions = new Vector3[positionElements.Length][];
             for (int x = 0; x < positionElements.Length; x++) {
-                var _pos = new Vector3[positionElements[x].Length];
+                var rowPositions = new Vector3[positionElements[x].Length];
                 for (var y = 0; y < positionElements[x].Length; y++) {
                     if (positionElements[x][y] == null) {
-                        _pos[y] = Vector3.zero;
+                        rowPositions[y] = Vector3.zero;
                         continue;
                     }
-                    _pos[y] = positionElements[x][y].gameObject.transform.localPosition;
+                    rowPositions[y] = positionElements[x][y].gameObject.transform.localPosition;
                 }
-                positions[x] = _pos;
+                positions[x] = rowPositions;
             }
             this.topBtns = topBtns;
             this.botBtns = botBtns;
@@ -494,25 +494,25 @@ public class Level44 : LevelBase44
         /// </summary>
         void pushCharge(int x, int y, PushButton btn, Direction direction)
         {
-            var lastElem = btn.charges[btn.usedCharges];
+            var charge = btn.charges[btn.usedCharges];
             if (getFirstEmptyForDirection(x, y, direction) != -1) {
-                lastElem.visible = true;
+                charge.visible = true;
                 btn.usedCharges++;
                 if (direction == Direction.Down) {
                     moveAllInColumn(x, y, direction);
-                    pushedElements[0][y] = lastElem;
+                    pushedElements[0][y] = charge;
                 }
                 if (direction == Direction.Right) {
                     moveAllInRow(x, y, direction);
-                    pushedElements[x][0] = lastElem;
+                    pushedElements[x][0] = charge;
                 }
                 if (direction == Direction.Up) {
                     moveAllInColumn(x, y, direction);
-                    pushedElements[pushedElements.Length - 1][y] = lastElem;
+                    pushedElements[pushedElements.Length - 1][y] = charge;
                 }
                 if (direction == Direction.Left) {
                     moveAllInRow(x, y, direction);
-                    pushedElements[x][pushedElements[x].Length - 1] = lastElem;
+                    pushedElements[x][pushedElements[x].Length - 1] = charge;
                 }
             }
         }
@@ -716,8 +716,8 @@ public class Level44 : LevelBase44
             }
             else {
                 writer.Write(rings.Length);
-                foreach (var pos in rings) {
-                    CameraControls.writeElement(writer, pos);
+                foreach (var ring in rings) {
+                    CameraControls.writeElement(writer, ring);
                 }
             }
             if (directions == null) {
@@ -838,12 +838,12 @@ public class Level44 : LevelBase44
                 if (lockIndex < i - 1 || !correctRings[i]) {
                     break;
                 }
-                var lockPos = ringPositions[i + 2].gameObject.transform.localPosition;
+                var beamEnd = ringPositions[i + 2].gameObject.transform.localPosition;
                 if (i - 1 == lockIndex) {
-                    lockPos = lockPosition.gameObject.transform.localPosition;
+                    beamEnd = lockPosition.gameObject.transform.localPosition;
                 }
                 addLineRenderer(ringPositions[i + 1].gameObject.transform.localPosition,
-                    lockPos);
+                    beamEnd);
             }
         }
 
@@ -953,7 +953,7 @@ public class Level44 : LevelBase44
         Element[] points = {
             empP1Laser1, empP1Laser2, empLaser1Static2, empP1Laser4
         };
-        var pts2 = new[] {
+        var rings1 = new[] {
             p1Ring1,
             p1Ring2
         };
@@ -961,41 +961,41 @@ public class Level44 : LevelBase44
             -1,
             1
         };
-        for (var i = 0; i < pts2.Length; i++) {
-            CameraControls.setElementAxis(pts2[i], Vector3.forward, RepeatMode.Repeat);
+        for (var i = 0; i < rings1.Length; i++) {
+            CameraControls.setElementAxis(rings1[i], Vector3.forward, RepeatMode.Repeat);
         }
-        puzzle1 = new RingLaserPuzzle(points, pts2, dirs);
+        puzzle1 = new RingLaserPuzzle(points, rings1, dirs);
         
         Element[] points2 = {
             empP2Laser1, empP2Laser2, empP2Laser3, empP2Laser4, empP2Laser5, empP2Laser6
         };
-        var pts22 = new[] {
+        var rings2 = new[] {
             p2Ring1, p2Ring2, p2Ring3, p2Ring4
         };
-        var dirs22 = new[] {
+        var dirs2 = new[] {
             -1,
             1,1,1
         };
-        for (var i = 0; i < pts22.Length; i++) {
-            CameraControls.setElementAxis(pts22[i], Vector3.forward, RepeatMode.Repeat);
+        for (var i = 0; i < rings2.Length; i++) {
+            CameraControls.setElementAxis(rings2[i], Vector3.forward, RepeatMode.Repeat);
         }
-        puzzle2 = new RingLaserPuzzle(points2, pts22, dirs22);
+        puzzle2 = new RingLaserPuzzle(points2, rings2, dirs2);
         puzzle2.addLock(0, empRings2Wall);
         
         Element[] points3 = {
             empP3Laser1, empP3Laser2, empP3Laser3, empP3Laser4, empP3Laser5, empP3Laser6, empP3Laser7, empP3Laser8
         };
-        var pts3 = new[] {
+        var rings3 = new[] {
             p3Ring1, p3Ring2, p3Ring3, p3Ring4, p3Ring5, p3Ring6
         };
         var dirs3 = new[] {
             -1,
             1,-1,1,-1,1
         };
-        for (var i = 0; i < pts3.Length; i++) {
-            CameraControls.setElementAxis(pts3[i], Vector3.forward, RepeatMode.Repeat);
+        for (var i = 0; i < rings3.Length; i++) {
+            CameraControls.setElementAxis(rings3[i], Vector3.forward, RepeatMode.Repeat);
         }
-        puzzle3 = new RingLaserPuzzle(points3, pts3, dirs3);
+        puzzle3 = new RingLaserPuzzle(points3, rings3, dirs3);
 
         // Normal cells must all be filled to solve. Broken cells stay empty and stop pushes from
         // passing through them.
@@ -1320,13 +1320,13 @@ public class Level44 : LevelBase44
             // The key can only be taken after its hider has been stamped, which happens once push1
             // is solved.
             if (item_PortalKey.focused && wasStamped(portalKeyHider)) {
-                CameraControls.takeItem(item_PortalKey, 0, true, true);
+                CameraControls.takeItem(item_PortalKey, (int)Items.Key, true, true);
                 solveQuest("SolvePuzzle2AndGetKey");
             }
             // The key is placed only when item slot 0 is in use. Placing it shows the key and
             // zadnji and turns on the portal effect.
             if (portalKeyPlace.hit) {
-                if (usingItem(0)) {
+                if (usingItem((int)Items.Key)) {
                     portalKeyPlaced.visible = true;
                     CameraControls.removeUsedItem();
                     portalEffect.SetActive(true);
