@@ -198,11 +198,11 @@ public class Level46 : LevelBase46 {
         LevelBase46.doorMechL.soundSlide = new Sound(AudioLib.rockSlide_03_F3, false, 50f, 70f, 1f);
         LevelBase46.doorMechR.soundSlide = new Sound(AudioLib.rockSlide_03_F3, false, 50f, 70f, 1f);
         LevelBase46.doorHouse1.soundActivate = new Sound(AudioLib.doorLarge_01_F3, false, 50f, 70f, 1f);
-        foreach (Element element2 in LevelBase46.mine2bList) {
-            element2.soundActivate = new Sound(AudioLib.rockDragShort, false, 50f, 70f, 1f);
+        foreach (Element element in LevelBase46.mine2bList) {
+            element.soundActivate = new Sound(AudioLib.rockDragShort, false, 50f, 70f, 1f);
         }
-        foreach (Element element3 in LevelBase46.mine3bList) {
-            element3.soundActivate = new Sound(AudioLib.rockDragShort, false, 50f, 70f, 1f);
+        foreach (Element element in LevelBase46.mine3bList) {
+            element.soundActivate = new Sound(AudioLib.rockDragShort, false, 50f, 70f, 1f);
         }
         LevelBase46.keyPlaced.soundActivate = new Sound(AudioLib.useSmall_01_F3, false, 50f, 70f, 1f);
         LevelBase46.roomRDoor.soundSlide = new Sound(AudioLib.rockSlide_05_F3, false, 50f, 70f, 1f);
@@ -483,32 +483,32 @@ public class Level46 : LevelBase46 {
             }
             // The numbers passed to usingItem are Items enum values: 0 Key, 1 Hex, 2 Triangle, 3
             // FrontKey, 4 PortalKey.
-            if (LevelBase.usingItem(0) && LevelBase46.keyPlace.focused) {
+            if (LevelBase.usingItem((int)Level46.Items.Key) && LevelBase46.keyPlace.focused) {
                 CameraControls.removeUsedItem();
                 LevelBase.stampNow(LevelBase46.roomRDoor, 0.9f, 0, false);
                 LevelBase46.goInHouse2Zoom.usable = true;
                 LevelBase46.keyPlaced.visible = true;
             }
-            if (LevelBase.usingItem(1) && LevelBase46.hexPlace.focused) {
+            if (LevelBase.usingItem((int)Level46.Items.Hex) && LevelBase46.hexPlace.focused) {
                 CameraControls.removeUsedItem();
                 LevelBase.stampNow(LevelBase46.doorHouseR, 0.9f, 0, false);
                 LevelBase46.houseRZoom.usable = true;
                 LevelBase46.hexPlaced.visible = true;
             }
-            if (LevelBase.usingItem(2) && LevelBase46.trianglePlace.focused) {
+            if (LevelBase.usingItem((int)Level46.Items.Triangle) && LevelBase46.trianglePlace.focused) {
                 CameraControls.removeUsedItem();
                 LevelBase.stampNow(LevelBase46.doorElevatorFront, 1f, 0, false);
                 LevelBase46.elevInsideZoom.usable = true;
                 LevelBase46.trianglePlaced.visible = true;
             }
-            if (LevelBase.usingItem(3) && LevelBase46.keyOutTake.focused) {
+            if (LevelBase.usingItem((int)Level46.Items.FrontKey) && LevelBase46.keyOutTake.focused) {
                 CameraControls.removeUsedItem();
                 // The main front door opens from Update only after this animation has finished.
                 LevelBase.stampNow(LevelBase46.keyPlacedStart2, 1.2f, 0, false);
                 LevelBase46.keyPlacedStart2.visible = true;
                 LevelBase.solveQuest("PlaceDoorKey");
             }
-            if (LevelBase.usingItem(4) && LevelBase46.portalKeyPlace.focused) {
+            if (LevelBase.usingItem((int)Level46.Items.PortalKey) && LevelBase46.portalKeyPlace.focused) {
                 CameraControls.removeUsedItem();
                 LevelBase46.portalKeyPlaced.visible = true;
                 LevelBase46.zadnji.visible = true;
