@@ -173,7 +173,7 @@ public class Level46 : LevelBase46 {
         portalEffect.SetActive(false);
         // This sets the starting viewpoint. It runs after all gating is in place, so the first
         // frame already shows the locked state.
-        CameraControls.pushCamera(LevelBase46.camStart, (Element)null, 1f, false, false, float.NaN);
+        CameraControls.pushCamera(LevelBase46.camStart, null, 1f, false, false, float.NaN);
         LevelBase46.noteHider.soundSlide = new Sound(AudioLib.rockSlide_04_F3, false, 50f, 70f, 1f);
         LevelBase46.doorEntrance.soundSlide = new Sound(AudioLib.rockSlide_05_F3, false, 50f, 70f, 1f);
         LevelBase46.doorFrontMain.soundActivate = new Sound(AudioLib.doorLarge_01_F3, false, 50f, 70f, 1f);
@@ -334,7 +334,7 @@ public class Level46 : LevelBase46 {
                 // An exact comparison to 1 relies on stateOffset clamping the holder at 1.
                 // Clearing focus stops further lever drags once the ride is done.
                 if (LevelBase46.holderElevator.current == 1f && LevelBase46.leverElevator.current < 0.4f) {
-                    CameraControls.pushCamera(LevelBase46.camElevatorTurn, (Element)null, 1f, false, false, float.NaN);
+                    CameraControls.pushCamera(LevelBase46.camElevatorTurn, null, 1f, false, false, float.NaN);
                     LevelBase46.leverElevator.focused = false;
                 }
             }
@@ -346,13 +346,13 @@ public class Level46 : LevelBase46 {
                 CameraControls.pushCamera(LevelBase46.camMiddle2, LevelBase46.camChooseStart, 1.3f, false, false, float.NaN);
             }
             if (LevelBase46.startLeftZoom.focused) {
-                CameraControls.pushCamera(LevelBase46.camDoorLeft, (Element)null, 2f, false, false, float.NaN);
+                CameraControls.pushCamera(LevelBase46.camDoorLeft, null, 2f, false, false, float.NaN);
             }
             if (LevelBase46.startRightZoom.focused) {
-                CameraControls.pushCamera(LevelBase46.camDoorRight, (Element)null, 2f, false, false, float.NaN);
+                CameraControls.pushCamera(LevelBase46.camDoorRight, null, 2f, false, false, float.NaN);
             }
             if (LevelBase46.startMidZoom.focused) {
-                CameraControls.pushCamera(LevelBase46.camMiddleDoor, (Element)null, 2f, false, false, float.NaN);
+                CameraControls.pushCamera(LevelBase46.camMiddleDoor, null, 2f, false, false, float.NaN);
             }
             if (LevelBase46.goInStartLeftZoom.focused) {
                 // The array lists intermediate cameras that the move passes through on its way to
@@ -360,13 +360,13 @@ public class Level46 : LevelBase46 {
                 CameraControls.pushCamera(LevelBase46.camTopBridge, new Element[]{LevelBase46.camLaddersBottom, LevelBase46.camLaddersTop, LevelBase46.camLaddersTurn}, 1f, false, false, false, float.NaN);
             }
             if (LevelBase46.startPuzzleZoom.focused) {
-                CameraControls.pushCamera(LevelBase46.camPuzzleOne, (Element)null, 2f, false, false, float.NaN);
+                CameraControls.pushCamera(LevelBase46.camPuzzleOne, null, 2f, false, false, float.NaN);
             }
             if (LevelBase46.topGoDownZoom.focused) {
                 CameraControls.pushCamera(LevelBase46.camBottom2Door, new Element[]{LevelBase46.camLadders2Via, LevelBase46.camLadders2Top, LevelBase46.camLadders2Bot}, 1f, false, false, false, float.NaN);
             }
             if (LevelBase46.startRightOutZoom.focused) {
-                CameraControls.pushCamera(LevelBase46.camMiddle2, (Element)null, 1f, false, false, float.NaN);
+                CameraControls.pushCamera(LevelBase46.camMiddle2, null, 1f, false, false, float.NaN);
             }
             if (LevelBase46.sRZoom1.focused) {
                 CameraControls.pushCamera(LevelBase46.camUpReverse2, new Element[]{LevelBase46.camLadders2Bot, LevelBase46.camLadders2Top, LevelBase46.camUpReverse}, 1f, false, false, false, float.NaN);
@@ -375,76 +375,76 @@ public class Level46 : LevelBase46 {
                 CameraControls.pushCamera(LevelBase46.camTower1BottomReverse, new Element[]{LevelBase46.camTowerReverse1, LevelBase46.camLaddersTop, LevelBase46.camLaddersBottom}, 1f, false, false, false, float.NaN);
             }
             if (LevelBase46.bottom1ReverseZoom.focused) {
-                CameraControls.pushCamera(LevelBase46.camMiddle2, (Element)null, 1f, false, false, float.NaN);
+                CameraControls.pushCamera(LevelBase46.camMiddle2, null, 1f, false, false, float.NaN);
             }
             if (LevelBase46.goMiddleZoom.focused) {
                 CameraControls.pushCamera(LevelBase46.camMid, LevelBase46.camMiddleVia, 1.3f, false, false, float.NaN);
             }
             if (LevelBase46.goLeftZoom.focused) {
-                CameraControls.pushCamera(LevelBase46.camFork2, (Element)null, 2f, false, false, float.NaN);
+                CameraControls.pushCamera(LevelBase46.camFork2, null, 2f, false, false, float.NaN);
             }
             if (LevelBase46.houseLDoorZoom.focused) {
-                CameraControls.pushCamera(LevelBase46.camRightDoor, (Element)null, 2f, false, false, float.NaN);
+                CameraControls.pushCamera(LevelBase46.camRightDoor, null, 2f, false, false, float.NaN);
             }
             if (LevelBase46.houseRDoorZoom.focused) {
-                CameraControls.pushCamera(LevelBase46.camHouseLDoor, (Element)null, 2f, false, false, float.NaN);
+                CameraControls.pushCamera(LevelBase46.camHouseLDoor, null, 2f, false, false, float.NaN);
             }
             if (LevelBase46.goRightZoom.focused) {
-                CameraControls.pushCamera(LevelBase46.camFork0, (Element)null, 2f, false, false, float.NaN);
+                CameraControls.pushCamera(LevelBase46.camFork0, null, 2f, false, false, float.NaN);
             }
             if (LevelBase46.right1Zoom.focused) {
-                CameraControls.pushCamera(LevelBase46.camHouseRDoor, (Element)null, 2f, false, false, float.NaN);
+                CameraControls.pushCamera(LevelBase46.camHouseRDoor, null, 2f, false, false, float.NaN);
             }
             if (LevelBase46.right2Zoom.focused) {
-                CameraControls.pushCamera(LevelBase46.camRoomRDoor, (Element)null, 2f, false, false, float.NaN);
+                CameraControls.pushCamera(LevelBase46.camRoomRDoor, null, 2f, false, false, float.NaN);
             }
             if (LevelBase46.goElevatorZoom.focused) {
-                CameraControls.pushCamera(LevelBase46.camDoorElev, (Element)null, 2f, false, false, float.NaN);
+                CameraControls.pushCamera(LevelBase46.camDoorElev, null, 2f, false, false, float.NaN);
             }
             if (LevelBase46.elevInsideZoom.focused) {
-                CameraControls.pushCamera(LevelBase46.camInElevator, (Element)null, 2f, false, false, float.NaN);
+                CameraControls.pushCamera(LevelBase46.camInElevator, null, 2f, false, false, float.NaN);
             }
             if (LevelBase46.goInHouseZoom.focused) {
-                CameraControls.pushCamera(LevelBase46.camP1b, (Element)null, 2f, false, false, float.NaN);
+                CameraControls.pushCamera(LevelBase46.camP1b, null, 2f, false, false, float.NaN);
             }
             if (LevelBase46.p1bZoom.focused) {
-                CameraControls.pushCamera(LevelBase46.camP1b, (Element)null, 1f, false, false, float.NaN);
+                CameraControls.pushCamera(LevelBase46.camP1b, null, 1f, false, false, float.NaN);
             }
             if (LevelBase46.roomLItemZoom.focused) {
-                CameraControls.pushCamera(LevelBase46.camRoomLItem, (Element)null, 1f, false, false, float.NaN);
+                CameraControls.pushCamera(LevelBase46.camRoomLItem, null, 1f, false, false, float.NaN);
             }
             if (LevelBase46.houseLZoom.focused) {
-                CameraControls.pushCamera(LevelBase46.camHouseL, (Element)null, 1f, false, false, float.NaN);
+                CameraControls.pushCamera(LevelBase46.camHouseL, null, 1f, false, false, float.NaN);
             }
             if (LevelBase46.p2aZoom.focused) {
-                CameraControls.pushCamera(LevelBase46.camP2a, (Element)null, 1f, false, false, float.NaN);
+                CameraControls.pushCamera(LevelBase46.camP2a, null, 1f, false, false, float.NaN);
             }
             if (LevelBase46.p3aZoom.focused) {
-                CameraControls.pushCamera(LevelBase46.camP3a, (Element)null, 1f, false, false, float.NaN);
+                CameraControls.pushCamera(LevelBase46.camP3a, null, 1f, false, false, float.NaN);
             }
             if (LevelBase46.houseLItemZoom.focused) {
-                CameraControls.pushCamera(LevelBase46.camHouseLItem, (Element)null, 1f, false, false, float.NaN);
+                CameraControls.pushCamera(LevelBase46.camHouseLItem, null, 1f, false, false, float.NaN);
             }
             if (LevelBase46.goInHouse2Zoom.focused) {
                 CameraControls.pushCamera(LevelBase46.camP2b, LevelBase46.camP2bVia1, 2f, false, false, float.NaN);
             }
             if (LevelBase46.roomRItemZoom.focused) {
-                CameraControls.pushCamera(LevelBase46.camRoomRItem, (Element)null, 1f, false, false, float.NaN);
+                CameraControls.pushCamera(LevelBase46.camRoomRItem, null, 1f, false, false, float.NaN);
             }
             if (LevelBase46.houseRZoom.focused) {
-                CameraControls.pushCamera(LevelBase46.camHouseR, (Element)null, 1f, false, false, float.NaN);
+                CameraControls.pushCamera(LevelBase46.camHouseR, null, 1f, false, false, float.NaN);
             }
             if (LevelBase46.p3bZoom.focused) {
-                CameraControls.pushCamera(LevelBase46.camP3b, (Element)null, 1f, false, false, float.NaN);
+                CameraControls.pushCamera(LevelBase46.camP3b, null, 1f, false, false, float.NaN);
             }
             if (LevelBase46.p4bZoom.focused) {
-                CameraControls.pushCamera(LevelBase46.camP4b, (Element)null, 1f, false, false, float.NaN);
+                CameraControls.pushCamera(LevelBase46.camP4b, null, 1f, false, false, float.NaN);
             }
             if (LevelBase46.houseRItemZoom.focused) {
-                CameraControls.pushCamera(LevelBase46.camHouseRItem, (Element)null, 1f, false, false, float.NaN);
+                CameraControls.pushCamera(LevelBase46.camHouseRItem, null, 1f, false, false, float.NaN);
             }
             if (LevelBase46.portalZoom.focused) {
-                CameraControls.pushCamera(LevelBase46.camPortal, (Element)null, 1f, false, false, float.NaN);
+                CameraControls.pushCamera(LevelBase46.camPortal, null, 1f, false, false, float.NaN);
             }
             if (LevelBase46.portalGate.focused) {
                 // Finishing the level is reachable only after portalGate is made usable when the
