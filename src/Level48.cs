@@ -554,10 +554,10 @@ public class Level48 : LevelBase48 {
 		foreach (Element e in p5LineList)
 			e.soundSlide = new Sound(AudioLib.rockSlide_03_F3, false, 50, 70);
 		// Pieces without a slider have a null entry in these arrays, so nulls are skipped.
-		foreach(Element[] e in new[] { sliderP1, sliderP2, sliderP3, sliderP4, sliderP5 }) {
-			foreach(Element e2 in e) {
-				if(e2 != null)
-					e2.soundCustom = new Sound(AudioLib.rockSlide_03_F3, false, 50, 70);
+		foreach(Element[] sliders in new[] { sliderP1, sliderP2, sliderP3, sliderP4, sliderP5 }) {
+			foreach(Element slider in sliders) {
+				if(slider != null)
+					slider.soundCustom = new Sound(AudioLib.rockSlide_03_F3, false, 50, 70);
 			}
 		}
 
