@@ -299,13 +299,13 @@ public class Level53 : LevelBase53
             {
                 if (!columnList[i].focused)
                 {
-                    int selectedColumn = columnList[i].pickHotspotIndex(Level53.hotspot4);
-                    columnList[i].moveTowardsHotspot(Level53.hotspot4[selectedColumn], LevelTime.deltaTime * (2f));
+                    int hotspotIndex = columnList[i].pickHotspotIndex(Level53.hotspot4);
+                    columnList[i].moveTowardsHotspot(Level53.hotspot4[hotspotIndex], LevelTime.deltaTime * (2f));
 
                     // The door needs every column to rest on its correct hotspot and to have
                     // stopped animating. A column still sliding toward the right slot does not
                     // count.
-                    if (selectedColumn != columnCorrect[i] || columnList[i].isAnimating())
+                    if (hotspotIndex != columnCorrect[i] || columnList[i].isAnimating())
                     {
                         allColumnsReady = false;
                     }
@@ -325,8 +325,7 @@ public class Level53 : LevelBase53
             }
         }
 
-        InteractionEventType interactionEventType = type;
-        if (interactionEventType == InteractionEventType.Click || interactionEventType == InteractionEventType.DragEnd)
+        if (type == InteractionEventType.Click || type == InteractionEventType.DragEnd)
         {
             // Click moves the handle as a preview. Only DragEnd commits the new state.
             bool commit = type == InteractionEventType.DragEnd;
@@ -444,7 +443,7 @@ public class Level53 : LevelBase53
 
             // Item 0 is PortalKey. Placing it shows the key and the portal effect, and consumes
             // the item.
-            if (LevelBase.usingItem(0) && placeKey.focused)
+            if (LevelBase.usingItem((int)Level53.Items.PortalKey) && placeKey.focused)
             {
                 portalKeyPlaced.visible = true;
                 CameraControls.removeUsedItem();
