@@ -328,15 +328,15 @@ public class Level59 : LevelBase59
                 // correctly.
                 if (wasStamped(empAnim1))
                 {
-                    bool btnsUpdate = true;
+                    bool allStartButtonsDown = true;
                     for (int i = 0; i < startBList.Length; ++i)
                     {
                         if (startBList[i].current < 0.5f)
-                            btnsUpdate = false;
+                            allStartButtonsDown = false;
                     }
                     // Single & evaluates all three operands; with bools the result is the same as
                     // &&.
-                    if (door1.current > 0.5f & btnsUpdate == true & engineRiser1.current > 0.5f)
+                    if (door1.current > 0.5f & allStartButtonsDown == true & engineRiser1.current > 0.5f)
                     {
                         bool rotosLocked = true;
                         for (int i = 0; i < rotoList.Length; ++i)
