@@ -32,7 +32,7 @@ public class Level72 : LevelBase72
 
     private static Hotspot[] stairsHotspot;
 
-    private static bool check;
+    private static bool stairsQuestPending;
     private static string currentFocusButton;
     private static string currentFocusTile;
 
@@ -236,7 +236,7 @@ public class Level72 : LevelBase72
 
         // Lets the Stairs quest be solved only once. The alignment test in Update would otherwise
         // pass every frame.
-        check = true;
+        stairsQuestPending = true;
 
         currentFocusButton = currentFocusTile = "";
         camInt2_2.cameraType = CameraType.LookX50;
@@ -827,11 +827,11 @@ public class Level72 : LevelBase72
 
         if (type == InteractionEventType.Update)
         {
-            // This is the same 0.1 alignment test as the goUpStairs click; check makes the quest
-            // fire a single time.
-            if (LevelBase.closeEnough(stairs1.current, stairs2.current, 0.1f) && LevelBase.closeEnough(stairs1.current, stairs3.current, 0.1f)&&check)
+            // This is the same 0.1 alignment test as the goUpStairs click; stairsQuestPending makes
+            // the quest fire a single time.
+            if (LevelBase.closeEnough(stairs1.current, stairs2.current, 0.1f) && LevelBase.closeEnough(stairs1.current, stairs3.current, 0.1f)&&stairsQuestPending)
             {
-                check = false;
+                stairsQuestPending = false;
                 LevelBase.solveQuest("Stairs");
             }
 
@@ -1111,7 +1111,7 @@ public class Level72 : LevelBase72
         if (allLit)
             return true;  // Sub Puzzle Completed
         
-        bool puzzleNotOver = true;
+        bool nothingHit = true;
 
         // Search for clicked button
         for (int i = 0; i < puzzleButtons.Length; i++)
@@ -1143,7 +1143,7 @@ public class Level72 : LevelBase72
                 {
                     LevelBase.stampNow(puzzleButtons[i], -5);
                 }
-                puzzleNotOver = false;
+                nothingHit = false;
             }
         }
 
@@ -1155,12 +1155,12 @@ public class Level72 : LevelBase72
             if (puzzleConnectors[i].name.Contains(raycast))
             {
                 currentFocusButton = puzzleConnectors[i].name;
-                puzzleNotOver = false;
+                nothingHit = false;
             }
         }
 
         // Reverted everything: everything off
-        if (puzzleNotOver)
+        if (nothingHit)
         {
                 currentFocusButton = "None";
                 litButtons = new bool[litButtons.Length];
@@ -1188,27 +1188,27 @@ public class Level72 : LevelBase72
 
         // RaycastAll returns every hit along the ray in no guaranteed order. Because of this, the
         // result is chosen by keyword priority, not by distance.
-        RaycastHit[] raycastHit = Physics.RaycastAll(Camera.main.ScreenPointToRay(Input.mousePosition));
+        RaycastHit[] hits = Physics.RaycastAll(Camera.main.ScreenPointToRay(Input.mousePosition));
 
-        if (raycastHit.Length > 0)
+        if (hits.Length > 0)
         {
             // There is one slot per keyword. A later hit whose name contains the same keyword
             // overwrites the earlier one, so each slot ends up holding the last matching hit.
-            string[] raycast = new string[keyWords.Length];
-            foreach(RaycastHit rayHit in raycastHit)
+            string[] keywordMatches = new string[keyWords.Length];
+            foreach(RaycastHit rayHit in hits)
             {
                 for (int i = 0; i < keyWords.Length; i++)
                 {
                     if (rayHit.collider.gameObject.name.Contains(keyWords[i]))
                     {
-                        raycast[i] = rayHit.collider.gameObject.name;
+                        keywordMatches[i] = rayHit.collider.gameObject.name;
                     }
                 }
             }
             // Slots are scanned in keyword order, so the earlier keyword wins. With { "int",
             // "dont" }, a button under the cursor takes precedence over a connector hit by the
             // same ray.
-            foreach (String word in raycast)
+            foreach (String word in keywordMatches)
             {
                 if (word != null)
                 {
