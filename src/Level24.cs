@@ -706,15 +706,15 @@ public class Level24 : LevelBase24 {
 							// The snake index comes from the last digit of its name, so snake1
 							// gives 0. It indexes lastPuzzleNextHotspots and is compared with
 							// currentLockedSnakeIndex.
-							var currentIndex = int.Parse(lastPuzzleButtons[i].rot1.name[lastPuzzleButtons[i].rot1.name.Length - 1].ToString()) - 1;
+							var snakeIndex = int.Parse(lastPuzzleButtons[i].rot1.name[lastPuzzleButtons[i].rot1.name.Length - 1].ToString()) - 1;
 							// A locked snake keeps its target, so a button moves only the other
 							// snake of its pair.
-							if (currentIndex != currentLockedSnakeIndex) lastPuzzleNextHotspots[currentIndex] = hotspots5[index1];
+							if (snakeIndex != currentLockedSnakeIndex) lastPuzzleNextHotspots[snakeIndex] = hotspots5[index1];
 						}
 
 						if (index2 != pickHotspotIndex(lastPuzzleButtons[i].rot2, hotspots5)) {
-							var currentIndex = int.Parse(lastPuzzleButtons[i].rot2.name[lastPuzzleButtons[i].rot2.name.Length - 1].ToString()) - 1;
-							if (currentIndex != currentLockedSnakeIndex) lastPuzzleNextHotspots[currentIndex] = hotspots5[index2];
+							var snakeIndex = int.Parse(lastPuzzleButtons[i].rot2.name[lastPuzzleButtons[i].rot2.name.Length - 1].ToString()) - 1;
+							if (snakeIndex != currentLockedSnakeIndex) lastPuzzleNextHotspots[snakeIndex] = hotspots5[index2];
 						}
 
 						CameraControls.showActionCamera(camSnakesAction, 1, 0, 0.5f);
