@@ -1491,14 +1491,14 @@ public class Level28 : LevelBase28 {
 
         // The boat counts as having reached a waypoint within 10 units. The two listed waypoints
         // use 15 units.
-        float inRange = 10f;
+        float reachDistance = 10f;
 
         if (wps[currentWP] == wpc6 || wps[currentWP] == wpc8)
-            inRange = 15f;
+            reachDistance = 15f;
 
         // The index also advances at once when the lever reverses. That way the boat heads for the
         // new target without first reaching the old one.
-        if ((Vector3.Distance(empShip.gameObject.transform.position, wps[currentWP].gameObject.transform.position) < inRange) || lastSwitchChange) {
+        if ((Vector3.Distance(empShip.gameObject.transform.position, wps[currentWP].gameObject.transform.position) < reachDistance) || lastSwitchChange) {
             bool isDock = false;
             for (int i = 0; i < docks.Length; i++) {
                 if (wps[currentWP] == docks[i])
