@@ -1042,7 +1042,7 @@ public class Level32 : LevelBase32 {
         // This is the brick currently assigned to the destination slot. Its push element decides
         // when the other bricks start sliding.
         int movedBrickIndex = Array.FindIndex(brickCurrent, o => o == clickedBrickDestIndex);
-        int counter = CountMovingBricks(empBrickList, hotspots, brickCurrent);
+        int movingBricks = CountMovingBricks(empBrickList, hotspots, brickCurrent);
         for (int i = 0; i < empBrickList.Length; i++) {
             //Smooth movements
             float speed = 0.3f;
@@ -1058,7 +1058,7 @@ public class Level32 : LevelBase32 {
                 float pushSpeed = 2f;
                 // The pushed brick's travel speed scales with the number of bricks still out of
                 // place. More displaced bricks means a faster slide into the destination slot.
-                float fastest = speed * counter;
+                float pushedBrickSpeed = speed * movingBricks;
                 // The push element advances by itself only after pushBrick seeds it with 0.001. A
                 // value of 0 leaves it idle.
                 if (empPushBrickList[i].current>0.0001 && empPushBrickList[i].current <= 0.5f) {
@@ -1071,12 +1071,12 @@ public class Level32 : LevelBase32 {
                     LevelBase.stampNow(brickList[i], -1, 0);
                 }
                 if (empPushBrickList[i].current > 0.5f) {
-                    LevelBase.moveTowardsHotspot(empBrickList[i], hotspots[clickedBrickDestIndex], fastest * LevelTime.deltaTime);
+                    LevelBase.moveTowardsHotspot(empBrickList[i], hotspots[clickedBrickDestIndex], pushedBrickSpeed * LevelTime.deltaTime);
                 }
             }
         }
 
-        return counter;
+        return movingBricks;
     }
 
     /// <summary>
