@@ -184,7 +184,7 @@ public class AimPuzzle
 						this.focusCount[m]++;
 						if (this.capsulesHeight[m] == 2)
 						{
-							hitsHeightTwo = (hitsHeightTwo | true);
+							hitsHeightTwo = true;
 						}
 					}
 				}
