@@ -69,6 +69,7 @@ namespace UnityEngine
 		static System.Random random = new System.Random();
 
 		public static void InitState(int seed) { random = new System.Random(seed); }
+
 		public static float value { get { return (float)random.NextDouble(); } }
 		public static float Range(float minInclusive, float maxInclusive) { return minInclusive + (maxInclusive - minInclusive) * value; }
 		public static int Range(int minInclusive, int maxExclusive) { return maxExclusive > minInclusive ? random.Next(minInclusive, maxExclusive) : minInclusive; }
